@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using CommandCommunication.Interface;
+
+namespace CommandCommunication.SelectedControl
+{
+    /// <summary>
+    /// Base for the pipe-test programs: fixed selection, no fuel, O2 reference or purge limit, but
+    /// a medium choice.
+    /// </summary>
+    public class BaseTrgiSelectedControl : BaseSelectedControl
+    {
+        public BaseTrgiSelectedControl(IMeasurementContainer container, ISelectedControlRepository repo, string selectedValueUpdateToken, string controlsID) : base(container, repo, selectedValueUpdateToken, controlsID)
+        {
+        }
+
+        protected override List<int> GetDefaultTableIDs()
+        {
+            // Default table readings in display order.
+            return new List<int> { 346, 348, 70, 56, 350, 352, 354, 356, 358 };
+        }
+
+        protected override List<int> GetDefaultGraphIDs()
+        {
+            return new List<int> { 70, 56 };
+        }
+        public override bool IsChangeAllowed { get { return false; } }
+
+        public override bool IsPurgeLimitAllowed { get { return false; } }
+
+        public override bool IsFuelVisible {get { return false; } }
+
+        public override bool IsO2RefVisible { get { return false; } }
+
+        public override bool IsMediumAvailable {get { return true; } }
+
+    }
+}

@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using CommandCommunication.Interface;
+
+namespace CommandCommunication.SelectedControl
+{
+    /// <summary>
+    /// Same defaults as MeasCombustionControl.
+    /// </summary>
+    public class MeasFree3Control : BaseCombustionControl
+    {
+
+        public MeasFree3Control(IMeasurementContainer container, ISelectedControlRepository repo, string selectedValueUpdateToken, string controlsID) : base(container, repo, selectedValueUpdateToken, controlsID)
+        {
+        }
+
+        protected override List<int> GetDefaultTableIDs()
+        {
+            // Same lists as the other combustion programs.
+            return new List<int> { 20, 22, 24, 26, 28, 30 };
+        }
+
+        protected override List<int> GetDefaultGraphIDs()
+        {
+            return new List<int> { 20, 22 };
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.CodeDom.Compiler;
+
+[System.Serializable]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+[System.Xml.Serialization.XmlTypeAttribute(Namespace = "urn:CYMEMEX-schema")]
+public enum LoadType
+{
+    LOAD_PART,
+
+    LOAD_FULL,
+}

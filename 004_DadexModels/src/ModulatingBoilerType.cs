@@ -1,0 +1,13 @@
+using System.CodeDom.Compiler;
+
+[System.Serializable]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+[System.Xml.Serialization.XmlTypeAttribute(Namespace = "urn:CYMEMEX-schema")]
+public enum ModulatingBoilerType
+{
+    BOILER_MODULATING,
+
+    BOILER_STORAGE_SUFFICIENT,
+
+    BOILER_STORAGE_SMALL,
+}

@@ -1,0 +1,9 @@
+using SELROVIA.Modbus.Abstract;
+
+namespace SELROVIA.Modbus
+{
+    /// <summary>
+    /// Supplies the log interval when asked.
+    /// </summary>
+    public delegate double GetLogIntervalDelegate();
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Management;
+
+namespace SELROVIA.Modbus.Helper
+{
+    public static class WMIHelper
+    {
+        public static List<String> GetPortNames()
+        {
+            // The class GUID selects the Ports (COM and LPT) device class.
+            var searcher = new ManagementObjectSearcher("root\\CIMV2",
+               "SELECT * FROM Win32_PnPEntity WHERE ClassGuid=\"{4d36e978-e325-11ce-bfc1-08002be10318}\"");
+
+            List<String> comDescriptions = new List<String>();
+            foreach (var queryObj in searcher.Get())
+            {
+                // An entry lacking Description or DeviceID throws on ToString and is skipped, so
+                // one odd device does not abort the whole scan.
+                try
+                {
+                    String Description = queryObj["Description"].ToString();
+                    String DeviceID = queryObj["DeviceID"].ToString();
+
+                    // The match is case-sensitive, and the device instance ID is returned rather
+                    // than a COM name.
+                    if (Description.Contains("USB Serial Port"))
+                        comDescriptions.Add(DeviceID);
+                }
+                catch (Exception)
+                {
+                }
+            }
+            return comDescriptions;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SELROVIA.Modbus
+{
+    /// <summary>
+    /// Reports whether the protocol begun at startTime has reached its maximum length.
+    /// </summary>
+    public delegate bool IsMaxProtocolLengthReachedDelegate(DateTime startTime);
+}

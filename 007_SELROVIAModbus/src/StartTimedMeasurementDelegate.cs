@@ -1,0 +1,9 @@
+using CommandCommunication.Interface;
+
+namespace SELROVIA.Modbus
+{
+    /// <summary>
+    /// Starts the timed measurement when true and stops it when false.
+    /// </summary>
+    public delegate void StartTimedMeasurementDelegate(bool start);
+}

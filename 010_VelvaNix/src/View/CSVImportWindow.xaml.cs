@@ -1,0 +1,32 @@
+using CsvHelper;
+using CsvHelper.Configuration;
+using CsvHelper.TypeConversion;
+using Microsoft.Win32;
+using VelvaNix.ViewModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using LocalizationResource = VelvaNix.ViewModel.LocalizationResource;
+using SELROVIA.DatabaseClasses.DatenbankClasses;
+using SELROVIA.DatabaseClasses.Interface;
+using SELROVIA.LocalizationHelper;
+using SELROVIA.DatabaseClasses;
+using SELROVIA.WindowsTheme;
+using VelvaNix.View.Windows;
+using CommonServiceLocator;
+
+namespace VelvaNix.View {
+   /// <summary>
+   /// Interaktionslogik für CSVImportWindow.xaml
+   /// </summary>
+   public partial class CSVImportWindow:ClosableWindow {
+      /// <summary>
+      /// The base settings (CWindow.First, CloseKey.Esc) are applied first. InitializeComponent
+      /// then loads the import markup, and its named elements exist only after that call.
+      /// </summary>
+      public CSVImportWindow():base(CWindow.First,CloseKey.Esc) {
+         InitializeComponent();
+      }
+   }
+}

@@ -1,0 +1,24 @@
+using System.Windows;
+using System.Windows.Controls;
+using CustomControls;
+using DadexModels.Enums;
+using DadexModels.Model;
+using SELROVIA.ClientModels.Models;
+using VelvaNix.ClientServices;
+
+namespace VelvaNix.View.Management
+{
+    /// <summary>
+    /// Interaction logic for SitePresenterView.xaml
+    /// </summary>
+    public partial class SitePresenterView : UserControl
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML; the presenter's content is defined in the markup.
+        /// </summary>
+        public SitePresenterView()
+        {
+            InitializeComponent();
+        }   
+    }
+}

@@ -1,0 +1,33 @@
+using System.Windows;
+using System.Windows.Controls;
+using CustomControls;
+using DadexModels.Enums;
+using DadexModels.Model;
+using SELROVIA.ClientModels.Models;
+using System;
+using VelvaNix.ClientServices;
+
+namespace VelvaNix.View.Management
+{
+    /// <summary>
+    /// Interaction logic for SiteView.xaml
+    /// </summary>
+    public partial class SiteView : UserControl
+    {
+        public SiteView()
+        {
+            // Builds the view from its XAML; the site view's layout and behaviour are defined in
+            // the markup.
+            try
+            {
+                InitializeComponent();
+            }
+            catch(Exception)
+            {
+
+            }
+           
+        }
+
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace VelvaNix.View.Modbus
+{
+    public partial class ModbusMeasurementView : UserControl
+    {
+        #region Constructor and destructor area
+
+        /// <summary>
+        /// Loads the layout from the markup file.
+        /// </summary>
+        public ModbusMeasurementView()
+        {
+            InitializeComponent();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,31 @@
+using System.Windows;
+using System.Windows.Controls;
+using SELROVIA.Command;
+using VelvaNix.ViewModels;
+using SELROVIA.ClientModels;
+using System.Windows.Threading;
+using Xceed.Wpf.Toolkit;
+using System.Xml.Serialization;
+using Tools;
+using System.Linq.Expressions;
+
+namespace VelvaNix.View.Modbus
+{
+    /// <summary>
+    /// Interaction logic for SavedModbusExtraView.xaml
+    /// </summary>
+    public partial class SavedModbusExtraView : UserControl
+    {
+        #region Constructor and destructor area
+
+        /// <summary>
+        /// Builds the controls declared in SavedModbusExtraView.xaml; nothing named there exists
+        /// before this call.
+        /// </summary>
+        public SavedModbusExtraView()
+        {
+            InitializeComponent();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,12 @@
+using VelvaNix.ViewModel.DataExchange;
+using VelvaNix.ViewModel.SetValuesToGeneral;
+
+namespace VelvaNix.ViewModel.Cymemex.Exchange
+{
+    /// <summary>
+    /// Has no members of its own, so it behaves exactly like DataExchangeToDeviceViewModel.
+    /// </summary>
+    public class CymemexDataExchangeToDeviceViewModel : DataExchangeToDeviceViewModel
+    {
+    }
+}

@@ -1,0 +1,34 @@
+using GalaSoft.MvvmLight.Command;
+using SELROVIA.Modbus;
+
+namespace VelvaNix.ViewModel
+{
+    public class SavedModbusGraphViewModel : ListeningGraphViewModel
+    {
+        public SavedModbusGraphViewModel(string messageToken)
+            : base("InitModbusSavedSelectedValuesGraph", "UpdateModbusSavedSelectedValuesGraph")
+        {
+
+            MessageToken = messageToken;
+            // Each device sent on this token clears the graph model first; a null device leaves
+            // the graph empty.
+            MessengerInstance.Register<SavedModbusDevice>(this, MessageToken, (device) =>
+             {
+                 ResetModel();
+
+                 if (device != null)
+                 {
+                     device.MakeSelectedValues();
+                 }
+             });
+        }
+
+
+
+
+        public string MessageToken { get; set; }
+
+
+        protected override bool UseMaxTimeInterval => false;
+    }
+}
