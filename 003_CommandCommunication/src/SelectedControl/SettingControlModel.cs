@@ -119,7 +119,7 @@ private bool SaveToRepo()
 {
 if (Repo == null) return false;
 // The save counts as successful only when the repository reports more than zero rows.
-return Repo.SaveObject(this, recursive: true, replaceIfExist: false) > 0;
+return Repo.SaveObject(this) > 0;
 }
 
 private bool LoadFromRepo(ControlType typeId, int identifier)

@@ -1,0 +1,10 @@
+namespace CommandCommunication.SelectedControl
+{
+    public enum ControlType
+    {
+        NetList,
+        NetGraph,
+        ModbusList,
+        ModbusGraph
+    }
+}

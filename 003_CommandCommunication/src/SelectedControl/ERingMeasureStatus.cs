@@ -1,0 +1,9 @@
+namespace CommandCommunication.SelectedControl
+{
+    public enum ERingMeasureStatus
+    {
+        eNotMeasured,
+        eMeasuring,
+        eMeasured
+    }
+}

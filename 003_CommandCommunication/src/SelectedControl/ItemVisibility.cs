@@ -1,0 +1,14 @@
+namespace CommandCommunication.SelectedControl
+{
+    public enum ItemVisibility
+    {
+        Visible,
+        Hide,
+        Table,
+        Graph,
+        Zeroing,
+        Ring,
+        Duotec,
+        TEMPORARY
+    }
+}

@@ -1,0 +1,29 @@
+namespace CommandCommunication.Types
+{
+    public enum DeviceState
+    {
+        None,
+        Idle,
+        Zero,
+        Connecting,
+        ConnectionProcess,
+        Connected,
+        NotConnected,
+        Disconnected,
+        PortAlreadyUsed,
+        Starting,
+        Started,
+        Logging,
+        Stopped,
+        Reset,
+        Away,
+        Measuring,
+        Recording,
+        Control,
+        OnStop,
+        MeasurementStarted,
+        MeasurementStopped,
+        PurgingStarted,
+        Updating
+    }
+}
