@@ -1,3 +1,6 @@
+// Stand-in for the Outlook interop types (moved here from 010_VelvaNix/src/Microsoft/Office/Interop/Outlook/,
+// a decompiled NoPIA stub, so that 006 and 010 both see it). Outlook is a host program and there is
+// no COM server here; the members the callers add are in OutlookStandIn.cs.
 #pragma warning disable 1591
 
 namespace Microsoft.Office.Interop.Outlook
@@ -8,7 +11,6 @@ namespace Microsoft.Office.Interop.Outlook
     /// <summary>
     /// Values follow Outlook's own numbering, and 8 to 10 are not defined.
     /// </summary>
-    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.OlItemType")]
     public enum OlItemType
     {
         olMailItem = 0,
@@ -24,12 +26,11 @@ namespace Microsoft.Office.Interop.Outlook
     }
 
     /// <summary>
-    /// Embedded interop type matched to Outlook by GUID. Only the members declared here can be
-    /// called.
+    /// Interop type with Outlook's GUID, not embedded, so that 006 and 010 share it. Only the
+    /// members declared here can be called.
     /// </summary>
     [ComImport()]
     [Guid("00063001-0000-0000-C000-000000000046")]
-    [TypeIdentifierAttribute()]
     public interface _Application
     {
         /// <summary>
