@@ -10,7 +10,7 @@ using Tools.Helper;
 namespace ClientModels.Models
 {
     public enum EUnitConvertTemperature { [Display("°C")] DegreeCelcius, [Display("°F")] Fahrenheit }
-    public enum EUnitConvertDraft { [Display("hPa")] hPa, [Display("Pa")] Pa, [Display("inH2O")] inH2O, [Display("kPa")] kPa, [Display("mbar")] mbar, [Display("mmH2O")] mmH2O, [Display("cmH2O")] cmH2O, [Display("mmHg")] mmHg, [Display("inHg")] inHg, [Display("PSI")] PSI, [Display("MPa")] MPa }
+    public enum EUnitConvertDraft { [Display("hPa")] hPa, [Display("Pa")] Pa, [Display("inH2O")] inH2O, [Display("kPa")] kPa, [Display("mbar")] mbar, [Display("mmH2O")] mmH2O, [Display("cmH2O")] cmH2O, [Display("mmHg")] mmHg, [Display("inHg")] inHg, [Display("PSI")] PSI, [Display("MPa")] MPa, [Display("p")] p, [Display("mmWS")] mmWS, [Display("inchWS")] inChWS, [Display("inWS")] inWS, [Display("Torr")] Torr }
     public enum EUnitConvertMassEnergy { [Display("mg/kWh")] mg_kWh, [Display("mg/MJ")] mg_MJ }
 
     /// <summary>

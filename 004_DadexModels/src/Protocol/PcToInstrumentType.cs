@@ -4,6 +4,7 @@ namespace Protocol
     using System.CodeDom.Compiler;
     using System.ComponentModel;
     using System.Xml.Serialization;
+    using SELROVIA.ClientModels.Model.CustomerMeasurementInfo;
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]

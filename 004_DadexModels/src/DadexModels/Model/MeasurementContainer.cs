@@ -1,4 +1,3 @@
-using CommandCommunication.Enums;
 using CommandCommunication.Interface;
 using CommandCommunication.SelectedControl;
 using CommandCommunication.Types;

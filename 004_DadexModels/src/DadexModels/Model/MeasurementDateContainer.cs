@@ -8,7 +8,6 @@ using GalaSoft.MvvmLight;
 using ClientModels.Models;
 using ClientModels.Interfaces;
 using CommandCommunication.Interface;
-using CommandCommunication.Commands;
 
 namespace DadexModels.Model
 {
@@ -186,7 +185,7 @@ namespace DadexModels.Model
 
             // A program list stored with the measurement takes precedence over the device's XML
             // resources.
-            IResourceLoader<Controls> controlLoader = MeasurementControl.Controls ?? xmlResources.ControlLoader;
+            IResourceLoader<Controls> controlLoader = (IResourceLoader<Controls>)MeasurementControl.Controls ?? xmlResources.ControlLoader;
             MeasureControl.SetNamesWith(controlLoader, xmlResources.FuelOrMediumLoader(MeasureControl.MeasureInfoFromDevice.FuelNumber));
         }
 
@@ -196,7 +195,7 @@ namespace DadexModels.Model
             // stored list if present, otherwise from the resources.
             XmlResourceModel xmlResources = GetXmlResourceModel(DeviceInfo.DeviceInfo);
             xmlResources.UpdateWithResourceControlAttributes(ref controls);
-            IResourceLoader<Controls> controlLoader = MeasurementControl.Controls ?? xmlResources.ControlLoader;
+            IResourceLoader<Controls> controlLoader = (IResourceLoader<Controls>)MeasurementControl.Controls ?? xmlResources.ControlLoader;
             MeasureControl.SetNamesWith(controlLoader, xmlResources.FuelOrMediumLoader(MeasureControl.MeasureInfoFromDevice.FuelNumber));
         }
 

@@ -1,4 +1,3 @@
-using ClientModels.Mapper;
 using CommandCommunication.Interface;
 using CommandCommunication.Model;
 using DatabaseClasses;

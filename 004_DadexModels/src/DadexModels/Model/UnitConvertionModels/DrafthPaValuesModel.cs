@@ -26,13 +26,13 @@ namespace DadexModels.Model.UnitConvertionModels
         {
             var settingsModel = SettingsModel.GetInstance(Repo);
             // A fixed unit id pins the display to Pa19C regardless of the user's draft setting.
-            UnitForDraft = MeasurementID.IsFixedUnitID ? EUnitConvertDraft.Pa19C : settingsModel.Draft;
+            UnitForDraft = MeasurementID.IsFixedUnitID ? EUnitConvertDraft.hPa : settingsModel.Draft;
         }
 
         /// <summary>
         /// Reports Pa19C as the unit the device delivers before any conversion.
         /// </summary>
-        protected override EUnitConvertDraft UnitForDraftOrg { get { return EUnitConvertDraft.Pa19C; } }
+        protected override EUnitConvertDraft UnitForDraftOrg { get { return EUnitConvertDraft.hPa; } }
 
         protected override double GetCalcValue(double value)
         {
@@ -42,19 +42,19 @@ namespace DadexModels.Model.UnitConvertionModels
             {
                 case EUnitConvertDraft.Pa:
                     return value.ToDoubleOrNan().FromHPaToPa();
-                case EUnitConvertDraft.InH20:
+                case EUnitConvertDraft.inH2O:
                     return value.ToDoubleOrNan().FromHPaToInH2O();
-                case EUnitConvertDraft.CmH20:
+                case EUnitConvertDraft.cmH2O:
                     return value.ToDoubleOrNan().FromHPaToCmH2O();
-                case EUnitConvertDraft.InHG:
+                case EUnitConvertDraft.inHg:
                     return value.ToDoubleOrNan().FromHPaToInHg();
                 case EUnitConvertDraft.kPa:
                     return value.ToDoubleOrNan().FromHPaTokPa();
-                case EUnitConvertDraft.mmH20:
+                case EUnitConvertDraft.mmH2O:
                     return value.ToDoubleOrNan().FromHPaToMmH2O();
                 case EUnitConvertDraft.mmHg:
                     return value.ToDoubleOrNan().FromHPaToMmHg();
-                case EUnitConvertDraft.Psi:
+                case EUnitConvertDraft.PSI:
                     return value.ToDoubleOrNan().FromHPaToPsi();
                 case EUnitConvertDraft.MPa:
                     return value.ToDoubleOrNan().FromHPaToMPa();
@@ -90,25 +90,25 @@ namespace DadexModels.Model.UnitConvertionModels
                 case EUnitConvertDraft.Pa:
                     digits = 1;
                     break;
-                case EUnitConvertDraft.InH20:
+                case EUnitConvertDraft.inH2O:
                     digits = 3;
                     break;
-                case EUnitConvertDraft.CmH20:
+                case EUnitConvertDraft.cmH2O:
                     digits = 2;
                     break;
-                case EUnitConvertDraft.InHG:
+                case EUnitConvertDraft.inHg:
                     digits = 3;
                     break;
                 case EUnitConvertDraft.kPa:
                     digits = 3;
                     break;
-                case EUnitConvertDraft.mmH20:
+                case EUnitConvertDraft.mmH2O:
                     digits = 1;
                     break;
                 case EUnitConvertDraft.mmHg:
                     digits = 2;
                     break;
-                case EUnitConvertDraft.Psi:
+                case EUnitConvertDraft.PSI:
                     digits = 3;
                     break;
                 case EUnitConvertDraft.MPa:

@@ -49,19 +49,19 @@ namespace DadexModels.Model.UnitConvertionModels
             {
                 case EUnitConvertDraft.Pa:
                     return value.ToDoubleOrNan().FromHPaToPa();
-                case EUnitConvertDraft.InH20:
+                case EUnitConvertDraft.inH2O:
                     return value.ToDoubleOrNan().FromHPaToInH2O();
-                case EUnitConvertDraft.CmH20:
+                case EUnitConvertDraft.cmH2O:
                     return value.ToDoubleOrNan().FromHPaToCmH2O();
-                case EUnitConvertDraft.InHG:
+                case EUnitConvertDraft.inHg:
                     return value.ToDoubleOrNan().FromHPaToInHg();
                 case EUnitConvertDraft.kPa:
                     return value.ToDoubleOrNan().FromHPaTokPa();
-                case EUnitConvertDraft.mmH20:
+                case EUnitConvertDraft.mmH2O:
                     return value.ToDoubleOrNan().FromHPaToMmH2O();
                 case EUnitConvertDraft.mmHg:
                     return value.ToDoubleOrNan().FromHPaToMmHg();
-                case EUnitConvertDraft.Psi:
+                case EUnitConvertDraft.PSI:
                     return value.ToDoubleOrNan().FromHPaToPsi();
                 case EUnitConvertDraft.MPa:
                     return value.ToDoubleOrNan().FromHPaToMPa();
@@ -97,25 +97,25 @@ namespace DadexModels.Model.UnitConvertionModels
                 case EUnitConvertDraft.Pa:
                     digits = 1;
                     break;
-                case EUnitConvertDraft.InH20:
+                case EUnitConvertDraft.inH2O:
                     digits = 3;
                     break;
-                case EUnitConvertDraft.CmH20:
+                case EUnitConvertDraft.cmH2O:
                     digits = 2;
                     break;
-                case EUnitConvertDraft.InHG:
+                case EUnitConvertDraft.inHg:
                     digits = 3;
                     break;
                 case EUnitConvertDraft.kPa:
                     digits = 3;
                     break;
-                case EUnitConvertDraft.mmH20:
+                case EUnitConvertDraft.mmH2O:
                     digits = 1;
                     break;
                 case EUnitConvertDraft.mmHg:
                     digits = 2;
                     break;
-                case EUnitConvertDraft.Psi:
+                case EUnitConvertDraft.PSI:
                     digits = 3;
                     break;
                 case EUnitConvertDraft.MPa:

@@ -31,7 +31,7 @@ namespace DadexModels.Model.UnitConvertionModels
         {
             var settingsModel = SettingsModel.GetInstance(Repo);
             // A fixed unit id pins the display to MgPerkWh, the unconverted unit.
-            UnitForMassEnergy = MeasurementID.IsFixedUnitID ? EUnitConvertMassEnergy.MgPerkWh : settingsModel.MassEnergy;
+            UnitForMassEnergy = MeasurementID.IsFixedUnitID ? EUnitConvertMassEnergy.mg_kWh : settingsModel.MassEnergy;
         }
 
         private EUnitConvertMassEnergy _unitForMassEnergy;
@@ -58,9 +58,9 @@ namespace DadexModels.Model.UnitConvertionModels
                 // samples.
                 switch (UnitForMassEnergy)
                 {
-                    case EUnitConvertMassEnergy.ConversesSO2:
+                    case EUnitConvertMassEnergy.mg_MJ:
                         return CalcValueList;
-                    case EUnitConvertMassEnergy.MgPerkWh:
+                    case EUnitConvertMassEnergy.mg_kWh:
                         return ValueList;
                     default:
                         return ValueList;
@@ -74,9 +74,9 @@ namespace DadexModels.Model.UnitConvertionModels
             {
                 switch (UnitForMassEnergy)
                 {
-                    case EUnitConvertMassEnergy.ConversesSO2:
+                    case EUnitConvertMassEnergy.mg_MJ:
                         return CalcAverageList;
-                    case EUnitConvertMassEnergy.MgPerkWh:
+                    case EUnitConvertMassEnergy.mg_kWh:
                         return AverageList;
                     default:
                         return AverageList;
@@ -90,9 +90,9 @@ namespace DadexModels.Model.UnitConvertionModels
             {
                 switch (UnitForMassEnergy)
                 {
-                    case EUnitConvertMassEnergy.ConversesSO2:
+                    case EUnitConvertMassEnergy.mg_MJ:
                         return base.MinValue.ToDoubleOrNan().ToMgPerkWh();
-                    case EUnitConvertMassEnergy.MgPerkWh:
+                    case EUnitConvertMassEnergy.mg_kWh:
                         return base.MinValue.ToDoubleOrNan();
                 }
                 return base.MinValue.ToDoubleOrNan();
@@ -106,9 +106,9 @@ namespace DadexModels.Model.UnitConvertionModels
             {
                 switch (UnitForMassEnergy)
                 {
-                    case EUnitConvertMassEnergy.ConversesSO2:
+                    case EUnitConvertMassEnergy.mg_MJ:
                         return base.MaxValue.ToDoubleOrNan().ToMgPerkWh();
-                    case EUnitConvertMassEnergy.MgPerkWh:
+                    case EUnitConvertMassEnergy.mg_kWh:
                         return base.MaxValue.ToDoubleOrNan();
                 }
                 return base.MaxValue.ToDoubleOrNan();
@@ -120,9 +120,9 @@ namespace DadexModels.Model.UnitConvertionModels
         {
             switch (UnitForMassEnergy)
             {
-                case EUnitConvertMassEnergy.ConversesSO2:
+                case EUnitConvertMassEnergy.mg_MJ:
                     return value.ToDoubleOrNan().ToMgPerkWh();
-                case EUnitConvertMassEnergy.MgPerkWh:
+                case EUnitConvertMassEnergy.mg_kWh:
                     return value.ToDoubleOrNan();
                 default:
                     return value;
@@ -132,7 +132,7 @@ namespace DadexModels.Model.UnitConvertionModels
         protected override bool IsOriginalUnit
         {
             // Original only when no conversion is selected and the base also agrees.
-            get { return UnitForMassEnergy == EUnitConvertMassEnergy.MgPerkWh && base.IsOriginalUnit; }
+            get { return UnitForMassEnergy == EUnitConvertMassEnergy.mg_kWh && base.IsOriginalUnit; }
         }
 
         public override bool UpdateUnit(XmlResourceLoader<UnitData> unitLoader, SettingsModel settingsModel)
@@ -143,10 +143,10 @@ namespace DadexModels.Model.UnitConvertionModels
                 // Units other than these two leave the previous Unit label unchanged.
                 switch (UnitForMassEnergy)
                 {
-                    case EUnitConvertMassEnergy.ConversesSO2:
+                    case EUnitConvertMassEnergy.mg_MJ:
                         Unit = unitLoader.XMLFields.Unit.FirstOrDefault(n => n.Number.Equals(190))?.Name;
                         break;
-                    case EUnitConvertMassEnergy.MgPerkWh:
+                    case EUnitConvertMassEnergy.mg_kWh:
                         Unit = unitLoader.XMLFields.Unit.FirstOrDefault(n => n.Number.Equals(191))?.Name;
                         break;
                 }

@@ -1,5 +1,4 @@
 using ClientModels.Interfaces;
-using CommandCommunication.Enums;
 using CommandCommunication.Model;
 using SELROVIA.DADEx.Types;
 using SELROVIA.DADEx.XmlResources;

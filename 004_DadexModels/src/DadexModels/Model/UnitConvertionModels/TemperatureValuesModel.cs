@@ -28,7 +28,7 @@ namespace DadexModels.Model.UnitConvertionModels
             var settings = SettingsModel.GetInstance(Repo);
             // Measurements with a fixed unit ID ignore the user setting and always stay in
             // Celsius.
-            UnitForTemp = MeasurementID.IsFixedUnitID ? EUnitConvertTemperature.Celsius : settings.Temperature;
+            UnitForTemp = MeasurementID.IsFixedUnitID ? EUnitConvertTemperature.DegreeCelcius : settings.Temperature;
         }
 
         private EUnitConvertTemperature _unitForTemp;
@@ -83,7 +83,7 @@ namespace DadexModels.Model.UnitConvertionModels
         /// Only a Celsius setting counts as the original unit, and only when the unit is available.
         /// </summary>
         protected override bool IsOriginalUnit =>
-            SettingsModel.GetInstance(Repo).Temperature == EUnitConvertTemperature.Celsius && IsUnitAvailable;
+            SettingsModel.GetInstance(Repo).Temperature == EUnitConvertTemperature.DegreeCelcius && IsUnitAvailable;
 
         public override bool UpdateUnit(XmlResourceLoader<UnitData> unitLoader, SettingsModel settingsModel)
         {
@@ -96,7 +96,7 @@ namespace DadexModels.Model.UnitConvertionModels
                 // matches, Unit becomes null.
                 Unit = UnitForTemp switch
                 {
-                    EUnitConvertTemperature.Celsius => unitLoader.XMLFields.Unit.FirstOrDefault(n => n.Number.Equals(61))?.Name,
+                    EUnitConvertTemperature.DegreeCelcius => unitLoader.XMLFields.Unit.FirstOrDefault(n => n.Number.Equals(61))?.Name,
                     EUnitConvertTemperature.Fahrenheit => unitLoader.XMLFields.Unit.FirstOrDefault(n => n.Number.Equals(62))?.Name,
                     _ => Unit
                 };
@@ -122,7 +122,7 @@ namespace DadexModels.Model.UnitConvertionModels
         {
             return UnitForTemp switch
             {
-                EUnitConvertTemperature.Celsius => FormatHelper.ToDoubleOrNan(value),
+                EUnitConvertTemperature.DegreeCelcius => FormatHelper.ToDoubleOrNan(value),
                 EUnitConvertTemperature.Fahrenheit => FormatHelper.ToDoubleOrNan(value).ToFahrenheit(),
                 _ => value
             };

@@ -1,5 +1,6 @@
 namespace SELROVIA.ClientModels.Model.CustomerMeasurementInfo {
     using System.Xml.Serialization;
+    using Protocol;
 
 
     /// <remarks/>
