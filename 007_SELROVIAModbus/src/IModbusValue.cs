@@ -4,7 +4,7 @@ using SELROVIA.DADEx.Interface;
 using System;
 using System.Collections.Generic;
 
-namespace SELROVIA.Modbus
+namespace SELROVIA.Modbus.Interfaces
 {
     /// <summary>
     /// A measured value read from a register range that can also be stored as a blob in the
@@ -22,11 +22,13 @@ namespace SELROVIA.Modbus
         /// </summary>
         int Length { get; set; }
 
+        int EndAddress { get; }
+
         /// <summary>
         /// Lesen von ushorts aus einer übergebenen Liste
         /// </summary>
         /// <param name="data">Liste mit ushorts</param>
-        void ReadValueFromList(List<ushort> data);
+        void ReadValueFromList(List<ushort> data, DateTime requestDate, DateTime? responseDate = null);
 
         /// <summary>
         /// Löschen alter Items
@@ -48,10 +50,5 @@ namespace SELROVIA.Modbus
         int GetBlobDataLength();
 
         void OnBlobSuccess(List<byte> response);
-
-        /// <summary>
-        /// Drops stored values older than the given time.
-        /// </summary>
-        void RemoveValuesBefore(DateTime time);
     }
 }

@@ -5,5 +5,5 @@ namespace SELROVIA.Modbus
     /// <summary>
     /// Reports whether the protocol begun at startTime has reached its maximum length.
     /// </summary>
-    public delegate bool IsMaxProtocolLengthReachedDelegate(DateTime startTime);
+    public delegate bool MaxProtocolLengthReached(DateTime startTime);
 }

@@ -1,5 +1,7 @@
-using CommandCommunication;
+using CommandCommunication.Model;
 using DatabaseClasses;
+using SELROVIA.Modbus.Interfaces;
+using SELROVIA.Modbus.Models.Values;
 using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
@@ -14,6 +16,7 @@ namespace SELROVIA.Modbus
     {
         private CancellationTokenSource _source = new CancellationTokenSource();
         public Action OnIsLoadingChanged;
+        public event Action<bool> LoadingChanged;
         public LiveValueCollection(IEnumerable<IModbusValue> values, IBlobRepository repo)
             :base(values, repo)
         {
@@ -45,6 +48,7 @@ namespace SELROVIA.Modbus
                 {
                     _isLoading = value;
                     OnIsLoadingChanged?.Invoke();
+                    LoadingChanged?.Invoke(_isLoading);
                 }
             }
         }
@@ -177,6 +181,14 @@ namespace SELROVIA.Modbus
                 }
             }
         }
+
+        public void ResetAllBlobs()
+        {
+            foreach (var value in this)
+                value.ResetBlob();
+        }
+
+        public void ResetAllValues() => Reset();
 
         internal void SendUpdate()
         {

@@ -11,12 +11,6 @@ namespace SELROVIA.Modbus
         [PrimaryKey][AutoIncrement]
         public int ID { get; set; }
 
-        public enum EModbusConnection
-        {
-            Serial,
-            TCP
-        }
-
         public ModbusConnectionModel()
         {
 

@@ -5,5 +5,5 @@ namespace SELROVIA.Modbus
     /// <summary>
     /// Starts the timed measurement when true and stops it when false.
     /// </summary>
-    public delegate void StartTimedMeasurementDelegate(bool start);
+    public delegate void StartTimedMeasurement(bool start);
 }

@@ -1,4 +1,5 @@
 using DatabaseClasses;
+using SELROVIA.Modbus.Interfaces;
 using System.Collections.Generic;
 
 namespace SELROVIA.Modbus

@@ -11,6 +11,8 @@ namespace CommandCommunication.Model
     /// </summary>
     public class DateValue
     {
+        public DateValue() { }
+
         public DateValue(DateTime date, double value)
         {
             Date = date;

@@ -22,6 +22,14 @@ namespace SELROVIA.Modbus.Collections
 
         public bool IsRefreshing => false;
         public bool IsSupported => true;
+
+        /// <summary>
+        /// Modbus devices are not searched for: they come from the stored connections.
+        /// </summary>
+        public void ScanDevices()
+        {
+            throw new NotImplementedException();
+        }
         public void ResetDevices()
         {
             // On the constructor's first call Devices is still null, so there is nothing to

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using Microsoft.Win32;
-using SELROVIA.Command.CommunicationManager;
 using SELROVIA.Modbus.Communication;
 using SELROVIA.Modbus.Exceptions;
 using SELROVIA.Modbus.Helper;
@@ -81,7 +80,7 @@ namespace SELROVIA.Modbus.Devices
 
         protected virtual async void LiveModbusDevice_DeviceStateChanged(CommandCommunication.Types.DeviceState deviceState)
         {
-            if (deviceState == CommandCommunication.Types.DeviceState.CONNECTED)
+            if (deviceState == CommandCommunication.Types.DeviceState.Connected)
             {
                 await MakeSelectedValues();
             }
@@ -126,13 +125,13 @@ namespace SELROVIA.Modbus.Devices
         /// </summary>
         public virtual void StartStopLogging(MaxProtocolLengthReached onlengthReached, LogInterval onLogInterval, StartTimedMeasurement onStartTimedMeasurement)
         {
-            if (DeviceState == CommandCommunication.Types.DeviceState.NOT_CONNECTED)
+            if (DeviceState == CommandCommunication.Types.DeviceState.Disconnected)
             {
                 Connect(null, null);
             }
             else
             {
-                if (DeviceState == CommandCommunication.Types.DeviceState.CONNECTED)
+                if (DeviceState == CommandCommunication.Types.DeviceState.Connected)
                 {
                     _maxProtocolLengthReached = onlengthReached;
                     _logInterval = onLogInterval;
@@ -177,7 +176,7 @@ namespace SELROVIA.Modbus.Devices
             StartTimer(interval);
             ResetForNewMeasurement();
             InitialSave();
-            DeviceState = CommandCommunication.Types.DeviceState.LOGGING;
+            DeviceState = CommandCommunication.Types.DeviceState.Logging;
         }
 
         /// <summary>
@@ -186,9 +185,9 @@ namespace SELROVIA.Modbus.Devices
         /// </summary>
         protected void StoppLogging()
         {
-            if (DeviceState == CommandCommunication.Types.DeviceState.LOGGING)
+            if (DeviceState == CommandCommunication.Types.DeviceState.Logging)
             {
-                DeviceState = CommandCommunication.Types.DeviceState.CONNECTED;
+                DeviceState = CommandCommunication.Types.DeviceState.Connected;
                 StopTimer();
             }
         }
@@ -263,7 +262,7 @@ namespace SELROVIA.Modbus.Devices
         {
             try
             {
-                DeviceState = CommandCommunication.Types.DeviceState.NOT_CONNECTED;
+                DeviceState = CommandCommunication.Types.DeviceState.Disconnected;
                 IsConnected = false;
 
                 if (_modbusMaster != null)
@@ -285,7 +284,7 @@ namespace SELROVIA.Modbus.Devices
         {
             return Task.Run(() =>
           {
-              DeviceState = CommandCommunication.Types.DeviceState.CONNECTING;
+              DeviceState = CommandCommunication.Types.DeviceState.Connecting;
 
               _modbusMaster = _masterCreator.GetModbusMasterFor(ConnectionModel);
               if (_modbusMaster != null)
@@ -296,20 +295,20 @@ namespace SELROVIA.Modbus.Devices
                   {
                       return Task.Run(() =>
                       {
-                          DeviceState = CommandCommunication.Types.DeviceState.CONNECTED;
+                          DeviceState = CommandCommunication.Types.DeviceState.Connected;
                           IsConnected = true;
                           onSuccess?.Invoke(this);
                       });
                   }, (Exception ex) =>
                   {
-                      DeviceState = CommandCommunication.Types.DeviceState.NOT_CONNECTED;
+                      DeviceState = CommandCommunication.Types.DeviceState.Disconnected;
                       onError?.Invoke(ex);
                   });
               }
               else
               {
                   IsConnected = false;
-                  DeviceState = CommandCommunication.Types.DeviceState.NOT_CONNECTED;
+                  DeviceState = CommandCommunication.Types.DeviceState.Disconnected;
                   onError?.Invoke(new Exception());
               }
           });
@@ -502,6 +501,13 @@ namespace SELROVIA.Modbus.Devices
         public async Task CombineNames()
         {
             await MakeModbusValues(true);
+        }
+
+        /// <summary>
+        /// Reads wait in the master's queue; the device holds no command of its own to reset.
+        /// </summary>
+        public void Reset()
+        {
         }
 
         #endregion
@@ -743,7 +749,7 @@ namespace SELROVIA.Modbus.Devices
             {
                 System.Windows.MessageBox.Show(message, "Firmware update", MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK, MessageBoxOptions.ServiceNotification);
             }
-            DeviceState = CommandCommunication.Types.DeviceState.CONNECTED;
+            DeviceState = CommandCommunication.Types.DeviceState.Connected;
             Firmwareupdate.Reset();
         }
 
@@ -804,7 +810,7 @@ namespace SELROVIA.Modbus.Devices
                         // update with its message.
                         if (Firmwareupdate.SetFile(openFileDialog.FileName))
                         {
-                            DeviceState = CommandCommunication.Types.DeviceState.UPDATING;
+                            DeviceState = CommandCommunication.Types.DeviceState.Updating;
                             DoCheckNext = CheckNextFileContent;
                             SetModbusValues(Firmwareupdate.WriteFilename.First().StartAddress, OnUpdateSuccess, OnError, Firmwareupdate.Filename);
                         }

@@ -13,7 +13,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 
-using Tools.Extensions;
 using Tools.Helper;
 
 namespace SELROVIA.Modbus.Helper

@@ -3,6 +3,7 @@ using SELROVIA.Modbus.Extensions;
 using SELROVIA.Modbus.Interfaces;
 using SELROVIA.Modbus.Models.Values;
 using SELROVIA.Modbus.Models.Values.Commands;
+using SELROVIA.Modbus.Types;
 using System;
 using System.Collections.Generic;
 using System.IO;

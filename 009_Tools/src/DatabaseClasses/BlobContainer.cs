@@ -1,4 +1,5 @@
 using GalaSoft.MvvmLight;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -29,6 +30,11 @@ namespace DatabaseClasses
         public DBBlobModel BlobModel { get; set; }
 
         public IBlobRepository Repo { get; set; }
+
+        /// <summary>
+        /// Called by a container when it has rebuilt itself from a new blob.
+        /// </summary>
+        public Action<BlobContainer> BlobChanged { get; set; }
 
         public virtual byte[] GetBlobData() => new byte[0];
 

@@ -4,7 +4,7 @@ using CommandCommunication.Model;
 using DatabaseClasses;
 using SELROVIA.DADEx.Interface;
 using SELROVIA.Modbus.Types;
-using SELROVIA.Tools.Helper;
+using Tools.Helper;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -13,7 +13,7 @@ using SELROVIA.Modbus.Interfaces;
 using Newtonsoft.Json;
 using System.Text;
 using GalaSoft.MvvmLight;
-using SELROVIA.Tools.Helper;
+using Tools.Helper;
 using SELROVIA.DADEx.Interface;
 
 namespace SELROVIA.Modbus.Models.Values

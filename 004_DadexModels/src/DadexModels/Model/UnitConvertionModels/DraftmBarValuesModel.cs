@@ -10,7 +10,7 @@ using Tools.Helper;
 namespace DadexModels.Model.UnitConvertionModels
 {
     /// <summary>
-    /// Same conversion rules as the Pa variant, but driven by the Draft1 setting and with inH2O as
+    /// Same conversion rules as the Pa variant, but driven by the Draft1 setting and with mbar as
     /// the untouched unit.
     /// </summary>
     public class DraftmBarValuesModel : DraftBaseValuesModel
@@ -31,17 +31,16 @@ namespace DadexModels.Model.UnitConvertionModels
             settingsModel.IsDraft1Visible |= !MeasurementID.IsFixedUnitID;
             // Draft1 is read through .Value, so it must hold a value whenever the unit is not
             // fixed.
-            UnitForDraft = MeasurementID.IsFixedUnitID ? EUnitConvertDraft.inH2O : settingsModel.Draft1.Value;
+            UnitForDraft = MeasurementID.IsFixedUnitID ? EUnitConvertDraft.mbar : settingsModel.Draft1.Value;
         }
 
         /// <summary>
-        /// inH2O differs from InH20; the lowercase member is the unconverted source unit and hits
-        /// the default pass-through in GetCalcValue.
+        /// mbar is the unconverted source unit and hits the default pass-through in GetCalcValue.
         /// </summary>
-        protected override EUnitConvertDraft UnitForDraftOrg { get { return EUnitConvertDraft.inH2O; } }
+        protected override EUnitConvertDraft UnitForDraftOrg { get { return EUnitConvertDraft.mbar; } }
 
         /// <summary>
-        /// Input is taken as hPa; inH2O and unlisted units are returned unchanged.
+        /// Input is taken as hPa; mbar and unlisted units are returned unchanged.
         /// </summary>
         protected override double GetCalcValue(double value)
         {
@@ -90,7 +89,7 @@ namespace DadexModels.Model.UnitConvertionModels
 
         public override string GetFormatedValue(double value, uint digits)
         {
-            // Digits per unit match the Pa variant; inH2O is not listed, so it keeps the passed-in
+            // Digits per unit match the Pa variant; mbar is not listed, so it keeps the passed-in
             // digits.
             switch (UnitForDraft)
             {

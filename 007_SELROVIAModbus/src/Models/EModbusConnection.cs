@@ -1,0 +1,8 @@
+namespace SELROVIA.Modbus.Models
+{
+    public enum EModbusConnection
+    {
+        Serial,
+        TCP
+    }
+}
