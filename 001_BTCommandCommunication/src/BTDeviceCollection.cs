@@ -1,5 +1,4 @@
 using BTCommandCommunication.Classic;
-using BTCommandCommunication.LE;
 using CommandCommunication.Interface;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Threading;

@@ -16,7 +16,7 @@ using GalaSoft.MvvmLight.Command;
 using Tools.Interfaces;
 using GalaSoft.MvvmLight.Ioc;
 
-namespace BTCommandCommunication
+namespace BTCommandCommunication.Classic
 {
     public class BTDeviceModel : ObservableObject, IMRUDeviceModel, IDisposable
     {
@@ -89,7 +89,7 @@ namespace BTCommandCommunication
             _networkStream = null;
         }
 
-        public void Connect(Action<IMRUDeviceModel> onSuccess, Action<Exception> onError)
+        public Task Connect(Action<IMRUDeviceModel> onSuccess, Action<Exception> onError)
         {
             // The old link is torn down on the UI thread, while the new connect runs on the thread
             // pool. Both share the same fields.
@@ -99,8 +99,8 @@ namespace BTCommandCommunication
                 DeviceState = DeviceState.Connecting;
             });
 
-            ThreadPool.QueueUserWorkItem(
-                ignored =>
+            return Task.Run(
+                () =>
                 {
                     DoConnect(onSuccess, onError);
                 });
@@ -340,7 +340,7 @@ namespace BTCommandCommunication
             return received.GetRange(0, receivedBytes).ToArray();
         }
 
-        public void SendCommand(ICommandWithActions command)
+        public void SendCommand(ICommandWithActions command, int? timeout_ms = null)
         {
             // Only one command can be outstanding at a time. A call made while a reply is still
             // pending, or with a null command, is ignored without any error.
@@ -426,6 +426,11 @@ namespace BTCommandCommunication
             // first read returns 10 bytes and a second returns 4, the caller gets 4. Earlier bytes
             // stay in the buffer but fall outside the returned range.
             return received;
+        }
+
+        public Task CombineNames()
+        {
+            throw new NotImplementedException();
         }
 
         public void Dispose()

@@ -4,7 +4,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Threading;
 using HIDCommandCommunication.Helper;
 using Microsoft.Win32.SafeHandles;
-using SELROVIA.Command.Communication.Interface;
 using SELROVIA.Generic.Hid;
 using System;
 using System.Collections.Generic;

@@ -130,13 +130,13 @@ namespace HIDCommandCommunication.Helper
             var errorState = GetErrorState(response);
             switch (errorState)
             {
-                case ErrorState.BusyState:
+                case ErrorState.IsBusy:
                     // On a busy reply, the whole command payload is rebuilt so it can be sent
                     // again from the start.
                     MakePayload();
                     IsBusy = true;
                     return false;
-                case ErrorState.WaitState:
+                case ErrorState.IsWaiting:
                     // On a wait reply, the counters are cleared and the payload is emptied, so the
                     // next report carries only a header.
                     SendCounter = ReceiveCounter = _dataLengthTotal = 0;

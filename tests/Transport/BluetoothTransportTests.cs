@@ -1,0 +1,130 @@
+using Analyser;
+using ClientModels.Models;
+using CommandCommunication;
+using CommandCommunication.Interface;
+using CommandCommunication.Types;
+using DadexModels.Model.Commands;
+using InTheHand.Net;
+using InTheHand.Net.Bluetooth;
+using SELROVIA.DADEx.Types;
+using System;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace VelvaNix.Tests.Transport
+{
+    /// <summary>
+    /// 001's Bluetooth classes over the analyser stand-in, which the 32feet stand-in has in range
+    /// on a loopback port; 003's DeviceConnector sends 004's commands through them.
+    /// </summary>
+    public class BluetoothTransportTests : IDisposable
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+        private readonly AnalyserStandIn _analyser = new AnalyserStandIn(IPAddress.Parse("127.0.0.1"), 0, "VX-0001");
+        private readonly string _name;
+        private readonly BluetoothAddress _address;
+        private IMRUDeviceModel _device;
+
+        public BluetoothTransportTests()
+        {
+            _name = "Analyser " + _analyser.EndPoint.Port;
+            _address = DevicesInRange.Add(_name, _analyser.EndPoint);
+        }
+
+        public void Dispose()
+        {
+            _device?.Dispose();
+            DevicesInRange.Remove(_address);
+            _analyser.Dispose();
+        }
+
+        private async Task<IMRUDeviceModel> FindAndConnect()
+        {
+            var found = new TaskCompletionSource<IMRUDeviceModel>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var collection = WpfStandIn.Instance.Create<IMRUDeviceCollection>("BTCommandCommunication.BTDeviceCollection", null, false);
+            collection.Devices.CollectionChanged += (sender, e) =>
+            {
+                var device = e.NewItems?.Cast<IMRUDeviceModel>().FirstOrDefault(d => d.Name == _name);
+                if (device != null) found.TrySetResult(device);
+            };
+            await WpfStandIn.Instance.OnUI(collection.ScanDevices);
+            _device = await found.Task.WaitAsync(Wait);
+
+            var connected = new TaskCompletionSource<IMRUDeviceModel>(TaskCreationOptions.RunContinuationsAsynchronously);
+            await WpfStandIn.Instance.OnUI(() => _device.Connect(d => connected.TrySetResult(d), e => connected.TrySetException(e)));
+            return await connected.Task.WaitAsync(Wait);
+        }
+
+        private static Task<T> Send<T>(DeviceConnector connector, T command, Action<T, Action> onAnswer) where T : DadexDataModel
+        {
+            var answered = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            onAnswer(command, () => answered.TrySetResult(command));
+            command.ErrorOccurred += e => answered.TrySetException(e);
+            command.SendCommand += connector.OnSendCommand;
+            command.SendCommandInvoke();
+            return answered.Task;
+        }
+
+        [Fact]
+        public async Task Found_analyser_connects_and_answers_the_data_exchange_commands_one_at_a_time()
+        {
+            var device = await FindAndConnect();
+            Assert.True(device.IsConnected);
+            Assert.Equal(DeviceState.Idle, device.DeviceState);
+            var connector = new DeviceConnector(device, WpfStandIn.Instance);
+
+            var site = new SiteModel { SiteNo = "4711", SiteName = "Boiler house", Street = "Mill Lane", StreetNo = "4", PostalCode = "12345", City = "Oldtown" };
+            var transfer = Send(connector, new TransferSiteCommand(null) { Site = site }, (c, done) => c.SiteTransfered += _ => done());
+            var sites = Send(connector, new GetCountOfSitesCommand(null), (c, done) => c.CountOfSitesChanged += _ => done());
+            var name = Send(connector, new GetNameOfSiteCommand(0, null), (c, done) => c.NameOfSiteChanged += _ => done());
+            Assert.True((await transfer.WaitAsync(Wait)).TransferedSuccessfully);
+            Assert.Equal(1, (await sites.WaitAsync(Wait)).CountOfSites);
+            Assert.Equal("Boiler house", (await name.WaitAsync(Wait)).NameOfSite);
+
+            var date = new DateTime(2024, 3, 1, 9, 30, 0);
+            _analyser.AddMeasurement(date, new MeasureInfo32 { MeasureProgram = 1, FuelNumber = 3 }, _analyser.Sites[0].Ref, new byte[] { 1, 2, 3, 4 });
+            var count = Send(connector, new GetCountOfMeasurementsCommand(null), (c, done) => c.CountOfMeasurementsChanged += _ => done());
+            SavedMeasurement measurement = default;
+            var data = Send(connector, new GetMeasurementCommand(0, null), (c, done) => c.MeasurementChanged += (m, d) => { measurement = m; done(); });
+            Assert.Equal(1, (await count.WaitAsync(Wait)).CountOfMeasurements);
+            await data.WaitAsync(Wait);
+            Assert.Equal(date, measurement.Date);
+            Assert.Equal(3, measurement.MCI.FuelNumber);
+            Assert.Equal(_analyser.Sites[0].Ref, measurement.SiteRef);
+            Assert.Equal(5, _analyser.Requests);
+        }
+
+        [Fact]
+        public async Task Busy_answer_is_resent_until_the_analyser_answers()
+        {
+            var device = await FindAndConnect();
+            var resends = 0;
+            device.DeviceResend += () => resends++;
+            var connector = new DeviceConnector(device, WpfStandIn.Instance);
+
+            _analyser.AddMeasurement(new DateTime(2024, 3, 1), default, 0, new byte[0]);
+            _analyser.BusyFor(2);
+            var count = await Send(connector, new GetCountOfMeasurementsCommand(null), (c, done) => c.CountOfMeasurementsChanged += _ => done()).WaitAsync(Wait);
+
+            Assert.Equal(1, count.CountOfMeasurements);
+            Assert.Equal(3, _analyser.Requests);
+            Assert.Equal(2, resends);
+        }
+
+        [Fact]
+        public async Task Lost_connection_ends_in_the_command_error_callback()
+        {
+            var device = await FindAndConnect();
+            var connector = new DeviceConnector(device, WpfStandIn.Instance);
+            _analyser.DropConnections();
+
+            var error = await Assert.ThrowsAsync<Exception>(() =>
+                Send(connector, new GetCountOfSitesCommand(null), (c, done) => c.CountOfSitesChanged += _ => done()).WaitAsync(TimeSpan.FromSeconds(30)));
+            Assert.Equal("NoAnswerFromDevice", error.Message);
+        }
+    }
+}
