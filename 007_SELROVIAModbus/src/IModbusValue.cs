@@ -13,6 +13,11 @@ namespace SELROVIA.Modbus.Interfaces
     public interface IModbusValue : IMeasureValue, ISelection
     {
         /// <summary>
+        /// The ID both base interfaces name.
+        /// </summary>
+        new int ValueID { get; }
+
+        /// <summary>
         /// Startadresse
         /// </summary>
         int StartAddress { get; set; }

@@ -190,7 +190,7 @@ namespace SELROVIA.Modbus
 
         public void ResetAllValues() => Reset();
 
-        internal void SendUpdate()
+        public void SendUpdate()
         {
             IsLoading = false;
             Messenger.Default.Send("Update", "ModbusValues");

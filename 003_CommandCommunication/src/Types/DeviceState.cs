@@ -1,7 +1,12 @@
 namespace CommandCommunication.Types
 {
+    /// <summary>
+    /// A device starts Disconnected (the default), and the program counts every device in another
+    /// state as connected.
+    /// </summary>
     public enum DeviceState
     {
+        Disconnected,
         None,
         Idle,
         Zero,
@@ -9,7 +14,6 @@ namespace CommandCommunication.Types
         ConnectionProcess,
         Connected,
         NotConnected,
-        Disconnected,
         PortAlreadyUsed,
         Starting,
         Started,

@@ -1,4 +1,4 @@
-using MQTTnet.Client;
+using MQTTnet;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -9,7 +9,7 @@ using MqttCommunication.Subscription;
 
 namespace MqttCommunication.Devices
 {
-    public abstract class BaseMqttDevice : MqttDevice
+    public abstract class BaseMqttDevice : MqttDevice, IMRUDeviceModel
     {
         protected Action<IMRUDeviceModel> _onSuccess;
         private bool _hasFocus;
@@ -131,6 +131,30 @@ namespace MqttCommunication.Devices
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// An MQTT device only receives; it takes no commands.
+        /// </summary>
+        public void SendCommand(ICommandWithActions command, int? timeout_ms = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// No command is queued on an MQTT device, so there is nothing to reset.
+        /// </summary>
+        public void Reset()
+        {
+        }
+
+        /// <summary>
+        /// An MQTT device is never one of several devices on a bus, so there are no names to
+        /// combine.
+        /// </summary>
+        public Task CombineNames()
+        {
+            throw new NotSupportedException();
         }
 
         protected override void Dispose(bool disposing)

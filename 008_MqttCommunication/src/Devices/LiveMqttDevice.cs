@@ -14,8 +14,8 @@ using MqttCommunication.Service;
 using MqttCommunication.Subscription;
 using SELROVIA.Modbus.Types;
 using MQTTnet;
-using MQTTnet.Client;
 using System;
+using System.Buffers;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -192,7 +192,7 @@ namespace MqttCommunication.Devices
 		{
 			MeasurementDate.SaveToRepo();
 
-			SaveToRepo(id: MeasurementDate.BlobModel.ID);
+			SaveToRepo(refID: MeasurementDate.BlobModel.ID);
 		}
 
 		#endregion
@@ -278,7 +278,7 @@ namespace MqttCommunication.Devices
 
 				DeviceState = DeviceState.Reset;
 
-				await Connect(_onSuccess);
+				await Connect(_onSuccess, null);
 			}
 		}
 
@@ -298,7 +298,7 @@ namespace MqttCommunication.Devices
 
 				if (args.ReasonCode == MqttApplicationMessageReceivedReasonCode.Success)
 				{
-					var receivedMessageItem = new MqttResceivedMessageItem(_deviceCreator?.Device, LiveValues, args.ApplicationMessage.Payload);
+					var receivedMessageItem = new MqttResceivedMessageItem(_deviceCreator?.Device, LiveValues, args.ApplicationMessage.Payload.ToArray());
 
 					// Marked handled in both branches so the message is acknowledged even when not
 					// processed.

@@ -5,7 +5,6 @@ using MqttCommunication.Helper;
 using MqttCommunication.Models;
 using SELROVIA.Modbus.Types;
 using MQTTnet;
-using MQTTnet.Client;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -46,6 +46,7 @@ namespace MqttCommunication.Service
                 .Select(b => new { b, JsonTextReader = new JsonTextReader(b.file) })
                 .Select(b => new { b, serializer = JsonSerializer.CreateDefault() })
                 .Select(b => new { b, device = (Root)b.serializer.Deserialize(b.b.JsonTextReader, typeof(Root)) })
+                .Select(b => { b.b.b.JsonTextReader.Close(); return b; })
                 .Where(b => b.device.Type == (type ?? ""))
                 .Select(b => b.device));
         }

@@ -43,13 +43,10 @@ namespace MqttCommunication.Subscription
 
             if (selectedDevice != null)
             {
-                // Copied into a local because a ref parameter cannot be captured by the lambda
-                // below.
                 Root device = selectedDevice;
 
-                // The bodies run concurrently against the same collection and the same
-                // ValuesChanged flag.
-                Parallel.ForEach(json.IdValues.AddressValueDictionary, val =>
+                // One register after the other: the collection takes no concurrent adds.
+                foreach (var val in json.IdValues.AddressValueDictionary)
                 {
                     // Known ids are updated in place; unknown ids are looked up in the device
                     // description and added.
@@ -61,7 +58,7 @@ namespace MqttCommunication.Subscription
                     {
                         AddValueToLiveValues(liveValues, json, device, val);
                     }
-                });
+                }
 
             }
         }

@@ -24,6 +24,18 @@ namespace DadexModels.Model
         Stopped,
 
         [Display("Stopping...")]
-        Stopping 
+        Stopping,
+
+        /// <summary>
+        /// No device connected yet (010's LiveMeasurementContainer before ConnectToDevice).
+        /// </summary>
+        [Display("Not connected")]
+        Unknown,
+
+        /// <summary>
+        /// A start was sent; logging begins when the device reports its program.
+        /// </summary>
+        [Display("Starting...")]
+        Measuring
     }
 }
