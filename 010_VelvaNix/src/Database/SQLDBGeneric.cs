@@ -7,7 +7,7 @@ using CommandCommunication.SelectedControl;
 
 using DatabaseClasses;
 
-using DatabaseClasses.BlobContainer;
+using static DatabaseClasses.BlobContainer;
 
 using GalaSoft.MvvmLight.Messaging;
 
@@ -77,7 +77,7 @@ namespace VelvaNix.Database
       string sql = "";
 			// The marker kind decides the column: Comment for this kind, Counter otherwise. The
 			// same string is bound to either.
-			if (marker.IsFxxxBriririoMarker())
+			if (MarkerHelper.IsFxxxDutotecMarker(marker))
             {
                 sql = "DELETE FROM MarkerModel WHERE TimeStampMeas=? AND Comment =?";
             }

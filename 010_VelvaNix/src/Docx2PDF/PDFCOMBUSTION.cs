@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using VelvaNix.ReadWriteExcel2;
 
 namespace VelvaNix.Docx2PDF
 {

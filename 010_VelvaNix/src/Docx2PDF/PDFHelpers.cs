@@ -65,7 +65,7 @@ namespace VelvaNix.Docx2PDF
                 SkipHelpfile = bool.Parse(ConfigurationManager.AppSettings["SkipHelpfile"] ?? "false");
                 InsertCheckboxenInPDF = bool.Parse(ConfigurationManager.AppSettings["InsertCheckboxenInPDF"] ?? "false");
 
-                MarkerHelper.IsCalvozoMode = bool.Parse(ConfigurationManager.AppSettings["IsCalvozoMode"] ?? "false");
+                MarkerHelper.IsDuotecMode = bool.Parse(ConfigurationManager.AppSettings["IsCalvozoMode"] ?? "false");
                 MarkerHelper.MarkerBasicViewKey = ConfigurationManager.AppSettings["MarkerBasicViewKey"] ?? "b";
                 MarkerHelper.MarkerAdvanceViewKey = ConfigurationManager.AppSettings["MarkerAdvancedViewKey"] ?? "m";
 

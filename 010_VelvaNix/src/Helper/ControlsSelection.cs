@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using SELROVIA.DADEx.Interface;
-using VelvaNix.Interfaces;
 using VelvaNix.Model;
 using VelvaNix.Properties;
 using VelvaNix.ViewModel;

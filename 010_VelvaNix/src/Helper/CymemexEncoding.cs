@@ -1,3 +1,5 @@
+using Protocol;
+using SELROVIA.ClientModels.Model.CustomerMeasurementInfo;
 using System.IO;
 using System.Text;
 using System.Windows;

@@ -21,7 +21,7 @@ namespace VelvaNix.Helper
             // Replaces the base default with the separator chosen in the app settings.
             _commaSeparator = AppSettingsModel.Instance.CommaSeparator.ToCommaSeparator();
             Measurement = measurement;
-            _isTRGI = Measurement.SelectedControl.IsTrType != SavedMeasurementContainer.TRType.NONE;
+            _isTRGI = Measurement.SelectedControl.IsTrType != CommandCommunication.SelectedControl.TrType.None;
         }
 
         MeasurementContainer Measurement { get; set; }

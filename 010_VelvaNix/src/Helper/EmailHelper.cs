@@ -1,8 +1,8 @@
 namespace VelvaNix.Helper
 {
     /// <summary>
-    /// Sends mail through the locally installed Outlook over COM interop, so Outlook must be
-    /// present on the machine.
+    /// Sends mail through the locally installed Outlook over COM interop; without Outlook the mail
+    /// is handed to the default mail program as a mailto: link.
     /// </summary>
     public static class EmailHelper
     {
@@ -19,7 +19,10 @@ namespace VelvaNix.Helper
         /// <param name="sBody">email content</param>
         public static void SendMail(string sRecipient, string sCC, string sBCC, string sSubject, string sBody, string[] sAttachment = null)
         {
-            // Starts or attaches to Outlook; a COM exception is raised when it cannot be created.
+            // Starts or attaches to Outlook; a COM exception is raised when it cannot be created,
+            // and then the mail goes to the default mail program as a mailto: link, as 006 does.
+            try
+            {
             Microsoft.Office.Interop.Outlook.Application outook = new Microsoft.Office.Interop.Outlook.ApplicationClass();
             Microsoft.Office.Interop.Outlook._MailItem mailItem = (Microsoft.Office.Interop.Outlook._MailItem)outook.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem);
             mailItem.To = sRecipient;
@@ -43,6 +46,11 @@ namespace VelvaNix.Helper
 
             mailItem = null;
             outook = null;
+            }
+            catch (System.Runtime.InteropServices.COMException)
+            {
+                System.Diagnostics.Process.Start($"mailto:{sRecipient}?subject={System.Uri.EscapeDataString(sSubject ?? string.Empty)}&body={System.Uri.EscapeDataString(sBody ?? string.Empty)}");
+            }
         }
     }
 }

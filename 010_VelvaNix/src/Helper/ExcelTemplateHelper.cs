@@ -1,4 +1,3 @@
-using VelvaNix.Interfaces;
 using System;
 
 namespace VelvaNix.Helper

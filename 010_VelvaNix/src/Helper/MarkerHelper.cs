@@ -11,7 +11,6 @@ using DadexModels.Model;
 using GalaSoft.MvvmLight.Ioc;
 using SELROVIA.DADEx.Interface;
 using SELROVIA.Modbus.Devices;
-using VelvaNix.AttachedCommands;
 using VelvaNix.Database;
 using VelvaNix.Model;
 using VelvaNix.View;
@@ -54,7 +53,7 @@ namespace VelvaNix.Helper
                 if (liveMeasurementContainer != null)
                 {
                     // While a live measurement is stopped, every marker key is swallowed.
-                    if (liveMeasurementContainer.MeasureStatus == Status.Stop)
+                    if (liveMeasurementContainer.MeasureStatus == Status.Stopped)
                     {
                         e.Handled = true;
                         return;

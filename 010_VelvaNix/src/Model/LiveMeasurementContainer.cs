@@ -382,16 +382,16 @@ namespace VelvaNix.Model
 
                 // The device's own controls are used when received, otherwise the resource
                 // defaults.
-                IResourceLoader<Controls> controls = MeasurementControl.Controls ?? resources.ControlLoader;
+                IResourceLoader<Controls> controls = (IResourceLoader<Controls>)MeasurementControl.Controls ?? resources.ControlLoader;
                 MeasureControl.UpdateWith(measureInfo, controls, resources.FuelLoader);
             });
         }
         public XmlResourceModel GetResources()
         {
             var deviceInfo = DeviceInfo.DeviceInfo;
-            // International devices use the UI culture, e.g. "de-DE" becomes "de_DE". Other
-            // devices use their serial and country.
-            return deviceInfo.Country == CountryCodeType.International
+            // Devices without a country (international ones) use the UI culture, e.g. "de-DE" becomes
+            // "de_DE". Other devices use their serial and country.
+            return deviceInfo.Country == CountryCodeType.none
                 ? XmlRessourceFactory.Instance.GetResourceModelForDevice(null, System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag.Replace("-", "_"))
                 : XmlRessourceFactory.Instance.GetResourceModelForDevice(deviceInfo.MIN.Serial, $"{deviceInfo.Country}");
         }
@@ -401,7 +401,7 @@ namespace VelvaNix.Model
             var res = GetResources();
             var settings = SettingsModel.GetInstance(RepositoryAccess.Repo);
 
-            var control = MeasurementControl.Controls ?? res.ControlLoader;
+            var control = (IResourceLoader<Controls>)MeasurementControl.Controls ?? res.ControlLoader;
 
             var validMeasureId = CheckControlIsAvailable(control, settings);
 

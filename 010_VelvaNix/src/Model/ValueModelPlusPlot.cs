@@ -17,7 +17,6 @@ using System.Threading.Tasks;
 using System.Windows.Media;
 using LineAnnotation = OxyPlot.Annotations.LineAnnotation;
 using VelvaNix.Extension;
-using OxyPlot.Wpf;
 
 namespace VelvaNix.Model
 {

@@ -1,6 +1,5 @@
 using CommandCommunication.Interface;
 using SELROVIA.Modbus.Communication;
-using SELROVIA.Modbus.Connection;
 using SELROVIA.Modbus.Devices;
 using SELROVIA.Modbus.Models;
 using System;

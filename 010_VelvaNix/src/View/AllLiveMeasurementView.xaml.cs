@@ -1,4 +1,7 @@
+using System.Windows;
 using System.Windows.Controls;
+using GalaSoft.MvvmLight.Messaging;
+using VelvaNix.ViewModel;
 
 namespace VelvaNix.View
 {
@@ -20,5 +23,13 @@ namespace VelvaNix.View
         }
 
         #endregion
+
+        /// <summary>
+        /// Opens the dialog for a new MQTT connection (MainWindow shows MqttSettingsWindow).
+        /// </summary>
+        private void CreateMqttButton_Click(object sender, RoutedEventArgs e)
+        {
+            Messenger.Default.Send(new object(), ViewModelLocator.ShowWindowNewMqttConnection);
+        }
     }
 }

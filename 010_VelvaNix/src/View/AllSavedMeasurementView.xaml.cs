@@ -8,11 +8,6 @@ using System.Windows;
 using OxyPlot.Wpf;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using SELROVIA.DatabaseClasses.Interface;
-using SELROVIA.DatabaseClasses.Database;
-using SELROVIA.DatabaseClasses.DatenbankClasses;
-using static VelvaNix.Telegrams.ProtokollDLL;
-using SELROVIA.Command.Communication;
 
 namespace VelvaNix.View {
    /// <summary>

@@ -1,20 +1,9 @@
-using CsvHelper;
-using CsvHelper.Configuration;
-using CsvHelper.TypeConversion;
 using Microsoft.Win32;
-using SELROVIA.Command.Communication;
-using SELROVIA.DatabaseClasses;
-using SELROVIA.DatabaseClasses.DatenbankClasses;
-using SELROVIA.DatabaseClasses.Interface;
-using VelvaNix.DataModel;
-using VelvaNix.DataModel.EventHandling;
-using VelvaNix.Source.Util;
 using VelvaNix.ViewModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using static VelvaNix.Telegrams.ProtokollDLL;
 using VelvaNix.View.Windows;
 using GalaSoft.MvvmLight.Messaging;
 

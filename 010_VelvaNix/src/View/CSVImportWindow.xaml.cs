@@ -1,18 +1,9 @@
-using CsvHelper;
-using CsvHelper.Configuration;
-using CsvHelper.TypeConversion;
 using Microsoft.Win32;
 using VelvaNix.ViewModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using LocalizationResource = VelvaNix.ViewModel.LocalizationResource;
-using SELROVIA.DatabaseClasses.DatenbankClasses;
-using SELROVIA.DatabaseClasses.Interface;
-using SELROVIA.LocalizationHelper;
-using SELROVIA.DatabaseClasses;
-using SELROVIA.WindowsTheme;
 using VelvaNix.View.Windows;
 using CommonServiceLocator;
 

@@ -2,7 +2,6 @@ using VelvaNix.Model;
 using System.Windows;
 using System.Windows.Controls;
 using VelvaNix.ViewModel;
-using VelvaNix.Controller.NavigationControll;
 
 namespace VelvaNix.View {
    /// <summary>

@@ -1,6 +1,4 @@
 using VelvaNix.View.Windows;
-using SELROVIA.LocalizationHelper;
-using SELROVIA.WindowsTheme;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using GalaSoft.MvvmLight.Messaging;
-using SELROVIA.DatabaseClasses.DatenbankClasses;
 
 namespace VelvaNix.View {
    /// <summary>

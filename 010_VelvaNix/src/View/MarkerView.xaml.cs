@@ -14,7 +14,7 @@ namespace VelvaNix.View {
     /// <summary>
     ///     Interaction logic for MarkerView.xaml
     /// </summary>
-    public partial class MarkerView : Window {
+    public partial class MarkerView : System.Windows.Window {
         public MarkerView() {
             InitializeComponent();
 

@@ -1,16 +1,7 @@
 using VelvaNix.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
-using SELROVIA.DatabaseClasses.DatenbankClasses;
-using VelvaNix.Source.Util;
-using SELROVIA.DatabaseClasses.Interface;
-using SELROVIA.DatabaseClasses;
-using SELROVIA.Command.Communication;
-using VelvaNix.Loader.ProtokolLists;
-using VelvaNix.DataModel;
-using static VelvaNix.Telegrams.ProtokollDLL;
 using GalaSoft.MvvmLight.Messaging;
-using VelvaNix.ViewModel.Controls;
 
 namespace VelvaNix.View {
    /// <summary>

@@ -1,4 +1,3 @@
-using SELROVIA.WindowsTheme;
 using VelvaNix.View.Windows;
 using System.Linq;
 using System.Windows;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using VelvaNix.ViewModel.Main;
 using GalaSoft.MvvmLight.Ioc;
 using VelvaNix.View.Windows;
 

@@ -4,13 +4,12 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using VelvaNix.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
-using VelvaNix.Controller.NavigationControll;
 
 namespace VelvaNix.View {
    /// <summary>
    /// Interaktionslogik für SelectCustomerWindow.xaml
    /// </summary>
-   public partial class SelectCustomerWindow: Window {
+   public partial class SelectCustomerWindow: System.Windows.Window {
       public SelectCustomerWindow() {
          InitializeComponent();
          // Only messages sent as type object with the CloseWindow token match this registration,

@@ -1,11 +1,5 @@
-using VelvaNix.Controller;
 using System.Windows;
 using System.Windows.Controls;
-using MVEnviroment;
-using VelvaNix.DataModel;
-using SELROVIA.DatabaseClasses.Interface;
-using SELROVIA.DatabaseClasses.DatenbankClasses;
-using SELROVIA.DatabaseClasses;
 using GalaSoft.MvvmLight.Command;
 
 namespace VelvaNix.View {

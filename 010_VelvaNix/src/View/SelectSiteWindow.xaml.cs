@@ -1,8 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using SELROVIA.DatabaseClasses.DatenbankClasses;
-using SELROVIA.LocalizationHelper;
-using SELROVIA.WindowsTheme;
-using VelvaNix.View.Behaviors;
 using VelvaNix.View.Windows;
 using VelvaNix.ViewModel;
 using System.Windows;

@@ -11,7 +11,7 @@ namespace VelvaNix.View {
     /// <summary>
     ///     Interaction logic for SignaturePadWindow.xaml
     /// </summary>
-    public partial class SignaturePadWindow : Window {
+    public partial class SignaturePadWindow : System.Windows.Window {
         /// <summary>
         /// Starts true and is cleared only after a successful save, so closing the window any other
         /// way reports a cancel.

@@ -1,4 +1,3 @@
-using SELROVIA.WindowsTheme;
 using VelvaNix.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

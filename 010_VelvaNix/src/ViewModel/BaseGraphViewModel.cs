@@ -13,6 +13,7 @@ using SELROVIA.DADEx.Interface;
 using OxyPlot;
 using OxyPlot.Annotations;
 using OxyPlot.Axes;
+using OxyPlot.Legends;
 using OxyPlot.Series;
 using System;
 using System.Collections.Generic;
@@ -87,11 +88,14 @@ namespace VelvaNix.ViewModel
             {
                 PlotAreaBorderThickness = new OxyThickness(0),
                 PlotMargins = DefaultPlotMargins,
-                IsLegendVisible = Settings.Default.IsLegendVisible,
-                LegendPosition = (LegendPosition)Settings.Default.LegendPosition,
+                IsLegendVisible = Properties.Settings.Default.IsLegendVisible,
+            };
+            model.Legends.Add(new Legend
+            {
+                LegendPosition = (LegendPosition)Properties.Settings.Default.LegendPosition,
                 LegendBorder = OxyColors.Black,
                 LegendBorderThickness = 1
-            };
+            });
 
             _axisVisibilty = AxisVisibilty.Invalid;
 
@@ -99,7 +103,7 @@ namespace VelvaNix.ViewModel
             // The key handler reads SelectedValues and SelectedValueModels at each key press, but
             // uses isLive as it was when the model was created.
             model.KeyDown += (sender, e) =>
-                MarkerHelper.OnKeyDownPlotModel(sender, e, model, SelectedValues.Container, this, SelectedValueModels, isLive);
+                MarkerHelper.OnKeyDownPlotModel(sender, e, model, SelectedValues.Container as IMeasurementDateContainer, this, SelectedValueModels, isLive);
             return model;
         }
         /// <summary>
@@ -195,19 +199,19 @@ namespace VelvaNix.ViewModel
                     // The palette is created once and saved, so each slot keeps its color across
                     // sessions. Example: 3 values create Jet(7), and a single value creates
                     // Jet(2).
-                    if (Settings.Default.Argbs is null)
+                    if (Properties.Settings.Default.Argbs is null)
                     {
                         Model.DefaultColors = OxyPalettes.Jet(collectionCount > 1 ? collectionCount + 4 : 2).Colors;
-                        Settings.Default.Argbs = Model.DefaultColors.ToArgbs();
-                        Settings.Default.Save();
+                        Properties.Settings.Default.Argbs = Model.DefaultColors.ToArgbs();
+                        Properties.Settings.Default.Save();
                     }
-                    else if (Settings.Default.Argbs?.Length < collectionCount)
+                    else if (Properties.Settings.Default.Argbs?.Length < collectionCount)
                     {
-                        var colors = Settings.Default.Argbs.ToOxyColors();
+                        var colors = Properties.Settings.Default.Argbs.ToOxyColors();
                         var dif = collectionCount - colors.Count;
                         colors.AddRange(OxyPalettes.Jet(dif > 1 ? dif + 2 : 2).Colors);
-                        Settings.Default.Argbs = colors.ToArgbs();
-                        Settings.Default.Save();
+                        Properties.Settings.Default.Argbs = colors.ToArgbs();
+                        Properties.Settings.Default.Save();
                     }
                     SelectedValueModels = GetSelectedValueModels(collection);
                     
@@ -221,14 +225,14 @@ namespace VelvaNix.ViewModel
                     Task.WaitAll(new Task[] { SetYAxisScale() });
                     try
                     {
-                        MarkerHelper.ReadMarkerFromDatabase(SelectedValues?.Container, Model, SelectedValueModels);
+                        MarkerHelper.ReadMarkerFromDatabase(SelectedValues?.Container as IMeasurementDateContainer, Model, SelectedValueModels);
                         
                     }
                     catch (Exception)
                     {
                         // No Marker in database
                     }
-                    SetAxisVisbility((AxisVisibilty)Settings.Default.AxisVisibilty);
+                    SetAxisVisbility((AxisVisibilty)Properties.Settings.Default.AxisVisibilty);
 
                     InvalidateModel();
                     
@@ -248,7 +252,7 @@ namespace VelvaNix.ViewModel
                 return Parallel.ForEach(collection, (valueModel, loop, index) =>
                 {
                     selectedValuesModel[index] =
-                        new ValueModelPlusPlot(Model, valueModel, () => OnDateAxisChanged(null, new AxisChangedEventArgs(AxisChangeTypes.Reset))) { RangeChanged = OnRangeChanged };
+                        new ValueModelPlusPlot(Model, valueModel, () => OnDateAxisChanged(null, new AxisChangedEventArgs(AxisChangeTypes.Reset, 0, 0))) { RangeChanged = OnRangeChanged };
                 }).IsCompleted ? selectedValuesModel.ToList() : null;
             }
             else
@@ -674,8 +678,8 @@ namespace VelvaNix.ViewModel
         /// not too close to white is taken.
         /// </summary>
         OxyColor GetOxyColor(IEnumerator<OxyColor> defaultColors, int count) =>
-            Settings.Default.Argbs?.Length > count
-                ? Settings.Default.Argbs[count].ToOxyColor()
+            Properties.Settings.Default.Argbs?.Length > count
+                ? Properties.Settings.Default.Argbs[count].ToOxyColor()
                 : GetColor(defaultColors, 1.08);
         /// <summary>
         /// Skips an Undefined current entry and any color whose difference from white is under
@@ -1200,14 +1204,14 @@ namespace VelvaNix.ViewModel
         });
 		public RelayCommand CreateLogfile4Marker => new RelayCommand(() =>
         {
-            MarkerHelper.CreateDatatFileFromDatabase(SelectedValues.Container);
+            MarkerHelper.CreateDatatFileFromDatabase(SelectedValues.Container as IMeasurementDateContainer);
 
             if (_eventArgs != null)
                 _eventArgs.Handled = true;
         });
         public RelayCommand CreateCSVfile4Marker => new RelayCommand(() =>
         {
-            MarkerHelper.CreateCSVFileFromDatabase(SelectedValues.Container);
+            MarkerHelper.CreateCSVFileFromDatabase(SelectedValues.Container as IMeasurementDateContainer);
 
             if (_eventArgs != null)
                 _eventArgs.Handled = true;
@@ -1292,8 +1296,8 @@ namespace VelvaNix.ViewModel
 
             Model.IsLegendVisible = !Model.IsLegendVisible;
             ToggleLegendPositionCommand?.RaiseCanExecuteChanged();
-            Settings.Default.IsLegendVisible = Model.IsLegendVisible;
-            Settings.Default.Save();
+            Properties.Settings.Default.IsLegendVisible = Model.IsLegendVisible;
+            Properties.Settings.Default.Save();
             RefreshModel(false);
             if (_eventArgs != null)
                 _eventArgs.Handled = true;
@@ -1309,27 +1313,27 @@ namespace VelvaNix.ViewModel
 
             // Cycles clockwise through the four corners, and any other position goes to TopLeft.
             // The choice is stored as a byte, which CreateModel casts back.
-            switch (Model.LegendPosition)
+            switch (Model.Legends[0].LegendPosition)
             {
                 case LegendPosition.TopLeft:
-                    Model.LegendPosition = LegendPosition.TopRight;
+                    Model.Legends[0].LegendPosition = LegendPosition.TopRight;
                     break;
                 case LegendPosition.TopRight:
-                    Model.LegendPosition = LegendPosition.BottomRight;
+                    Model.Legends[0].LegendPosition = LegendPosition.BottomRight;
                     break;
                 case LegendPosition.BottomRight:
-                    Model.LegendPosition = LegendPosition.BottomLeft;
+                    Model.Legends[0].LegendPosition = LegendPosition.BottomLeft;
                     break;
                 case LegendPosition.BottomLeft:
-                    Model.LegendPosition = LegendPosition.TopLeft;
+                    Model.Legends[0].LegendPosition = LegendPosition.TopLeft;
                     break;
 
                 default:
-                    Model.LegendPosition = LegendPosition.TopLeft;
+                    Model.Legends[0].LegendPosition = LegendPosition.TopLeft;
                     break;
             }
-            Settings.Default.LegendPosition = (byte)Model.LegendPosition;
-            Settings.Default.Save();
+            Properties.Settings.Default.LegendPosition = (byte)Model.Legends[0].LegendPosition;
+            Properties.Settings.Default.Save();
             RefreshModel(false);
             if (_eventArgs != null)
                 _eventArgs.Handled = true;
@@ -1384,8 +1388,8 @@ namespace VelvaNix.ViewModel
                         break;
                     }
             }
-            Settings.Default.AxisVisibilty = (byte)_axisVisibilty;
-            Settings.Default.Save();
+            Properties.Settings.Default.AxisVisibilty = (byte)_axisVisibilty;
+            Properties.Settings.Default.Save();
 
             SetAxis(defaultAxis, axisTierDistance);
         });
@@ -1401,7 +1405,7 @@ namespace VelvaNix.ViewModel
             {
                 AxisTitleDistance = 0,
                 AxisTickToLabelDistance = 2,
-                AxislineStyle = LineStyle.Hidden,
+                AxislineStyle = LineStyle.None,
                 TitleFormatString = string.Empty,
                 Angle = -90,
                 TextColor = OxyColors.Transparent,

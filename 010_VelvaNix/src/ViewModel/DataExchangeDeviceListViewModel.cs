@@ -31,7 +31,8 @@ namespace VelvaNix.ViewModel
         public enum ProtocolType
         {
             eDadex,
-            eModbus
+            eModbus,
+            eMqtt
         }
 
         protected DataExchangeDeviceListViewModel()
@@ -116,7 +117,7 @@ namespace VelvaNix.ViewModel
                 {
                     IMeasurementContainer device = GetOldContainerFor(dev);
                     if (device == null)
-                        device = new LiveMeasurementContainer(DataBase.RepositoryAccess.Repo, dev);
+                        device = new LiveMeasurementContainer(Database.RepositoryAccess.Repo, dev);
                     deviceList.Add(device);
                 }
             }
@@ -270,7 +271,7 @@ namespace VelvaNix.ViewModel
         /// start creating new modbus device dialog
         /// </summary>
         public RelayCommand NewModbusDeviceCommand => new RelayCommand(
-            () => MessengerInstance.Send(new object(), ViewModelLocator.showWindowNewModbusConnection));
+            () => MessengerInstance.Send(new object(), ViewModelLocator.ShowWindowNewModbusConnection));
 
         /// <summary>
         /// connect the selected device

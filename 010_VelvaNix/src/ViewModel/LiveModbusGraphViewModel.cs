@@ -1,17 +1,17 @@
 using GalaSoft.MvvmLight.Messaging;
-using SELROVIA.Modbus;
+using SELROVIA.Modbus.Devices;
 
 namespace VelvaNix.ViewModel
 {
     /// <summary>
-    /// Any LiveModbusDevice message resets the graph model, whatever the device.
+    /// Any BaseLiveModbusDevice message resets the graph model, whatever the device.
     /// </summary>
     public class LiveModbusGraphViewModel : ListeningGraphViewModel
     {
         public LiveModbusGraphViewModel()
             : base("InitModbusLiveSelectedValuesGraph", "UpdateModbusLiveSelectedValuesGraph")
         {
-            MessengerInstance.Register<LiveModbusDevice>(this, (dev) =>
+            MessengerInstance.Register<BaseLiveModbusDevice>(this, (dev) =>
             {
                 ResetModel();
             });

@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight.Command;
-using SELROVIA.Modbus;
+using SELROVIA.Modbus.Devices;
 
 namespace VelvaNix.ViewModel
 {
@@ -12,7 +12,7 @@ namespace VelvaNix.ViewModel
             MessageToken = messageToken;
             // Each device sent on this token clears the graph model first; a null device leaves
             // the graph empty.
-            MessengerInstance.Register<SavedModbusDevice>(this, MessageToken, (device) =>
+            MessengerInstance.Register<BaseSavedModbusDevice>(this, MessageToken, (device) =>
              {
                  ResetModel();
 

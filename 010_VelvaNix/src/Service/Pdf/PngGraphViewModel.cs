@@ -71,7 +71,7 @@ namespace VelvaNix.Service.Pdf
             // Old markers are cleared first so that repeated exports do not stack them.
             MarkerHelper.ResetMarkerAnnotations(Model);
 
-            MarkerHelper.AddMarker2PDF(SelectedValues, selectedValues.Container, Model);
+            MarkerHelper.AddMarker2PDF(SelectedValues, (ClientModels.Interfaces.IMeasurementDateContainer)selectedValues.Container, Model);
 
             // Axis changes are made under the model lock.
             lock (Model.SyncRoot)

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using VelvaNix.DialogServices;
 
 namespace VelvaNix.View.Dadex
 {

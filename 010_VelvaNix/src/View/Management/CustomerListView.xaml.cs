@@ -1,7 +1,4 @@
 using System.Windows.Controls;
-using CustomControls;
-using DadexModels.Enums;
-using SELROVIA.ClientModels.Models;
 using DadexModels.Model;
 
 namespace VelvaNix.View.Management

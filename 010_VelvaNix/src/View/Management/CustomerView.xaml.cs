@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using SELROVIA.DatabaseClasses.DatenbankClasses;
 using VelvaNix.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,3 @@
-using SELROVIA.ClientModels.Models;
-using VelvaNix.ClientServices;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using CustomControls;
 using DadexModels.Model;
 using VelvaNix.Converter;
 using System;

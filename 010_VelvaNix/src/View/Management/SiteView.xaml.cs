@@ -1,11 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using CustomControls;
-using DadexModels.Enums;
 using DadexModels.Model;
-using SELROVIA.ClientModels.Models;
 using System;
-using VelvaNix.ClientServices;
 
 namespace VelvaNix.View.Management
 {

@@ -1,10 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using CustomControls;
-using DadexModels.Enums;
 using DadexModels.Model;
-using SELROVIA.ClientModels.Models;
-using VelvaNix.ClientServices;
 
 namespace VelvaNix.View.Management
 {

@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using SELROVIA.Command;
-using VelvaNix.ViewModels;
-using SELROVIA.ClientModels;
 using System.Windows.Threading;
 using Xceed.Wpf.Toolkit;
 using System.Xml.Serialization;

@@ -1,8 +1,6 @@
 using GalaSoft.MvvmLight.Ioc;
 using SELROVIA.Modbus.Devices;
 using VelvaNix.ViewModel.DataExchange;
-using VelvaNix.ViewModel.Live;
-using VelvaNix.ViewModel.Tools;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -21,7 +21,7 @@ namespace VelvaNix.View.Settings
             // Enum.GetValues returns values in ascending order, so combo box index i matches the
             // i-th enum value.
             var enumObj = from System.Enum en in System.Enum.GetValues(typeof(AppSettingsModel.CSVSeparator))
-                          select new z<System.Enum> (en);
+                          select new { ID = en };
 
 
             foreach (var obj in enumObj)

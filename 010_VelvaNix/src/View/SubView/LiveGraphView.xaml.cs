@@ -7,8 +7,6 @@ using System.Windows.Input;
 using CommandCommunication.Interface;
 using VelvaNix.ViewModel;
 using System.Windows.Controls;
-using Xceed.Wpf.Toolkit.PropertyGrid;
-using VelvaNix.ViewModel.DetailsViewModel;
 using OxyPlot.Wpf;
 using OxyPlot;
 

@@ -1,4 +1,3 @@
-using VelvaNix.ViewModel.WindowViewModel;
 
 namespace VelvaNix.View.Window {
     /// <summary>

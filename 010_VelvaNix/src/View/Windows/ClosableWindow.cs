@@ -8,7 +8,7 @@ namespace VelvaNix.View.Windows
     /// <summary>
     /// Window that can close itself on a Messenger close message, on a key, or both.
     /// </summary>
-    public class ClosableWindow : Window
+    public class ClosableWindow : System.Windows.Window
     {
         /// <summary>
         /// Both calls are virtual and run from the base constructor, so an override runs before the

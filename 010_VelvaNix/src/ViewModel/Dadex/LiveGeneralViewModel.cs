@@ -1,9 +1,9 @@
-using CommandCommunication.CommandDeviceGeneral;
 using CommandCommunication.Interface;
 using DadexModels.Model;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using SELROVIA.DADEx.Interface;
+using SELROVIA.DADEx.Types;
 using SELROVIA.DADEx.XmlResources;
 using VelvaNix.Helper;
 using VelvaNix.Message;
@@ -88,7 +88,7 @@ namespace VelvaNix.ViewModel.Dadex
         protected virtual IEnumerable<ControlsSelection> GetControls()
         {
             var controls = _container.MeasurementControl.Controls;
-            var controlLoader = controls ?? GetResources().ControlLoader;
+            var controlLoader = (IResourceLoader<Controls>)controls ?? GetResources().ControlLoader;
             foreach (ControlsControl ctrl in controlLoader.XMLFields.Control)
             {
                 if (ctrl.IsAvailable)

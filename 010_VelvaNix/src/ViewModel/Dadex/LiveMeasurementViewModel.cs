@@ -1,4 +1,3 @@
-using CommandCommunication.CommandDeviceGeneral;
 using CommandCommunication.Interface;
 using CommandCommunication.SelectedControl;
 using GalaSoft.MvvmLight.Command;
@@ -85,11 +84,11 @@ namespace VelvaNix.ViewModel.Dadex
             // the repository delete so it is still at hand afterwards.
             MessengerInstance.Register<IMeasurementContainer>(this, "DeleteMeasurement", (container) =>
             {
-                var allImages = new AllMeasurementImages(container.MeasurementDate);
+                var allImages = new AllMeasurementImages((container as IMeasurementDateContainer).MeasurementDate);
                 foreach (var image in allImages.MeasurementImages)
                 {
                     var tempUrl = image.Image.ImageUrl;
-                    if (image.DeleteFromRepo(synchronized: true))
+                    if (image.DeleteFromRepo(waitCursor: true))
                     {
                         try
                         {
@@ -107,7 +106,7 @@ namespace VelvaNix.ViewModel.Dadex
                 {
                     try
                     {                        
-                        var b = container.MeasurementDate.DeleteFromRepo(synchronized: false);
+                        var b = (container as IMeasurementDateContainer).MeasurementDate.DeleteFromRepo(waitCursor: false);
                     }
                     catch (Exception) { }
                 },TaskCreationOptions.LongRunning);
@@ -201,7 +200,7 @@ namespace VelvaNix.ViewModel.Dadex
             if (selectedMeasurement != null)
             {
                 var controls = Container.MeasurementControl.Controls;
-                var controlLoader = controls ?? GetResources().ControlLoader;
+                var controlLoader = (IResourceLoader<Controls>)controls ?? GetResources().ControlLoader;
 
                 Container.MeasureControl.UpdateMeasureProgramName(selectedMeasurement, controlLoader);
 
@@ -372,18 +371,18 @@ namespace VelvaNix.ViewModel.Dadex
         }
 
         /// <summary>
-        /// Only FINISHED triggers follow-up work. Temporary programs revert to the previous program
+        /// Only Stopped (the run has finished) triggers follow-up work. Temporary programs revert to the previous program
         /// instead of asking for confirmation. In every finished case the device measuring is
         /// stopped, and command state is refreshed for any status.
         /// </summary>
         protected virtual async void OnMeasureStatusChanged(Status measureStatus)
         {
-            if (measureStatus == Status.FINISHED)
+            if (measureStatus == Status.Stopped)
             {
                 if (Container.MeasureControl.SelectedControl.IsItemVisible == ItemVisibility.TEMPORARY)
                 {
                     var controls = Container.MeasurementControl?.Controls;                    
-                    var controlLoader = controls ?? GetResources().ControlLoader;
+                    var controlLoader = (IResourceLoader<Controls>)controls ?? GetResources().ControlLoader;
 
                     Container.MeasureControl.ResetToPreviousProgram(controlLoader);
 
@@ -469,7 +468,7 @@ namespace VelvaNix.ViewModel.Dadex
         {
             if (Container is LiveMeasurementContainer con)
             {
-                if(MarkerHelper.IsDuotecMode && con.MeasureStatus == Status.FINISHED)
+                if(MarkerHelper.IsDuotecMode && con.MeasureStatus == Status.Stopped)
                 {
                     AppSettingsModel.Instance.ShowConfirmWindow = false;
                     SelectedIndex = 1;
@@ -490,7 +489,7 @@ namespace VelvaNix.ViewModel.Dadex
                 if(Container is LiveMeasurementContainer con)
                 {
                     isConnected = con.Connector.Device.IsConnected;
-                    if (con.MeasureStatus != Status.FINISHED)
+                    if (con.MeasureStatus != Status.Stopped)
                         isConnected = isConnected && (con.MeasureControl?.SelectedControl?.IsStopAllowed ?? true);
 
                 }                

@@ -1,4 +1,3 @@
-using CommandCommunication.CommandDeviceGeneral;
 using CommandCommunication.Interface;
 using DadexModels.Model;
 using GalaSoft.MvvmLight;

@@ -1,7 +1,6 @@
 using CommandCommunication.Interface;
 using CommandCommunication.SelectedControl;
 using VelvaNix.Helper;
-using OxyCharts.Graph;
 using System.Threading.Tasks;
 
 namespace VelvaNix.ViewModel.Dadex

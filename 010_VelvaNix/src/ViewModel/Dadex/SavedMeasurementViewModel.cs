@@ -1,7 +1,6 @@
 using ClientModels.Models;
 using CommandCommunication.Model;
 using DadexModels.Model;
-using DadexModels.Repository;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using VelvaNix.Database;

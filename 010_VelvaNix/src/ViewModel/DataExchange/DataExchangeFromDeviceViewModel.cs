@@ -5,8 +5,6 @@ using CommandCommunication.Types;
 using DadexModels.Model;
 using DadexModels.Model.Commands;
 using GalaSoft.MvvmLight.Command;
-using SELROVIA.Communication.Interfaces;
-using SELROVIA.DADEx.BaseTypes;
 using SELROVIA.DADEx.Types;
 using SELROVIA.DADEx.XmlResources;
 using VelvaNix.Database;
@@ -327,7 +325,7 @@ namespace VelvaNix.ViewModel.DataExchange
         private IResourceLoader<Controls> GetControlLoader()
         {
             // The measurement control's loader is preferred over the container's resources.
-            return (Container?.MeasurementControl.Controls ?? Container.GetResources().ControlLoader);
+            return ((IResourceLoader<Controls>)Container?.MeasurementControl.Controls ?? Container.GetResources().ControlLoader);
         }
 
         private DadexModels.Model.Commands.GetCountOfSitesCommand _countOfSites;
@@ -844,7 +842,7 @@ namespace VelvaNix.ViewModel.DataExchange
                                         {
                                            // A grouped automatic measurement is searched through
                                            // its member measurements.
-                                           foreach(var msr in dam.Items)
+                                           foreach(DataExchangeMeasurement msr in dam.Items)
                                             {
                                                 if (CheckForMeasReference(measRef, measureData, msr))
                                                 {

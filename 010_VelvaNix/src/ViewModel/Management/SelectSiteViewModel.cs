@@ -4,7 +4,6 @@ using VelvaNix.Database;
 using VelvaNix.Message;
 using VelvaNix.Properties;
 using ClientModels.Models;
-using ClientModels.Enums;
 
 namespace VelvaNix.ViewModel.Management
 {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using ClientModels.Enums;
 using ClientModels.Models;
 using DatabaseClasses;
 using GalaSoft.MvvmLight.Command;

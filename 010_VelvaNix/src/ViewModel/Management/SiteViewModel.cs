@@ -6,7 +6,6 @@ using VelvaNix.Message;
 using VelvaNix.Model;
 using VelvaNix.Properties;
 using System.Windows.Forms;
-using ClientModels.Enums;
 using ClientModels.Models;
 using ClientModels.Interfaces;
 

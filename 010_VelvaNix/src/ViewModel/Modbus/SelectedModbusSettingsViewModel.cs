@@ -1,11 +1,9 @@
 using CommandCommunication.Interface;
 using ClientModels.Interfaces;
-using DadexModels.ApplicationLogic;
 using GalaSoft.MvvmLight.Ioc;
 using SELROVIA.Modbus;
 using SELROVIA.Modbus.Devices;
 using SELROVIA.Modbus.Models;
-using SELROVIA.Modbus.ViewModel;
 using VelvaNix.Database;
 using System.Collections.Generic;
 using System.Linq;

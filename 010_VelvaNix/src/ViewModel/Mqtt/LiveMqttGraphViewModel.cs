@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Threading;
-using SELROVIA.DADEx.CommandCommunication.SelectedControlCommunication;
 using VelvaNix.Helper;
 using VelvaNix.Message;
 using VelvaNix.Model;

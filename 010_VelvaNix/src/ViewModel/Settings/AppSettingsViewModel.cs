@@ -551,7 +551,7 @@ namespace VelvaNix.ViewModel.Settings
         /// Conversions is built from it.
         /// </summary>
         readonly List<UnitDataUnit> _draftUnits = SELROVIA.DADEx.XmlResources.XmlRessourceFactory.Instance
-            .GetResourceModelForDevice().UnitLoader.XMLFields.Unit.ToList();
+            .GetResourceModelForDevice(null, System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag.Replace("-", "_")).UnitLoader.XMLFields.Unit.ToList();
 
         LiveMeasurementContainer _container = null;
         public static string ServerPath => SQLDBGeneric.ServerDatabasePath;
@@ -617,9 +617,9 @@ namespace VelvaNix.ViewModel.Settings
 
         /// <summary>
         /// Database actions are allowed before any container has arrived, or while its status is
-        /// Measurement or Stopped.
+        /// Stopping (device idle) or Stopped.
         /// </summary>
-        bool DatabaseInteractionCanExecute() => (_container == null || _container.MeasureStatus == Status.Measurement || _container.MeasureStatus == Status.Stopped);
+        bool DatabaseInteractionCanExecute() => (_container == null || _container.MeasureStatus == Status.Stopping || _container.MeasureStatus == Status.Stopped);
 
         RelayCommand _changeDatabaseCommand;
         public RelayCommand ChangeDatabaseCommand => _changeDatabaseCommand ?? (_changeDatabaseCommand = new RelayCommand(() =>

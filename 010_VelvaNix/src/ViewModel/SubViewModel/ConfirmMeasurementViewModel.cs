@@ -182,7 +182,7 @@ namespace VelvaNix.ViewModel.SubViewModel
 
         private async void AddFotoForMeasurementExecute()
         {
-            ImageModel image = await ImageHelper.GetImageFromDialog(_container);
+            ImageModel image = await ImageHelper.GetImageFromDialog(_container as IMeasurementDateContainer);
         }
 
         private RelayCommand _selectEmployeeForMeasurementCommand;

@@ -12,7 +12,7 @@ using VelvaNix.Database;
 using VelvaNix.Docx2PDF;
 using VelvaNix.Helper;
 using VelvaNix.Message;
-using VelvaNix.PdfService.Pdf.Creator;
+using VelvaNix.Service.Pdf.Creator;
 using VelvaNix.Properties;
 using VelvaNix.Service.Pdf.Creator;
 

@@ -100,9 +100,9 @@ namespace VelvaNix.ViewModel.SubViewModel
         {
             _selectedValues = selectedValues;
             SelectedCollection =
-                new ObservableCollection<ISelection>(selectedValues.GetSelectedValue());
+                new ObservableCollection<ISelection>(selectedValues.GetSelectedValue().Cast<ISelection>());
             SelectableCollection =
-                new ObservableCollection<ISelection>(selectedValues.GetSelectableValues());
+                new ObservableCollection<ISelection>(selectedValues.GetSelectableValues().Cast<ISelection>());
         }
 
         /// <summary>

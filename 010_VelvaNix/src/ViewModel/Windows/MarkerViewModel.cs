@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using SELROVIA.Modbus.Devices;
 using VelvaNix.Database;
-using VelvaNix.Model.ModelHelper;
 using VelvaNix.Model;
 using VelvaNix.Helper;
 using DadexModels.Model;
@@ -85,7 +84,7 @@ namespace VelvaNix.ViewModel.Windows
 
                     case VelvaNix.Model.LiveMeasurementContainer con:
                         // dadex
-                        if (con.MeasureStatus == Status.RUNNING)
+                        if (con.MeasureStatus == Status.Starting)
                         {
                             IsHeaderVisible = true;
                             if (messageData.IsAdvancedMarkerViewVisbile)

@@ -10,8 +10,8 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Threading;
 using SELROVIA.Modbus.Devices;
 using SELROVIA.Modbus.Models;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.Rendering;
 using MqttCommunication.Devices;
 using VelvaNix.Database;
 using VelvaNix.Docx2PDF;
@@ -19,8 +19,6 @@ using VelvaNix.PdfService.Pdf;
 using VelvaNix.Properties;
 using VelvaNix.Service.Pdf.Writer;
 using VelvaNix.View;
-using Spire.Pdf.Graphics;
-using Spire.Pdf.Widget;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -414,7 +412,7 @@ namespace VelvaNix.Service.Pdf.Creator
         {
             if (container == null) return null;
             // The container's MeasurementDate.BlobModel must be set.
-            var x = RepositoryAccess.Repo.GetTableRefWithTypIDAndRef2(TableReferenceModel.TYPE_SITEMEAS, container.MeasurementDate.BlobModel.ID);
+            var x = RepositoryAccess.Repo.GetTableRefWithTypIDAndRef2(TableReferenceModel.TYPE_SITEMEAS, ((IMeasurementDateContainer)container).MeasurementDate.BlobModel.ID);
             foreach (TableReferenceModel tmp in x)
             {
                 SiteModel site = RepositoryAccess.Repo.GetObjectWithID<SiteModel>(tmp.RefId1);
@@ -504,7 +502,7 @@ namespace VelvaNix.Service.Pdf.Creator
 
         protected void CheckComment(IMeasurementContainer container)
         {
-            MeasurementComment comment = new MeasurementComment(container.MeasurementDate);
+            MeasurementComment comment = new MeasurementComment(((IMeasurementDateContainer)container).MeasurementDate);
             // |= only ever turns the comment option on, so one commented measurement keeps it
             // visible.
             IncludeProperties.IncludeCommentVisible |= comment.Text.Length > 0;

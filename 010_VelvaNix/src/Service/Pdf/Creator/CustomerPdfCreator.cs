@@ -2,6 +2,7 @@ using ClientModels.Models;
 using GalaSoft.MvvmLight.Threading;
 using VelvaNix.Database;
 using VelvaNix.Docx2PDF;
+using VelvaNix.PdfService.Pdf;
 using VelvaNix.Properties;
 using System;
 using System.Collections.Generic;
@@ -92,6 +93,10 @@ namespace VelvaNix.Service.Pdf.Creator
                             CheckForNextSiteOrFinish(sites, onSuccess);
                         };
                         CheckForNextSiteOrFinish(sites, onSuccess);
+                    }
+                    else
+                    {
+                        onSuccess?.Invoke();
                     }
                 }
             });
@@ -196,6 +201,10 @@ namespace VelvaNix.Service.Pdf.Creator
                     // Measurements load in the background, and the next site starts only when
                     // _onSuccess fires after the queue is drained.
                     AddMeasurementForSite(_currenSite);
+                }
+                else
+                {
+                    _onSuccess?.Invoke();
                 }
             }
         }

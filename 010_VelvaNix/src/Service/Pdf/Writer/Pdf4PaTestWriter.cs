@@ -1,6 +1,6 @@
 using CommandCommunication.Interface;
 using DadexModels.Model;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Tables;
 using SELROVIA.DADEx.Interface;
 using VelvaNix.PdfService.Pdf;
 using VelvaNix.Properties;

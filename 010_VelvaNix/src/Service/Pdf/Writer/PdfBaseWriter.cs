@@ -1,13 +1,14 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using VelvaNix.Database;
 using VelvaNix.Docx2PDF;
 using VelvaNix.Properties;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Shapes = MigraDoc.DocumentObjectModel.Shapes;
+using Shapes = MigraDocCore.DocumentObjectModel.Shapes;
+using ImageSource = MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource;
 
 namespace VelvaNix.Service.Pdf.Writer
 {
@@ -18,6 +19,9 @@ namespace VelvaNix.Service.Pdf.Writer
     /// </summary>
     public abstract class PdfBaseWriter
     {
+        // MigraDocCore loads image files through this (ImageSharp).
+        static PdfBaseWriter() => ImageSource.ImageSourceImpl ??= new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+
         private Document _pdfDocument;
 
         #region Proiperties
@@ -110,7 +114,7 @@ namespace VelvaNix.Service.Pdf.Writer
                 // The signature image is read from a fixed file name in the temp PNG folder. The
                 // date is today's date, not a measurement date.
                 string path = PDFHelpers.PathTempPNGs + "\\unterschrift.png";
-                Shapes.Image signatureIcon = row.Cells[2].AddParagraph().AddImage(path);
+                Shapes.Image signatureIcon = row.Cells[2].AddParagraph().AddImage(ImageSource.FromFile(path));
                 signatureIcon.LockAspectRatio = true;
                 // A plain number is a MigraDoc unit in points, so 50 is about 1.76 cm high, and
                 // the width follows the aspect ratio.
@@ -157,7 +161,7 @@ namespace VelvaNix.Service.Pdf.Writer
 
             if (File.Exists(databasePath))
             {
-                Shapes.Image image = Section.AddImage(databasePath);
+                Shapes.Image image = Section.AddImage(ImageSource.FromFile(databasePath));
                 image.Height = "2.5cm";
                 image.LockAspectRatio = true;
                 // The image is placed at the top right of the page, level with the current line.

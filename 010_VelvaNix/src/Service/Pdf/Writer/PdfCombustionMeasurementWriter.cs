@@ -1,6 +1,6 @@
 using DadexModels.Model;
 using DadexModels.Model.Commands;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using SELROVIA.DADEx.Types;
 using VelvaNix.PdfService.Pdf;
 using VelvaNix.Properties;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ClientModels.Models;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using VelvaNix.Database;
 using VelvaNix.Docx2PDF;
 using VelvaNix.Properties;

@@ -5,10 +5,10 @@ using System.Runtime.InteropServices;
 using ClientModels.Models;
 using ClientModels.Models.Measurement;
 using CommandCommunication.Interface;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using VelvaNix.Extension;
 using VelvaNix.Model;
 using VelvaNix.Properties;
@@ -242,7 +242,7 @@ namespace VelvaNix.Service.Pdf.Writer
                 p3.Format.SpaceBefore = "0.5cm";
                 p3.Format.SpaceAfter = "0.6cm";
                 p3.AddText(
-                    $"{Resources.HistoryOfMeasurement} {Resources.From__date_} {Container.MeasurementDate.Date:G}");
+                    $"{Resources.HistoryOfMeasurement} {Resources.From__date_} {((IMeasurementDateContainer)Container).MeasurementDate.Date:G}");
                 // A marked averaging range takes precedence over the selected graph section for
                 // the time span in the caption.
                 if (_includeProperties.UseMarkedAvgValues)
@@ -262,7 +262,7 @@ namespace VelvaNix.Service.Pdf.Writer
                     p3.Add(t);
                 }
 
-                p3.AddImage(writer.PngFileName);
+                p3.AddImage(MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.FromFile(writer.PngFileName));
             }
             catch (Exception)
             {
@@ -408,13 +408,13 @@ namespace VelvaNix.Service.Pdf.Writer
             if (Container is MqttCommunication.Devices.SavedMqttDevice mqttContainer)
                 return mqttContainer.Info + " (remote)";
 
-            return Container.Info;
+            return ((IMeasurementDateContainer)Container).Info;
         }
 
         protected virtual void AddMeasurementHeader()
         {
             var text =
-                $"{Resources.Measurement} {Resources.From__date_} {Container.MeasurementDate.Date:G}";
+                $"{Resources.Measurement} {Resources.From__date_} {((IMeasurementDateContainer)Container).MeasurementDate.Date:G}";
             AddHeaderWithLine(text);
         }
     }

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using VelvaNix.Model;
 using VelvaNix.Properties;
 using VelvaNix.Service.Pdf;
-using SELROVIA.Tools.Extension;
 using SELROVIA.Modbus.Devices;
 using VelvaNix.ViewModel;
 

@@ -1,9 +1,8 @@
 using ClientModels.Models;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
 using VelvaNix.PdfService.Pdf;
 using VelvaNix.Properties;
-using SELROVIA.Tools.Extension;
 
 namespace VelvaNix.Service.Pdf.Writer
 {

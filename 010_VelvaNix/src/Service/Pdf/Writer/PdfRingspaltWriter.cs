@@ -1,10 +1,9 @@
 using System.Linq;
 using SELROVIA.DADEx;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using SELROVIA.DADEx.Interface;
 using CommandCommunication.Interface;
-using SELROVIA.Tools.Extension;
 using VelvaNix.Model;
 using VelvaNix.PdfService.Pdf;
 using MeasurementContainer = DadexModels.Model.MeasurementContainer;

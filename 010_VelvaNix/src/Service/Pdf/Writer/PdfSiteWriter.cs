@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using ClientModels.Models;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using VelvaNix.PdfService.Pdf;
 using VelvaNix.Properties;
-using SELROVIA.Tools.Extension;
 
 namespace VelvaNix.Service.Pdf.Writer
 {

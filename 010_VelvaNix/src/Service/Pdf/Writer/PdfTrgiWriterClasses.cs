@@ -5,16 +5,16 @@ using SELROVIA.DADEx.Interface;
 using SELROVIA.DADEx.Types;
 using VelvaNix.PdfService.Pdf;
 using VelvaNix.Properties;
-using PdfSharp.Charting;
+using PdfSharpCore.Charting;
 using System.Collections.Generic;
 using System.Linq;
 using System;
 using ClientModels.Models.Measurement;
 using CommandCommunication.Interface;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Shapes.Charts;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Shapes.Charts;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace VelvaNix.Service.Pdf.Writer
 {

@@ -45,12 +45,12 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
         {
             XmlResourceLoader<Fuels> fuelLoader = GetResources().FuelLoader;
             var ivEncodingSingleStart = CymemexEncoding.SingleStart;
-            // With no SingleStart the fuel defaults to LPGPropan.
-            FuelIdType? fuelIdType = ivEncodingSingleStart != null ? ivEncodingSingleStart.FuelId : FuelIdType.LPGPropan;
+            // With no SingleStart the fuel defaults to FUEL_PROPANE.
+            FuelIdType? fuelIdType = ivEncodingSingleStart != null ? ivEncodingSingleStart.FuelId : FuelIdType.FUEL_PROPANE;
             
             if(fuelIdType != null)
             {
-                var loaderFuels = fuelLoader.XMLFields.Fuel.Where((Fuel fuel) => fuelIdType == fuel.CymemexLabel).ToList();
+                var loaderFuels = fuelLoader.XMLFields.Fuel.Where((Fuel fuel) => fuelIdType.ToString() == fuel.CymemexLabel).ToList();
                 // The loader's fuel list is replaced, so later readers see only matching fuels;
                 // with no match it becomes empty and no fuel name is set.
                 fuelLoader.XMLFields.Fuel = loaderFuels;
@@ -62,7 +62,7 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
         
         private void SetCymemexControlLoader()
         {
-            IResourceLoader<Controls> controlLoader = _container?.MeasurementControl?.Controls ?? GetResources().ControlLoader;
+            IResourceLoader<Controls> controlLoader = (IResourceLoader<Controls>)_container?.MeasurementControl?.Controls ?? GetResources().ControlLoader;
             var controlsList = GetAvailableCymemexMeasurements(controlLoader);
 
             // If no requested measurement maps to a control, the loader's control array is left as

@@ -73,7 +73,7 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
         {
             base.OnMeasureStatusChanged(measureStatus);
 
-            if (measureStatus == DadexModels.Model.Status.Active)
+            if (measureStatus == DadexModels.Model.Status.Starting)
             {
                 // An active measurement moves to tab 2 only when the selected control is not
                 // shown; an executed one returns to tab 0.
@@ -82,7 +82,7 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
                     DispatcherHelper.CheckBeginInvokeOnUI(() => SelectedIndex = 2);
                 }
             }
-            else if (measureStatus == DadexModels.Model.Status.Executed)
+            else if (measureStatus == DadexModels.Model.Status.Stopped)
             {
                 DispatcherHelper.CheckBeginInvokeOnUI(() => SelectedIndex = 0);
             }

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
 using VelvaNix.Helper;
 using VelvaNix.ViewModel.DataExchange;
-using VelvaNix.ViewModel.PrintResults;
 
 namespace VelvaNix.ViewModel.Cymemex.Exchange
 {

@@ -1,5 +1,4 @@
 using VelvaNix.ViewModel.DataExchange;
-using VelvaNix.ViewModel.SetValuesToGeneral;
 
 namespace VelvaNix.ViewModel.Cymemex.Exchange
 {

@@ -1,4 +1,5 @@
 using ClientModels.Models;
+using SELROVIA.ClientModels.Model.CustomerMeasurementInfo;
 using VelvaNix.Helper;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -8,10 +8,10 @@ using ClientModels.Models;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using SELROVIA.DADEx.Types;
+using SELROVIA.ClientModels.Model.CustomerMeasurementInfo;
 using VelvaNix.Helper;
 using VelvaNix.Message;
 using VelvaNix.Model;
-using VelvaNix.Model.FileManagement;
 using VelvaNix.ViewModel.Management;
 
 namespace VelvaNix.ViewModel.Cymemex.Management
