@@ -1,9 +1,11 @@
 using Analyser;
+using BTCommandCommunication;
 using ClientModels.Models;
 using CommandCommunication;
 using CommandCommunication.Interface;
 using CommandCommunication.Types;
 using DadexModels.Model.Commands;
+using GalaSoft.MvvmLight.Threading;
 using InTheHand.Net;
 using InTheHand.Net.Bluetooth;
 using SELROVIA.DADEx.Types;
@@ -12,15 +14,36 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using Tools.Interfaces;
 using Xunit;
 
 namespace VelvaNix.Tests.Transport
 {
     /// <summary>
     /// 001's Bluetooth classes over the analyser stand-in, which the 32feet stand-in has in range
-    /// on a loopback port; 003's DeviceConnector sends 004's commands through them.
+    /// on a loopback port; 003's DeviceConnector sends 004's commands through them. They run in the
+    /// WPF host, where 001 hands its work to the UI thread through MVVM Light's DispatcherHelper.
     /// </summary>
-    public class BluetoothTransportTests : IDisposable
+    public class BluetoothTransportTests
+    {
+        [Fact]
+        public Task Found_analyser_connects_and_answers_the_data_exchange_commands_one_at_a_time() =>
+            WpfHost.Run(typeof(BluetoothTransport), nameof(BluetoothTransport.Found_analyser_connects_and_answers_the_data_exchange_commands_one_at_a_time));
+
+        [Fact]
+        public Task Busy_answer_is_resent_until_the_analyser_answers() =>
+            WpfHost.Run(typeof(BluetoothTransport), nameof(BluetoothTransport.Busy_answer_is_resent_until_the_analyser_answers));
+
+        [Fact]
+        public Task Lost_connection_ends_in_the_command_error_callback() =>
+            WpfHost.Run(typeof(BluetoothTransport), nameof(BluetoothTransport.Lost_connection_ends_in_the_command_error_callback));
+    }
+
+    /// <summary>
+    /// The bodies of BluetoothTransportTests, run in the WPF host on its UI thread, where the program
+    /// calls 001.
+    /// </summary>
+    internal sealed class BluetoothTransport : IDisposable
     {
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
@@ -29,7 +52,7 @@ namespace VelvaNix.Tests.Transport
         private readonly BluetoothAddress _address;
         private IMRUDeviceModel _device;
 
-        public BluetoothTransportTests()
+        public BluetoothTransport()
         {
             _name = "Analyser " + _analyser.EndPoint.Port;
             _address = DevicesInRange.Add(_name, _analyser.EndPoint);
@@ -45,17 +68,17 @@ namespace VelvaNix.Tests.Transport
         private async Task<IMRUDeviceModel> FindAndConnect()
         {
             var found = new TaskCompletionSource<IMRUDeviceModel>(TaskCreationOptions.RunContinuationsAsynchronously);
-            var collection = WpfStandIn.Instance.Create<IMRUDeviceCollection>("BTCommandCommunication.BTDeviceCollection", null, false);
+            IMRUDeviceCollection collection = new BTDeviceCollection(null, false);
             collection.Devices.CollectionChanged += (sender, e) =>
             {
                 var device = e.NewItems?.Cast<IMRUDeviceModel>().FirstOrDefault(d => d.Name == _name);
                 if (device != null) found.TrySetResult(device);
             };
-            await WpfStandIn.Instance.OnUI(collection.ScanDevices);
+            collection.ScanDevices();
             _device = await found.Task.WaitAsync(Wait);
 
             var connected = new TaskCompletionSource<IMRUDeviceModel>(TaskCreationOptions.RunContinuationsAsynchronously);
-            await WpfStandIn.Instance.OnUI(() => _device.Connect(d => connected.TrySetResult(d), e => connected.TrySetException(e)));
+            _ = _device.Connect(d => connected.TrySetResult(d), e => connected.TrySetException(e));
             return await connected.Task.WaitAsync(Wait);
         }
 
@@ -69,13 +92,12 @@ namespace VelvaNix.Tests.Transport
             return answered.Task;
         }
 
-        [Fact]
         public async Task Found_analyser_connects_and_answers_the_data_exchange_commands_one_at_a_time()
         {
             var device = await FindAndConnect();
             Assert.True(device.IsConnected);
             Assert.Equal(DeviceState.Idle, device.DeviceState);
-            var connector = new DeviceConnector(device, WpfStandIn.Instance);
+            var connector = new DeviceConnector(device, new UIDispatcher());
 
             var site = new SiteModel { SiteNo = "4711", SiteName = "Boiler house", Street = "Mill Lane", StreetNo = "4", PostalCode = "12345", City = "Oldtown" };
             var transfer = Send(connector, new TransferSiteCommand(null) { Site = site }, (c, done) => c.SiteTransfered += _ => done());
@@ -98,13 +120,12 @@ namespace VelvaNix.Tests.Transport
             Assert.Equal(5, _analyser.Requests);
         }
 
-        [Fact]
         public async Task Busy_answer_is_resent_until_the_analyser_answers()
         {
             var device = await FindAndConnect();
             var resends = 0;
             device.DeviceResend += () => resends++;
-            var connector = new DeviceConnector(device, WpfStandIn.Instance);
+            var connector = new DeviceConnector(device, new UIDispatcher());
 
             _analyser.AddMeasurement(new DateTime(2024, 3, 1), default, 0, new byte[0]);
             _analyser.BusyFor(2);
@@ -115,16 +136,23 @@ namespace VelvaNix.Tests.Transport
             Assert.Equal(2, resends);
         }
 
-        [Fact]
         public async Task Lost_connection_ends_in_the_command_error_callback()
         {
             var device = await FindAndConnect();
-            var connector = new DeviceConnector(device, WpfStandIn.Instance);
+            var connector = new DeviceConnector(device, new UIDispatcher());
             _analyser.DropConnections();
 
             var error = await Assert.ThrowsAsync<Exception>(() =>
                 Send(connector, new GetCountOfSitesCommand(null), (c, done) => c.CountOfSitesChanged += _ => done()).WaitAsync(TimeSpan.FromSeconds(30)));
             Assert.Equal("NoAnswerFromDevice", error.Message);
+        }
+
+        /// <summary>
+        /// What the program's MyDispatcherHelper does.
+        /// </summary>
+        private sealed class UIDispatcher : IDispatcher
+        {
+            public void CheckBeginInvokeOnUI(Action action) => DispatcherHelper.CheckBeginInvokeOnUI(action);
         }
     }
 }

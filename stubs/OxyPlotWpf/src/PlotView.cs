@@ -19,6 +19,7 @@ namespace OxyPlot.Wpf
             DependencyProperty.Register(nameof(Controller), typeof(IPlotController), typeof(PlotView));
 
         private PlotController _defaultController;
+        private PlotModel _currentModel;
         private TrackerHitResult _tracker;
         private OxyRect? _zoomRectangle;
 
@@ -40,9 +41,13 @@ namespace OxyPlot.Wpf
             set => SetValue(ControllerProperty, value);
         }
 
-        public PlotModel ActualModel => Model;
+        /// <summary>
+        /// The attached model, kept in a field: the model calls InvalidatePlot from any thread, where
+        /// the dependency property cannot be read.
+        /// </summary>
+        public PlotModel ActualModel => _currentModel;
 
-        Model IView.ActualModel => Model;
+        Model IView.ActualModel => _currentModel;
 
         public IController ActualController => Controller ?? (_defaultController ?? (_defaultController = new PlotController()));
 
@@ -50,7 +55,7 @@ namespace OxyPlot.Wpf
 
         public void InvalidatePlot(bool updateData = true)
         {
-            var model = Model;
+            var model = _currentModel;
             if (model != null)
             {
                 lock (model.SyncRoot)
@@ -122,7 +127,7 @@ namespace OxyPlot.Wpf
             // The background makes the whole area hit-testable for the mouse.
             drawingContext.DrawRectangle(Background ?? Brushes.Transparent, null, new Rect(RenderSize));
 
-            var model = Model;
+            var model = _currentModel;
             if (model == null || ActualWidth <= 0 || ActualHeight <= 0)
             {
                 return;
@@ -154,7 +159,7 @@ namespace OxyPlot.Wpf
         protected override void OnMouseDown(MouseButtonEventArgs e)
         {
             base.OnMouseDown(e);
-            if (e.Handled || Model == null)
+            if (e.Handled || _currentModel == null)
             {
                 return;
             }
@@ -173,7 +178,7 @@ namespace OxyPlot.Wpf
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            if (e.Handled || Model == null)
+            if (e.Handled || _currentModel == null)
             {
                 return;
             }
@@ -184,7 +189,7 @@ namespace OxyPlot.Wpf
         protected override void OnMouseUp(MouseButtonEventArgs e)
         {
             base.OnMouseUp(e);
-            if (e.Handled || Model == null)
+            if (e.Handled || _currentModel == null)
             {
                 return;
             }
@@ -196,7 +201,7 @@ namespace OxyPlot.Wpf
         protected override void OnMouseWheel(MouseWheelEventArgs e)
         {
             base.OnMouseWheel(e);
-            if (e.Handled || Model == null)
+            if (e.Handled || _currentModel == null)
             {
                 return;
             }
@@ -207,7 +212,7 @@ namespace OxyPlot.Wpf
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
-            if (e.Handled || Model == null)
+            if (e.Handled || _currentModel == null)
             {
                 return;
             }
@@ -222,9 +227,10 @@ namespace OxyPlot.Wpf
                 ((IPlotModel)oldModel).AttachPlotView(null);
             }
 
-            if (Model != null)
+            _currentModel = Model;
+            if (_currentModel != null)
             {
-                ((IPlotModel)Model).AttachPlotView(this);
+                ((IPlotModel)_currentModel).AttachPlotView(this);
             }
 
             InvalidatePlot();

@@ -1,7 +1,9 @@
-// Stand-in for WPF's System.Windows.Threading.Dispatcher (see WindowsBase.csproj): each thread has
-// its dispatcher; work begun on it from other threads waits in its queue until that thread runs
-// it in Run, in the order it came.
-using System.Collections.Concurrent;
+// Stand-in for the test host: WPF's System.Windows.Threading.Dispatcher (see WindowsBase.csproj).
+// Each thread has its dispatcher; work begun on it from any thread waits in its queue until that
+// thread runs it in Run, the highest priority first and, within a priority, in the order it came.
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace System.Windows.Threading
@@ -11,11 +13,13 @@ namespace System.Windows.Threading
         [ThreadStatic]
         private static Dispatcher _current;
 
-        private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+        // One queue per priority, indexed by its value (Inactive 0 .. Send 10).
+        private readonly Queue<Action>[] _queues = new Queue<Action>[(int)DispatcherPriority.Send + 1];
 
         private Dispatcher(Thread thread)
         {
             Thread = thread;
+            for (var i = 0; i < _queues.Length; i++) _queues[i] = new Queue<Action>();
         }
 
         public static Dispatcher CurrentDispatcher => _current ?? (_current = new Dispatcher(Thread.CurrentThread));
@@ -26,22 +30,59 @@ namespace System.Windows.Threading
 
         public DispatcherOperation BeginInvoke(Delegate method, params object[] args)
         {
-            _queue.Add(() => method.DynamicInvoke(args));
+            Enqueue(DispatcherPriority.Normal, () =>
+            {
+                try
+                {
+                    method.DynamicInvoke(args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    // WPF throws what the method threw, unwrapped.
+                    ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            });
             return new DispatcherOperation();
         }
 
-        /// <summary>
-        /// Runs the work queued to the current thread's dispatcher until it is shut down.
-        /// </summary>
-        public static void Run()
+        internal void Enqueue(DispatcherPriority priority, Action work)
         {
-            foreach (var work in CurrentDispatcher._queue.GetConsumingEnumerable())
+            lock (_queues)
             {
-                work();
+                _queues[(int)priority].Enqueue(work);
+                Monitor.Pulse(_queues);
             }
         }
 
-        public void InvokeShutdown() => _queue.CompleteAdding();
+        /// <summary>
+        /// Runs the work queued to the current thread's dispatcher until a piece of it throws (WPF
+        /// then raises it as unhandled). While it runs, awaits on this thread come back to it.
+        /// </summary>
+        public static void Run()
+        {
+            var dispatcher = CurrentDispatcher;
+            SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(dispatcher));
+            while (true)
+            {
+                dispatcher.Next()();
+            }
+        }
+
+        // The oldest work of the highest priority; Inactive work is never run.
+        private Action Next()
+        {
+            lock (_queues)
+            {
+                while (true)
+                {
+                    for (var priority = (int)DispatcherPriority.Send; priority > (int)DispatcherPriority.Inactive; priority--)
+                    {
+                        if (_queues[priority].Count > 0) return _queues[priority].Dequeue();
+                    }
+                    Monitor.Wait(_queues);
+                }
+            }
+        }
     }
 
     /// <summary>

@@ -1,5 +1,5 @@
 using DadexModels.Model;
-using VelvaNix.Converter;
+using DateTimeConverter = VelvaNix.Converter.DateTimeConverter;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight.Ioc;
 using SELROVIA.Modbus.Devices;
+using VelvaNix.ViewModel;
 using VelvaNix.ViewModel.DataExchange;
 using System.Windows;
 using System.Windows.Controls;

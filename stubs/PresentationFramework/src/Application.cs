@@ -1,0 +1,17 @@
+// Stand-in for the test host: WPF's System.Windows.Application (see PresentationFramework.csproj).
+// As in WPF, Current is the application created in this process, null until a test creates one;
+// MainWindow is what the test sets.
+namespace System.Windows
+{
+    public class Application
+    {
+        public Application()
+        {
+            Current = this;
+        }
+
+        public static Application Current { get; private set; }
+
+        public Window MainWindow { get; set; }
+    }
+}
