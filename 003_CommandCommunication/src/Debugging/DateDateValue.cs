@@ -24,18 +24,29 @@ namespace CommandCommunication.Debugging
 
         public override List<byte> GetBytes()
         {
-            var bytes = base.GetBytes();
+            var bytes = new List<byte>(GetValueBytes());
+            bytes.AddRange(BitConverter.GetBytes(Date.Ticks));
             bytes.AddRange(BitConverter.GetBytes((Date2 ?? Date).Ticks));
             return bytes;
         }
 
         protected override bool ReadFromBytes(ICollection<byte> bytes, int offset = 0)
         {
-            if (!base.ReadFromBytes(bytes, offset) || bytes.Count < offset + DataSize)
+            if (bytes.Count < offset + DataSize)
                 return false;
-            Date2 = new DateTime(BitConverter.ToInt64(bytes.ToArray(), offset + DataSize - sizeof(long)));
+            var array = bytes.ToArray();
+            Value = ReadValue(array, offset);
+            Date = new DateTime(BitConverter.ToInt64(array, offset + 4));
+            Date2 = new DateTime(BitConverter.ToInt64(array, offset + 4 + sizeof(long)));
             return true;
         }
+
+        /// <summary>
+        /// The 4 bytes of the value.
+        /// </summary>
+        protected virtual byte[] GetValueBytes() => BitConverter.GetBytes((float)Value);
+
+        protected virtual double ReadValue(byte[] bytes, int offset) => BitConverter.ToSingle(bytes, offset);
     }
 
     /// <summary>
@@ -47,24 +58,9 @@ namespace CommandCommunication.Debugging
 
         public DateDateIntValue(ICollection<byte> bytes, int offset = 0) : base(bytes, offset) { }
 
-        public override List<byte> GetBytes()
-        {
-            var bytes = new List<byte>(BitConverter.GetBytes((int)Value));
-            bytes.AddRange(BitConverter.GetBytes(Date.Ticks));
-            bytes.AddRange(BitConverter.GetBytes((Date2 ?? Date).Ticks));
-            return bytes;
-        }
+        protected override byte[] GetValueBytes() => BitConverter.GetBytes((int)Value);
 
-        protected override bool ReadFromBytes(ICollection<byte> bytes, int offset = 0)
-        {
-            if (bytes.Count < offset + DataSize)
-                return false;
-            var array = bytes.ToArray();
-            Value = BitConverter.ToInt32(array, offset);
-            Date = new DateTime(BitConverter.ToInt64(array, offset + sizeof(int)));
-            Date2 = new DateTime(BitConverter.ToInt64(array, offset + sizeof(int) + sizeof(long)));
-            return true;
-        }
+        protected override double ReadValue(byte[] bytes, int offset) => BitConverter.ToInt32(bytes, offset);
     }
 
     /// <summary>
@@ -76,23 +72,8 @@ namespace CommandCommunication.Debugging
 
         public DateDateUIntValue(ICollection<byte> bytes, int offset = 0) : base(bytes, offset) { }
 
-        public override List<byte> GetBytes()
-        {
-            var bytes = new List<byte>(BitConverter.GetBytes((uint)Value));
-            bytes.AddRange(BitConverter.GetBytes(Date.Ticks));
-            bytes.AddRange(BitConverter.GetBytes((Date2 ?? Date).Ticks));
-            return bytes;
-        }
+        protected override byte[] GetValueBytes() => BitConverter.GetBytes((uint)Value);
 
-        protected override bool ReadFromBytes(ICollection<byte> bytes, int offset = 0)
-        {
-            if (bytes.Count < offset + DataSize)
-                return false;
-            var array = bytes.ToArray();
-            Value = BitConverter.ToUInt32(array, offset);
-            Date = new DateTime(BitConverter.ToInt64(array, offset + sizeof(uint)));
-            Date2 = new DateTime(BitConverter.ToInt64(array, offset + sizeof(uint) + sizeof(long)));
-            return true;
-        }
+        protected override double ReadValue(byte[] bytes, int offset) => BitConverter.ToUInt32(bytes, offset);
     }
 }
