@@ -68,8 +68,9 @@ namespace VelvaNix.Tests
             if (name.Name.StartsWith("xunit", StringComparison.Ordinal)) return null;
             foreach (var folder in new[] { Path.Combine(AppContext.BaseDirectory, nameof(WpfHost)), AppContext.BaseDirectory })
             {
-                var path = Path.Combine(folder, name.Name + ".dll");
-                if (File.Exists(path)) return LoadFromAssemblyPath(path);
+                // The program itself is VelvaNix.exe.
+                foreach (var path in new[] { Path.Combine(folder, name.Name + ".dll"), Path.Combine(folder, name.Name + ".exe") })
+                    if (File.Exists(path)) return LoadFromAssemblyPath(path);
             }
             return null;
         }
@@ -136,6 +137,8 @@ namespace VelvaNix.Tests
                 System.Windows.MessageBox.Shown.Clear();
                 System.Windows.Forms.MessageBox.Answers.Clear();
                 System.Windows.Forms.MessageBox.Shown.Clear();
+                Microsoft.Win32.OpenFileDialog.Answers.Clear();
+                Microsoft.Win32.SaveFileDialog.Answers.Clear();
 
                 const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic;
                 var type = typeof(Inside).Assembly.GetType(typeName, true);

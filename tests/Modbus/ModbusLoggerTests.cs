@@ -25,7 +25,7 @@ namespace VelvaNix.Tests.Modbus
     /// 007_SELROVIAModbus/DeviceDescriptions (ModbusLogger.json: float at 0, Int16 at 2, Int32 at 3,
     /// UInt32 at 5, hex at 7).
     /// </summary>
-    [Collection("Device descriptions")] // shares the description folder with tests/Mqtt
+    [Collection("Device descriptions")] // shares the description folder with tests/App/Data
     public class ModbusLoggerTests : IDisposable
     {
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);

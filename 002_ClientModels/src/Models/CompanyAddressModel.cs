@@ -11,9 +11,6 @@ namespace ClientModels.Models
     /// </summary>
     public abstract class CompanyAddressModel : AddressModel
     {
-        /// <summary>
-        /// Only OwnAddressModel sources copy this value across in CopyFrom.
-        /// </summary>
         private string _companyName;
 
         public CompanyAddressModel(IClientRepository repo) : base(repo)
@@ -22,15 +19,15 @@ namespace ClientModels.Models
         public string CompanyName { get => _companyName; set => Set(ref _companyName, value); }
 
         /// <summary>
-        /// The company name is copied only when the source is an OwnAddressModel; a CustomerModel
-        /// source leaves CompanyName unchanged here.
+        /// The company name is copied from any source that has one (a customer reloaded from the
+        /// repository as well as the own address).
         /// </summary>
         protected override void CopyFrom(AddressModel other)
         {
             base.CopyFrom(other);
-            if (other is OwnAddressModel)
+            if (other is CompanyAddressModel)
             {
-                OwnAddressModel addNew = other as OwnAddressModel;
+                CompanyAddressModel addNew = other as CompanyAddressModel;
                 CompanyName = addNew.CompanyName;
             }
         }

@@ -128,7 +128,7 @@ namespace MqttCommunication.Devices
 		{
 			if (receivedMessageItem.ValuesChanged)
 			{
-				TableValues.OnSelectedChange(LiveValues);
+				TableValues?.OnSelectedChange(LiveValues);
 
 				// The graph takes at most the first two value series.
 				switch (LiveValues?.Count)
@@ -137,10 +137,10 @@ namespace MqttCommunication.Devices
 					case 0:
 						break;
 					case 1:
-						GraphValues.OnSelectedChange(LiveValues.Take(1));
+						GraphValues?.OnSelectedChange(LiveValues.Take(1));
 						break;
 					default:
-						GraphValues.OnSelectedChange(LiveValues.Take(2));
+						GraphValues?.OnSelectedChange(LiveValues.Take(2));
 						break;
 				}
 

@@ -27,7 +27,22 @@ namespace DatabaseClasses
 
         protected BlobContainer() { }
 
-        public DBBlobModel BlobModel { get; set; }
+        private DBBlobModel _blobModel;
+
+        /// <summary>
+        /// Assigning another blob that holds data reads it (ReadFromBlobData): callers build a part
+        /// from a stored row with { BlobModel = blob } and read its values at once.
+        /// </summary>
+        public DBBlobModel BlobModel
+        {
+            get => _blobModel;
+            set
+            {
+                if (_blobModel == value) return;
+                _blobModel = value;
+                if (value?.Data != null) ReadFromBlobData();
+            }
+        }
 
         public IBlobRepository Repo { get; set; }
 
@@ -79,7 +94,6 @@ namespace DatabaseClasses
             if (blob == null)
                 return false;
             BlobModel = blob;
-            ReadFromBlobData();
             return true;
         }
 

@@ -45,6 +45,40 @@ namespace System.Windows.Threading
             return new DispatcherOperation();
         }
 
+        /// <summary>
+        /// Runs the callback on the dispatcher's thread and returns when it has run: at once on that
+        /// thread, else first of all queued work (WPF's Send priority). What it throws is thrown here.
+        /// </summary>
+        public void Invoke(Action callback)
+        {
+            if (CheckAccess())
+            {
+                callback();
+                return;
+            }
+            ExceptionDispatchInfo thrown = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Enqueue(DispatcherPriority.Send, () =>
+                {
+                    try
+                    {
+                        callback();
+                    }
+                    catch (Exception e)
+                    {
+                        thrown = ExceptionDispatchInfo.Capture(e);
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                });
+                done.Wait();
+            }
+            thrown?.Throw();
+        }
+
         internal void Enqueue(DispatcherPriority priority, Action work)
         {
             lock (_queues)

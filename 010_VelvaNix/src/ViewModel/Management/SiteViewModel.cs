@@ -90,9 +90,10 @@ namespace VelvaNix.ViewModel.Management
 
             SelectedSite.SaveToRepo();
             // This assignment runs OnSelectedSiteChanged for the new instance. The line after it
-            // then makes Address the final mode.
+            // then makes Address the final mode and ends the new-number check, as saving a
+            // customer does.
             SelectedSite = new SiteModel(RepositoryAccess.Repo, SelectedSite); // creates a new one with same customer
-            ViewModus = AddressEditViewModus.Address;
+            ReturnToAddressView();
 
             // Subscribers receive the new instance, not the one that was just saved.
             MessengerInstance.Send<SiteModel>(SelectedSite, MessageToken);

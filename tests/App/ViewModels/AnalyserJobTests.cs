@@ -1,0 +1,174 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using Analyser;
+using BTCommandCommunication;
+using CommandCommunication.Interface;
+using ClientModels.Models;
+using DadexModels.Model;
+using DadexModels.Model.Commands;
+using GalaSoft.MvvmLight.Messaging;
+using InTheHand.Net;
+using InTheHand.Net.Bluetooth;
+using VelvaNix.Message;
+using VelvaNix.Model;
+using VelvaNix.ViewModel;
+using Xunit;
+using WinForms = System.Windows.Forms;
+
+namespace VelvaNix.Tests.App.ViewModels
+{
+    /// <summary>
+    /// The data storage jobs with an analyser (J8 download, J9 delete, J10 sites to the analyser)
+    /// through the view models the pages bind (ViewModelLocator's DeviceList, DataExchange,
+    /// DeleteOnDevice, SiteToInstrumentList), with the analyser stand-in in Bluetooth range. The
+    /// "Data storage" page is offered only with a licence or a running trial
+    /// (LicenseLimitationModel.IsDatastorageActive); the tests begin behind that check, on its page.
+    /// </summary>
+    public class AnalyserJobTests
+    {
+        [Fact]
+        public Task Measurement_is_downloaded_from_the_analyser_into_the_database() =>
+            WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Measurement_is_downloaded_from_the_analyser_into_the_database));
+
+        [Fact]
+        public Task Selected_site_is_sent_to_the_analyser() =>
+            WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Selected_site_is_sent_to_the_analyser));
+
+        [Fact]
+        public Task Measurements_on_the_analyser_are_deleted() =>
+            WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Measurements_on_the_analyser_are_deleted));
+    }
+
+    internal sealed class AnalyserJobs : IDisposable
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
+
+        private readonly CultureInfo _culture = CultureInfo.CurrentCulture;
+        private readonly AnalyserStandIn _analyser = new AnalyserStandIn(IPAddress.Loopback, 0, StoredMeasurement.Serial);
+        private readonly string _name;
+        private readonly BluetoothAddress _address;
+        private readonly ViewModelLocator _locator;
+        private readonly BTDeviceCollection _bluetooth = new BTDeviceCollection(null, false);
+        private LiveMeasurementContainer _container;
+
+        public AnalyserJobs()
+        {
+            // App sets the chosen or the system's language at start.
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-GB");
+            _name = "Analyser " + _analyser.EndPoint.Port;
+            _address = DevicesInRange.Add(_name, _analyser.EndPoint);
+            _ = AppDatabase.Repo;
+            _locator = new ViewModelLocator();
+        }
+
+        public void Dispose()
+        {
+            _container?.Device.Disconnect();
+            _bluetooth.Dispose();
+            DevicesInRange.Remove(_address);
+            _analyser.Dispose();
+            CultureInfo.CurrentCulture = _culture;
+        }
+
+        private static async Task Until(Func<bool> done)
+        {
+            var end = DateTime.Now + Wait;
+            while (!done())
+            {
+                if (DateTime.Now > end) throw new TimeoutException();
+                await Task.Delay(20);
+            }
+        }
+
+        /// <summary>
+        /// What the device list (DeviceListViewModel, J2) does when the analyser is clicked: it
+        /// wraps the found device in a LiveMeasurementContainer, connects it and sends it to the
+        /// pages' view models. The device list itself cannot be made here: its USB search
+        /// (005 HIDDeviceFinder) watches WMI (System.Management), which only Windows has.
+        /// </summary>
+        private async Task Connect()
+        {
+            var found = new TaskCompletionSource<IMRUDeviceModel>(TaskCreationOptions.RunContinuationsAsynchronously);
+            _bluetooth.Devices.CollectionChanged += (sender, e) =>
+            {
+                var device = e.NewItems?.Cast<IMRUDeviceModel>().FirstOrDefault(d => d.Name == _name);
+                if (device != null) found.TrySetResult(device);
+            };
+            _bluetooth.ScanDevices();
+            var container = new LiveMeasurementContainer(AppDatabase.Repo, await found.Task.WaitAsync(Wait));
+            var connected = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            _ = container.Connect(c => connected.TrySetResult(), e => connected.TrySetException(e));
+            await connected.Task.WaitAsync(Wait);
+            _container = container;
+            Messenger.Default.Send(container);
+            Messenger.Default.Send(container.Device);
+            Assert.Same(container, _locator.DataExchange.Container);
+        }
+
+        public async Task Measurement_is_downloaded_from_the_analyser_into_the_database()
+        {
+            await Connect();
+            // A site the program sent to the analyser earlier, and a measurement made there for it.
+            var transfer = new TransferSiteCommand(AppDatabase.Repo) { Site = new SiteModel { SiteNo = "4711", SiteName = "Boiler house" } };
+            var transferred = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            transfer.SiteTransfered += _ => transferred.TrySetResult();
+            transfer.SendCommand += _container.Connector.OnSendCommand;
+            transfer.SendCommandInvoke();
+            await transferred.Task.WaitAsync(Wait);
+            var date = new DateTime(2023, 5, 17, 8, 0, 0).AddSeconds(Random.Shared.Next(86400));
+            _analyser.AddMeasurement(date, StoredMeasurement.Info, _analyser.Sites[0].Ref, StoredMeasurement.Data());
+            var exchange = _locator.DataExchange;
+
+            exchange.CountOfSitesCommand.Execute(null);
+            await Until(() => !exchange.IsReceiving && exchange.Items.Count == 1 && exchange.Items[0].Items.Count == 1);
+            exchange.ImportSelectedCommand.Execute(null);
+            await Until(() => exchange.Items.Count == 0);
+
+            var stored = AppDatabase.Repo.GetBlobsWithTypID(1).Single(b => new DadexDate(AppDatabase.Repo) { BlobModel = b }.Date == date);
+            var measurement = await StoredMeasurement.Load(stored.ID);
+            Assert.Equal("Flue gas", measurement.MeasureControl.MeasureProgramName);
+            Assert.Equal(new[] { 3.5, 42 }, measurement.AllValues.Select(v => v.GetValueList.Last().Value));
+        }
+
+        public async Task Selected_site_is_sent_to_the_analyser()
+        {
+            var site = new SiteModel(AppDatabase.Repo) { SiteNo = "S" + Guid.NewGuid().ToString("N")[..8], SiteName = "Boiler house" };
+            site.SaveToRepo();
+            try
+            {
+                // Ticked in the page's site list (saved at once).
+                site.Selected = true;
+                await Connect();
+                var sites = _locator.SiteToInstrumentList;
+                Assert.Contains(sites.Sites, s => s.ID == site.ID);
+
+                // "Delete the sites on the analyser first?" No.
+                WinForms.MessageBox.Answers.Enqueue(WinForms.DialogResult.No);
+                sites.SendToInstrumentCommand.Execute(null);
+                await Until(() => !sites.IsSending);
+
+                Assert.Equal("Boiler house", _analyser.Sites.Single().Name);
+                Assert.False(AppDatabase.Repo.GetObjectWithID<SiteModel>(site.ID).Selected);
+            }
+            finally
+            {
+                site.DeleteFromRepo();
+            }
+        }
+
+        public async Task Measurements_on_the_analyser_are_deleted()
+        {
+            await Connect();
+            _analyser.AddMeasurement(new DateTime(2024, 3, 1), StoredMeasurement.Info, 0, StoredMeasurement.Data());
+            // The download ends by offering to delete on the analyser: MainWindow opens the delete
+            // window on this message, which the delete view model takes the analyser from.
+            Messenger.Default.Send(new StartDeleteOnDeviceMessage { Container = _container });
+
+            _locator.DeleteOnDevice.DeleteMeasurementsCommand.Execute(null);
+            await Until(() => _analyser.CountOfMeasurements == 0);
+        }
+    }
+}
