@@ -10,4 +10,7 @@ public enum ErrorType
     ERR_OVERFLOW,
 
     ERR_NOT_VALID,
+
+    [System.Xml.Serialization.XmlEnumAttribute("2")]
+    Item2,
 }

@@ -122,4 +122,102 @@ public enum ItemsChoiceType
     T_Dew_44B,
 
     T_Flue_44B,
+
+    BoilerWaterTemperature,
+
+    CO,
+
+    CO1,
+
+    CO21,
+
+    CO22,
+
+    COAirFree0,
+
+    CONoEqValue,
+
+    COSValue,
+
+    COSmvf,
+
+    ChimneyLossGross,
+
+    ChimneyLossGross1,
+
+    ChimneyLossNet,
+
+    ChimneyLossNet1,
+
+    Derivate,
+
+    Draft,
+
+    Draft1,
+
+    Draft2,
+
+    EfficiencyGross,
+
+    EfficiencyGross1,
+
+    EfficiencyNet,
+
+    EfficiencyNet1,
+
+    ExcessAirRatio,
+
+    ExcessAirRatio1,
+
+    FlueGasLossGross,
+
+    FlueGasLossGross1,
+
+    FlueGasLossNet,
+
+    FlueGasLossNet1,
+
+    FlueTemperatureGross,
+
+    FlueTemperatureGross1,
+
+    FlueTemperatureGross2,
+
+    FlueTemperatureNet,
+
+    FlueTemperatureNet1,
+
+    FlueTemperatureNet2,
+
+    InstrumentID,
+
+    NO,
+
+    O21,
+
+    O2Diff,
+
+    O2Ref1,
+
+    Pressure,
+
+    ROAfterDraft,
+
+    ROAfterDraft1,
+
+    ROAfterDraft2,
+
+    SO2,
+
+    SO21,
+
+    Soot,
+
+    Soot1,
+
+    SootNo1,
+
+    SootNo2,
+
+    SootNo3,
 }

@@ -18,4 +18,10 @@ public enum ItemsChoiceType2
     Time,
 
     Values,
+
+    InstrumentID,
+
+    O2,
+
+    Pressure,
 }

@@ -10,4 +10,6 @@ public enum TransmissionStateType
     STATE_PENDING,
 
     STATE_ERROR,
+
+    COMPLETE,
 }

@@ -46,4 +46,48 @@ public enum UnitType
     UNIT_METER,
 
     UNIT_W_M2_K,
+
+    Universal,
+
+    Unita,
+
+    PressioneAssoluta,
+
+    MilliAmpere,
+
+    OraMinutiSecondi,
+
+    Secondi,
+
+    Millisecondi,
+
+    PuntoVirgola,
+
+    VirgolaPunto,
+
+    Valore,
+
+    GradiPlato,
+
+    GG_MM_AA,
+
+    Minuti,
+
+    Libero,
+
+    MillimetriColonnaAcqua,
+
+    Universale,
+
+    TemperaturaDifferenziale,
+
+    Adimensioni,
+
+    NM3,
+
+    TempoRelativo,
+
+    C,
+
+    nounit,
 }

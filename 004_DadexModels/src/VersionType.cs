@@ -19,4 +19,7 @@ public enum VersionType
 
     [System.Xml.Serialization.XmlEnumAttribute("3.00")]
     Item300,
+
+    [System.Xml.Serialization.XmlEnumAttribute("4")]
+    Item4,
 }

@@ -12,7 +12,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using static SELROVIA.DADEx.Types;
+using SELROVIA.DADEx.Types;
+using SELROVIA.ClientModels.Model.CustomerMeasurementInfo;
+using Protocol;
 using FormatHelper = Tools.Helper.FormatHelper;
 
 namespace VelvaNix.Helper
@@ -83,7 +85,7 @@ namespace VelvaNix.Helper
                             if (instrumentToPc.Instrument == null) instrumentToPc.Instrument = GetInstrumentType(GetDataExchangeMeasurement(item).DeviceInfo.DeviceInfo);
                             if (fireplace == null)
                             {
-                                fireplace = AddFirePlace(GetDataExchangeMeasurement(item).MessInfo.Fuel.CymemexLabel);
+                                fireplace = AddFirePlace((FuelIdType)Enum.Parse(typeof(FuelIdType), GetDataExchangeMeasurement(item).MessInfo.Fuel.CymemexLabel));
                                 fireplace.FireplaceNumber = siteHelper.FireplaceNumber;
                                 fireplace.Address = GetAddress(site as DataExchangeSite);
                             }
@@ -162,7 +164,7 @@ namespace VelvaNix.Helper
                     }
                     else
                     {
-                        if (singleResult.Fireplace == null) singleResult.Fireplace = AddFirePlace((_measurmentViewModel as DataExchangeMeasurement).MessInfo.Fuel.CymemexLabel);
+                        if (singleResult.Fireplace == null) singleResult.Fireplace = AddFirePlace((FuelIdType)Enum.Parse(typeof(FuelIdType), (_measurmentViewModel as DataExchangeMeasurement).MessInfo.Fuel.CymemexLabel));
                     }
                     // Without concatenation each measurement becomes its own entry in the
                     // fireplace.

@@ -21,16 +21,12 @@ using SELROVIA.Modbus.Devices;
 using MqttCommunication.Devices;
 using GalaSoft.MvvmLight.Messaging;
 using CymemexAddExtrasViewModel = VelvaNix.ViewModel.Cymemex.Dadex.CymemexAddExtrasViewModel;
-#if CYMEMEX_RESULT_XML // needs Helper/CymemexItemsCreator.cs, which is out of the build (see README)
 using CymemexExtrasLiveViewModel = VelvaNix.ViewModel.Cymemex.Dadex.CymemexExtrasLiveViewModel;
-#endif
 using CymemexLiveGeneralViewModel = VelvaNix.ViewModel.Cymemex.Dadex.LiveGeneralViewModel;
 using CymemexLiveMeasurementViewModel = VelvaNix.ViewModel.Cymemex.Dadex.LiveMeasurementViewModel;
 using CymemexCustomerListViewModel = VelvaNix.ViewModel.Cymemex.Management.CustomerListViewModel;
 using CymemexSelectSiteViewModel = VelvaNix.ViewModel.Cymemex.Management.SelectSiteViewModel;
-#if CYMEMEX_RESULT_XML // needs Helper/CymemexItemsCreator.cs, which is out of the build (see README)
 using CymemexSelectedSiteViewModel = VelvaNix.ViewModel.Cymemex.Management.SelectedSiteViewModel;
-#endif
 
 namespace VelvaNix.ViewModel
 {
@@ -386,13 +382,11 @@ namespace VelvaNix.ViewModel
             get { return SimpleIoc.Default.GetInstance<CymemexCustomerListViewModel>(SiteToInstrumentToken); }
         }
 
-#if CYMEMEX_RESULT_XML // needs Helper/CymemexItemsCreator.cs, which is out of the build (see README)
         public CymemexSelectedSiteViewModel CymemexSiteToInstrumentList
         {
             get { return SimpleIoc.Default.GetInstance<CymemexSelectedSiteViewModel>(SiteToInstrumentToken); }
         }
 
-#endif
         public CymemexSelectSiteViewModel CymemexSiteToInstrument
         {
             get { return SimpleIoc.Default.GetInstance<CymemexSelectSiteViewModel>(SiteToInstrumentToken); }
@@ -408,13 +402,11 @@ namespace VelvaNix.ViewModel
             get { return SimpleIoc.Default.GetInstance<CymemexLiveMeasurementViewModel>(); }
         }
 
-#if CYMEMEX_RESULT_XML // needs Helper/CymemexItemsCreator.cs, which is out of the build (see README)
         public CymemexExtrasLiveViewModel CymemexExtras
         {
             get { return SimpleIoc.Default.GetInstance<CymemexExtrasLiveViewModel>(); }
         }
 
-#endif
         /// <summary>
         /// Registered only in the static constructor's single-start branch; in other modes this
         /// throws.
@@ -630,7 +622,6 @@ namespace VelvaNix.ViewModel
             get { return SimpleIoc.Default.GetInstance<DataExchangeGeneralViewModel>(); }
         }
 
-#if CYMEMEX_RESULT_XML // needs Helper/CymemexItemsCreator.cs, which is out of the build (see README)
         /// <summary>
         /// Resolves the Cymemex subtype, which only the Register...Views methods register, so reading
         /// this earlier throws. It is returned through the base type, so the Cymemex class must remain
@@ -641,7 +632,6 @@ namespace VelvaNix.ViewModel
             get { return SimpleIoc.Default.GetInstance<CymemexDataExchangeFromDeviceViewModel>(); }
         }
 
-#endif
         public DataExchangeToDeviceViewModel CymemexDataExchangeToDevice
         {
             get { return SimpleIoc.Default.GetInstance<CymemexDataExchangeToDeviceViewModel>(); }
@@ -715,9 +705,7 @@ namespace VelvaNix.ViewModel
         {
             // With CymemexHelper.IsValid true, both are built during registration; otherwise on first
             // read.
-#if CYMEMEX_RESULT_XML // needs Helper/CymemexItemsCreator.cs, which is out of the build (see README)
             SimpleIoc.Default.Register<CymemexDataExchangeFromDeviceViewModel>(CymemexHelper.IsValid);
-#endif
             SimpleIoc.Default.Register<CymemexDataExchangeToDeviceViewModel>(CymemexHelper.IsValid);
             SimpleIoc.Default.Register<CymemexDataExchangeGeneralViewModel>();
             // SimpleIoc throws when a second factory is registered for the same type and key. Only
@@ -726,23 +714,17 @@ namespace VelvaNix.ViewModel
             // calls above return without error when repeated.
             SimpleIoc.Default.Register(GetCymemexSiteToInstrumentCustomerListViewModel, SiteToInstrumentToken);
             SimpleIoc.Default.Register(GetCymemexSiteToInstrumentViewModel, SiteToInstrumentToken);
-#if CYMEMEX_RESULT_XML // needs Helper/CymemexItemsCreator.cs, which is out of the build (see README)
             SimpleIoc.Default.Register(GetCymemexSiteToInstrumentListViewModel, SiteToInstrumentToken, true);
-#endif
         }
 
         internal static void RegisterInstrumentToPcViews()
         {
-#if CYMEMEX_RESULT_XML // needs Helper/CymemexItemsCreator.cs, which is out of the build (see README)
             SimpleIoc.Default.Register<CymemexDataExchangeFromDeviceViewModel>(CymemexHelper.IsValid);
-#endif
             SimpleIoc.Default.Register<CymemexDataExchangeToDeviceViewModel>(CymemexHelper.IsValid);
             SimpleIoc.Default.Register<CymemexDataExchangeGeneralViewModel>();
             SimpleIoc.Default.Register(GetCymemexSiteToInstrumentCustomerListViewModel, SiteToInstrumentToken);
             SimpleIoc.Default.Register(GetCymemexSiteToInstrumentViewModel, SiteToInstrumentToken);
-#if CYMEMEX_RESULT_XML // needs Helper/CymemexItemsCreator.cs, which is out of the build (see README)
             SimpleIoc.Default.Register(GetCymemexSiteToInstrumentListViewModel, SiteToInstrumentToken, true);
-#endif
         }
 
         internal static void RegisterSingleStartViews()
@@ -752,10 +734,8 @@ namespace VelvaNix.ViewModel
             // and throws.
             SimpleIoc.Default.Register<CymemexLiveGeneralViewModel>();
             SimpleIoc.Default.Register<CymemexLiveMeasurementViewModel>();
-#if CYMEMEX_RESULT_XML // needs Helper/CymemexItemsCreator.cs, which is out of the build (see README)
             // Built immediately only when CymemexHelper.IsValid is true.
             SimpleIoc.Default.Register<CymemexExtrasLiveViewModel>(CymemexHelper.IsValid);
-#endif
             RegisterPcToInstrumentViews();
         }
 
@@ -839,13 +819,11 @@ namespace VelvaNix.ViewModel
             return new CymemexSelectSiteViewModel(SiteToInstrumentToken);
         }
 
-#if CYMEMEX_RESULT_XML // needs Helper/CymemexItemsCreator.cs, which is out of the build (see README)
         private static CymemexSelectedSiteViewModel GetCymemexSiteToInstrumentListViewModel()
         {
             return new CymemexSelectedSiteViewModel(SiteToInstrumentToken);
         }
 
-#endif
         private static SiteInfoViewModel GetSiteInfoView()
         {
             return new SiteInfoViewModel(ManagmentToken);

@@ -36,6 +36,11 @@ namespace DadexModels.Model
         /// A start was sent; logging begins when the device reports its program.
         /// </summary>
         [Display("Starting...")]
-        Measuring
+        Measuring,
+
+        /// <summary>
+        /// The Cymemex exchange has saved the measurements read from the device (token "CYMEMEX_EXTRAS").
+        /// </summary>
+        SaveDone
     }
 }

@@ -124,7 +124,7 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
                 yield return new CymemexTodoControl(GetControl(requiredMeasurementNr));
         }
 
-        private Xml2CSharp.ControlsControl GetControl(int number)
+        private ControlsControl GetControl(int number)
         {
             // Prefers the device's own control definition; otherwise it falls back to the resource
             // definition and marks it unavailable.
@@ -181,7 +181,7 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
             return resources;
         }
 
-        private void OnControlsChanged(SELROVIA.DADEx.CommandCommunication.ControlsCommunication.Controls controls)
+        private void OnControlsChanged(Controls controls)
         {
             List<CymemexBaseControl> ctls = new List<CymemexBaseControl>(GetTodoMeasurements());
             ctls.AddRange(GetCymemexSavedMeasurements());
@@ -250,7 +250,7 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
 
                     // With no required measurements, the newest entry is selected, which through
                     // the setter marks it done.
-                    if (CymemexEncoding.SingleStart.RequiredMeasurements == RequiredMeasurementsType.None)
+                    if (CymemexEncoding.SingleStart.RequiredMeasurements == 0)
                         SelectedMeasurement = RequiredMeasurements.OrderBy(meas => meas.Date).LastOrDefault();
                 }
             }

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Messaging;
 using SELROVIA.DADEx.Types;
-using SELROVIA.SELROVIACodes;
 using VelvaNix.Database;
 using System;
 using System.Collections.Generic;
@@ -9,25 +8,16 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 using ClientModels.Models.Measurement;
 using DadexModels.Model.Commands;
-using DadexModels.Model.CombustionsModels;
-using DadexModels.Model.Measurements;
 using DatabaseClasses;
 using VelvaNix.Helper;
 using VelvaNix.Message;
 using VelvaNix.Model;
-using VelvaNix.Overlay;
 using GalaSoft.MvvmLight.Threading;
 using CommandCommunication.Interface;
-using Common;
 using DadexModels.Model;
 using VelvaNix.Interface;
 using VelvaNix.Properties;
 using VelvaNix.ViewModel.DataExchange;
-using VelvaNix.ViewModel.ProceedMeasurement;
-using VelvaNix.ViewModel.SetValuesToGeneral;
-using VelvaNix.ViewModel.SimpleMessageOverlay;
-using VelvaNix.ViewModel.Cymemex.Management.PdfMaker;
-using FuelList = System.Collections.Generic.List<SELROVIA.DADEx.Types.SavedFuelList>;
 
 namespace VelvaNix.ViewModel.Cymemex.Exchange
 {
@@ -127,12 +117,12 @@ namespace VelvaNix.ViewModel.Cymemex.Exchange
                 {
                     foreach (var item in Items.ToList())
                     {
-                        item.SaveToCymemexDB();
+                        foreach (var measurement in item.Items.OfType<DataExchangeMeasurement>()) measurement.SaveToCymemexDB();
                     }
                 });
 
                 CymemexHelper.Instance.MultiMeasurementFinished();
-                MessengerInstance.Send(Status.ResultModel_LoadedMeasurementsFromDevice, "CYMEMEX_EXTRAS");
+                MessengerInstance.Send(DadexModels.Model.Status.SaveDone, "CYMEMEX_EXTRAS");
             }
             else
             {

@@ -1,4 +1,3 @@
-using VelvaNix.Model.FileManagement;
 using VelvaNix.ViewModel.Management;
 using System;
 using System.Collections.Generic;
@@ -15,8 +14,6 @@ using VelvaNix.Message;
 using System.Windows.Forms;
 using GalaSoft.MvvmLight.Command;
 using VelvaNix.Model;
-using VelvaNix.ViewModel.PrintResults;
-using VelvaNix.ViewModel.Cymemex.Management.PdfMaker;
 
 namespace VelvaNix.ViewModel.Cymemex.Management
 {
@@ -76,7 +73,7 @@ namespace VelvaNix.ViewModel.Cymemex.Management
             else
             {
                 var result = MessageBox.Show(Properties.Resources.DeleteMeasurementsOnDevice,
-                    AppResources.MessageHeader, MessageBoxButtons.YesNoCancel,
+                    "VelvaNix", MessageBoxButtons.YesNoCancel,
                     MessageBoxIcon.Exclamation);
                 switch (result)
                 {

@@ -18,8 +18,11 @@ namespace SELROVIA.ClientModels.Model.CustomerMeasurementInfo {
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute("Date", typeof(System.DateTime), DataType="date")]
         [System.Xml.Serialization.XmlElementAttribute("Duration", typeof(string), DataType="nonNegativeInteger")]
+        [System.Xml.Serialization.XmlElementAttribute("InstrumentID", typeof(string))]
         [System.Xml.Serialization.XmlElementAttribute("InstrumentId", typeof(string))]
         [System.Xml.Serialization.XmlElementAttribute("Limit", typeof(float))]
+        [System.Xml.Serialization.XmlElementAttribute("O2", typeof(string))]
+        [System.Xml.Serialization.XmlElementAttribute("Pressure", typeof(string))]
         [System.Xml.Serialization.XmlElementAttribute("Result", typeof(ResultType))]
         [System.Xml.Serialization.XmlElementAttribute("Time", typeof(System.DateTime), DataType="time")]
         [System.Xml.Serialization.XmlElementAttribute("Values", typeof(string))]
