@@ -348,7 +348,7 @@ namespace SELROVIA.License.Manager.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to the service mail address.
+        ///   Looks up a localized string similar to service@example.com.
         /// </summary>
         public static string ServiceMailAdresse {
             get {

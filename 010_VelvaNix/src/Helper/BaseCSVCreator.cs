@@ -255,7 +255,7 @@ namespace VelvaNix.Helper
         {
             if (_combineDateAndTimeField)
             {
-                _lineList.Add(date.ToLongDateString());
+                _lineList.Add(date.Round(TimeSpan.FromSeconds(1)).ToString("G"));
             }
             else
             {

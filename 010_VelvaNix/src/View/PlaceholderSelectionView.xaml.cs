@@ -1,5 +1,7 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
+using DadexModels.XmlResources;
 
 
 namespace VelvaNix.View
@@ -21,5 +23,16 @@ namespace VelvaNix.View
 
 
         #endregion
+
+        /// <summary>
+        /// Double-click, Insert and Insert (Enter): nothing here reaches Word, so the chosen
+        /// placeholder goes to the clipboard (with a line break for Insert (Enter)), to be pasted
+        /// into the template.
+        /// </summary>
+        private void Insert(object sender, RoutedEventArgs e)
+        {
+            if (placeholderList.SelectedItem is PlaceholderItem item)
+                Clipboard.SetText(sender == menuInsertENTER ? item.Placeholder + Environment.NewLine : item.Placeholder);
+        }
     }
 }

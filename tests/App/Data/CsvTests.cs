@@ -103,6 +103,15 @@ namespace VelvaNix.Tests.App.Data
             Assert.StartsWith($"S{tag}", lines[1]);
             Assert.EndsWith("42", lines[1]);
 
+            // Date and time combined (J19): one field, the time to the second, the columns as in the header.
+            Messenger.Default.Send<BaseCSVCreator>(new DadexCSVCreator(measurement));
+            SaveFileDialog.Answers.Enqueue(export);
+            _locator.CSVExport.CombineDateAndTimeField = true;
+            await UntilClosed(() => _locator.CSVExport.OkCommand.Execute(null));
+            var fields = File.ReadAllLines(export).Select(l => l.Split(Tools.Helper.FormatHelper.GetCommaSeparator())).ToArray();
+            Assert.Equal(fields[0].Length, fields[1].Length);
+            Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9).ToString("G"), fields[1][2]);
+
             measurement.MeasurementDate.DeleteSiteReference();
             measurement.MeasurementDate.DeleteFromRepo(false, true);
             site.DeleteFromRepo();

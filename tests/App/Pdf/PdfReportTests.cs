@@ -8,6 +8,7 @@ using DocumentFormat.OpenXml.Packaging;
 using UglyToad.PdfPig;
 using VelvaNix.Docx2PDF;
 using VelvaNix.Service.Pdf.Creator;
+using VelvaNix.ViewModel;
 using Xunit;
 using W = DocumentFormat.OpenXml.Wordprocessing;
 
@@ -34,6 +35,10 @@ namespace VelvaNix.Tests.App.Pdf
         [Fact]
         public Task Word_template_is_filled_and_written_as_pdf() =>
             WpfHost.Run(typeof(PdfReports), nameof(PdfReports.Word_template_is_filled_and_written_as_pdf));
+
+        [Fact]
+        public Task Placeholder_help_lists_what_the_combustion_report_fills() =>
+            WpfHost.Run(typeof(PdfReports), nameof(PdfReports.Placeholder_help_lists_what_the_combustion_report_fills));
     }
 
     internal sealed class PdfReports : IDisposable
@@ -132,6 +137,16 @@ namespace VelvaNix.Tests.App.Pdf
             // is none here (its error is shown in a message box).
             var file = Directory.GetFiles(PDFHelpers.PathPdfProtocols, "Report_*.pdf").Single();
             Assert.Equal("Customer: Acme Heating Site: Boiler house Fuel: Natural gas, O2 3.5 %", Text(file));
+        }
+
+        public async Task Placeholder_help_lists_what_the_combustion_report_fills()
+        {
+            // The help beside the opened template (J18), filtered by its text box to the combustion
+            // report's template folder, against the keys the report sets (each once).
+            var filled = new PDFCOMBUSTION(await StoredMeasurement.Load(_measurement), "Report.docx", false).ReplacePlaceholder.Select(p => p.Key).Distinct();
+            var help = new ViewModelLocator().PlaceholderSelection;
+            help.FilterText = "verbrennung";
+            Assert.Equal(filled, help.PlaceholderItems.Select(p => p.Placeholder));
         }
     }
 }

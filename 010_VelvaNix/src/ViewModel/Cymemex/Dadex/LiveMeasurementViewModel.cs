@@ -57,7 +57,7 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
             // extras first latched to.
             if (((MeasurementDateContainer)Container).MeasureControl.SelectedMeasureId != 2 && _attachExtras.IsAttached(((MeasurementDateContainer)Container).MeasureControl.SelectedMeasureId))
             {
-                DispatcherHelper.CheckBeginInvokeOnUI(() => MessengerInstance.Send(Container, ViewModelLocator.ConfirmMeasurementToken)); 
+                DispatcherHelper.CheckBeginInvokeOnUI(() => MessengerInstance.Send<CommandCommunication.Interface.IMeasurementContainer>(Container, ViewModelLocator.ConfirmMeasurementToken)); 
             }
         }
         
