@@ -288,7 +288,7 @@ namespace VelvaNix.Database
         {
             lock (_locker)
             {
-                return _database.Table<T>().Where(x => x.TypeId == typID && ref2s.Any(ref2 => ref2 == x.RefId2));
+                return _database.Table<T>().Where(x => x.TypeId == typID && ref2s.Contains(x.RefId2));
             }
         }
 

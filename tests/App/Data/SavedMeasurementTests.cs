@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using ClientModels.Interfaces;
 using ClientModels.Models;
 using ClientModels.Models.Measurement;
+using DatabaseClasses;
 using Microsoft.Win32;
 using VelvaNix.Database;
 using VelvaNix.Helper;
@@ -54,6 +55,8 @@ namespace VelvaNix.Tests.App.Data
 
             var listed = Assert.Single(ListFor(site));
             Assert.Equal((id, date), (listed.MeasurementDate.BlobModel.ID, listed.MeasurementDate.Date));
+            // Its site reference keeps it out of "Not assigned protocols" (MeasurementWrapper.LoadMeasurementsNotAssigned).
+            Assert.Equal(site.ID, repo.GetTableRefWithTypIDAndRef2s(TableReferenceModel.TYPE_SITEMEAS, new[] { id }, true).Single().RefId1);
 
             // Loaded with its values; the statistics follow the loaded values.
             var statistics = new StatisticsViewModel();

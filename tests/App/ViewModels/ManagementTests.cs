@@ -23,7 +23,10 @@ namespace VelvaNix.Tests.App.ViewModels
         public Task Customer_is_added_edited_and_deleted() => WpfHost.Run(typeof(Management), nameof(Management.Customer_is_added_edited_and_deleted));
 
         [Fact]
-        public Task Site_of_a_customer_is_added_edited_and_deleted() => WpfHost.Run(typeof(Management), nameof(Management.Site_of_a_customer_is_added_edited_and_deleted));
+        public Task New_customer_is_refused_at_the_limit_while_a_search_is_active() => WpfHost.Run(typeof(Management), nameof(Management.New_customer_is_refused_at_the_limit_while_a_search_is_active));
+
+        [Fact]
+        public Task Site_of_a_customer_is_added_searched_edited_and_deleted() => WpfHost.Run(typeof(Management), nameof(Management.Site_of_a_customer_is_added_searched_edited_and_deleted));
 
         [Fact]
         public Task Site_is_selected_for_a_saved_measurement() => WpfHost.Run(typeof(Management), nameof(Management.Site_is_selected_for_a_saved_measurement));
@@ -81,7 +84,17 @@ namespace VelvaNix.Tests.App.ViewModels
             Assert.Null(customer.SelectedCustomer);
         }
 
-        public void Site_of_a_customer_is_added_edited_and_deleted()
+        public void New_customer_is_refused_at_the_limit_while_a_search_is_active()
+        {
+            // Without a licence 15 customers may be stored (LicenseLimitationModel.MaxCountCustomers); the search shows none.
+            while (AppDatabase.Repo.GetAllObjects<CustomerModel>(true).Count() < 15) NewCustomer();
+            var list = _locator.CustomerList;
+            list.SearchText = "no such customer";
+            Assert.Empty(list.Customers);
+            Assert.False(list.NewCustomerCommand.CanExecute(null));
+        }
+
+        public void Site_of_a_customer_is_added_searched_edited_and_deleted()
         {
             var customer = NewCustomer();
             var sites = _locator.Sites;
@@ -96,6 +109,13 @@ namespace VelvaNix.Tests.App.ViewModels
             Assert.Equal(AddressEditViewModus.Address, sites.ViewModus);
             var saved = AppDatabase.Repo.GetAllSitesForCustomer<SiteModel>(customer.ID).Single();
             Assert.Equal((number, "Boiler house"), (saved.SiteNo, saved.SiteName));
+
+            // The list shows what the search finds (J12); Collection is WPF's ICollectionView, which .NET here lacks.
+            IEnumerable<SiteModel> Shown() => ((System.Collections.IEnumerable)typeof(SiteListViewModel).GetProperty("Collection").GetValue(_locator.SiteList)).Cast<SiteModel>();
+            _locator.SiteList.SearchText = "roof";
+            Assert.Empty(Shown());
+            _locator.SiteList.SearchText = "boiler";
+            Assert.Equal(saved.ID, Shown().Single().ID);
 
             sites.EditCommand.Execute(null);
             sites.SelectedSite.City = "Oldtown";

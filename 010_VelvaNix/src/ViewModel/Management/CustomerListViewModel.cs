@@ -166,7 +166,7 @@ namespace VelvaNix.ViewModel.Management
                                CustomerNo = RepositoryAccess.Repo.GetNextCustomerNr().ToString()
                            };
                            OnCustomerOrSiteNoChanged();
-                       },()=> Customers.Count < LicenseLimitationModel.MaxCountCustomers));
+                       },()=> RepositoryAccess.Repo.GetAllObjects<CustomerModel>(true).Count() < LicenseLimitationModel.MaxCountCustomers));
             }
         }
 

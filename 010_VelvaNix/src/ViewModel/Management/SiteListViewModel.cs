@@ -289,6 +289,7 @@ namespace VelvaNix.ViewModel.Management
                     {
                         Sites = new ObservableCollection<SiteModel>(_sitesOriginal);
                     }
+                    Collection = CollectionViewSource.GetDefaultView(Sites);
                 }
             }
         }
