@@ -66,7 +66,7 @@ namespace BTCommandCommunication.Classic
 
         public bool IsConnected => (_client?.Connected ?? false) && _networkStream != null;
 
-        public ConnectionType ConnectionType { get; }
+        public ConnectionType ConnectionType => ConnectionType.eBt;
 
         public string ConnectionDescription => ConnectionType.ToString();
 

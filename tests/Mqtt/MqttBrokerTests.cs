@@ -40,7 +40,7 @@ namespace VelvaNix.Tests.Mqtt
             _broker.Dispose();
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -33,7 +33,8 @@ namespace SELROVIA.Modbus.Models
     public List<string> DeviceList => new List<string>(new ModbusDeviceDescription().GetDeviceNames());
     private string _selectedDevice;
     /// <summary>
-    /// Picking a device fills in its port only while no port is set, so a port the user entered is
+    /// Picking a device names the connection after it (the live device looks its description up by
+    /// that name) and fills in its port only while no port is set, so a port the user entered is
     /// kept.
     /// </summary>
     public string SelectedDevice { get => _selectedDevice; set {
@@ -41,6 +42,7 @@ namespace SELROVIA.Modbus.Models
         {
           var modbusDeviceDescription = new ModbusDeviceDescription();
           var connection = ConnectionModel;
+          connection.Name = value;
           if (connection.Port == null)
           {
             var deviceId = modbusDeviceDescription.GetPortFromName(value);

@@ -75,7 +75,7 @@ namespace MqttCommunication.Devices
                     // events on this device.
                     ClientService.Connected = null;
                     ClientService.Disconnected = null;
-                    DeviceState = DeviceState.NotConnected;
+                    DeviceState = DeviceState.Disconnected;
                     await ClientService.Disconnect();
                     onError?.Invoke(new Exception(result.ReasonString));
                 }
@@ -90,7 +90,7 @@ namespace MqttCommunication.Devices
         }
 
         /// <summary>
-        /// Callers cannot await this method; DeviceState becomes NotConnected even when
+        /// Callers cannot await this method; DeviceState becomes Disconnected even when
         /// disconnecting throws.
         /// </summary>
         public async void Disconnect()
@@ -100,11 +100,11 @@ namespace MqttCommunication.Devices
                 ClientService.Connected = null;
                 ClientService.Disconnected = null;
                 await ClientService.Disconnect();
-                DeviceState = DeviceState.NotConnected;
+                DeviceState = DeviceState.Disconnected;
             }
             catch (Exception)
             {
-                DeviceState = DeviceState.NotConnected;
+                DeviceState = DeviceState.Disconnected;
             }
         }
 

@@ -272,8 +272,8 @@ namespace MqttCommunication.Devices
 
 				await Task.Delay(2000);
 
-				// A switch to Zero during the delay cancels the retry.
-				if (DeviceState == DeviceState.Zero)
+				// A switch to Zero or a Disconnect during the delay cancels the retry.
+				if (DeviceState == DeviceState.Zero || DeviceState == DeviceState.Disconnected)
 					return;
 
 				DeviceState = DeviceState.Reset;

@@ -39,7 +39,7 @@ namespace MqttCommunication.Models
             if (Status?.Count > 0)
             {
                 foreach (var stat in Status)
-                    stat.Set((int)value);
+                    stat.Set((int)(uint)value);
             }
 
             base.UpdateValue(value, requestTime, responseTime);
@@ -105,6 +105,6 @@ namespace MqttCommunication.Models
         /// With statuses given, one active flag name per line; otherwise eight hex digits.
         /// </summary>
         public override string GetFormatedValue(double value)
-            => Status?.Count > 0 ? string.Join("\n", Status.Where(stat => stat.Value > 0).Select(s => $"{s}")) : $"{(int)value:x8}";
+            => Status?.Count > 0 ? string.Join("\n", Status.Where(stat => stat.Value > 0).Select(s => $"{s}")) : $"{(uint)value:x8}";
     }
 }

@@ -46,6 +46,7 @@ namespace VelvaNix.Model
         {
             measurement.SelectionChanged += OnSelectionChanged;
             Items.Add(measurement);
+            OnSelectionChanged(measurement);
         }
 
         /// <summary>

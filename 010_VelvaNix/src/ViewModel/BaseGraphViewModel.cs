@@ -146,7 +146,8 @@ namespace VelvaNix.ViewModel
         }
         protected void ResetAndInvalidateModel(bool updateData = true)
         {
-            lock (Model?.SyncRoot)
+            if (Model is not { } model) return;
+            lock (model.SyncRoot)
             {
                 Model?.ResetAllAxes();
                 InvalidateModel(updateData);
@@ -154,7 +155,8 @@ namespace VelvaNix.ViewModel
         }
         protected void InvalidateModel(bool updateData = true)
         {
-            lock (Model?.SyncRoot)
+            if (Model is not { } model) return;
+            lock (model.SyncRoot)
             {
                 Model?.PlotView?.InvalidatePlot(updateData);
                 Model?.InvalidatePlot(updateData);
@@ -395,9 +397,9 @@ namespace VelvaNix.ViewModel
         }
         protected void ClearAxesAndSeries()
         {
-            if (Model is { })
+            if (Model is { } model)
             {
-                lock (Model?.SyncRoot)
+                lock (model.SyncRoot)
                 {
                     if (Model is { })
                     {
@@ -771,6 +773,7 @@ namespace VelvaNix.ViewModel
         {
             try
             {
+                if (Model is not { } model) return;
                 var modelPlusPlots = SelectedValueModels;
                 if (modelPlusPlots is { })
                 {
@@ -788,7 +791,7 @@ namespace VelvaNix.ViewModel
                         }
                         else
                         {
-                            var dateTimeAxis = Model.Axes.FirstOrDefault(item => item is OxyPlot.Axes.DateTimeAxis);
+                            var dateTimeAxis = model.Axes.FirstOrDefault(item => item is OxyPlot.Axes.DateTimeAxis);
                             if (dateTimeAxis is { })
                             {
                                 DateTime timeMax = DateTimeAxis.ToDateTime(dateTimeAxis.ActualMaximum);
@@ -802,7 +805,7 @@ namespace VelvaNix.ViewModel
                                     timeMax = DateTimeAxis.ToDateTime(dateTimeAxis.Maximum);
                                     timeMin = DateTimeAxis.ToDateTime(dateTimeAxis.Minimum);
                                 }
-                                lock (Model?.SyncRoot)
+                                lock (model.SyncRoot)
                                 {
                                     // Keeps points up to five minutes outside the visible window
                                     // so the line still runs in from and out to the pane edges.
@@ -1148,9 +1151,9 @@ namespace VelvaNix.ViewModel
             };
             axis.AxisChanged += OnDateAxisChanged;
 
-            if (Model is { })
+            if (Model is { } model)
             {
-                lock (Model?.SyncRoot)
+                lock (model.SyncRoot)
                 {
                     if (Model is { })
                     {
@@ -1431,9 +1434,10 @@ namespace VelvaNix.ViewModel
         /// </summary>
         private void SetAxis(LinearAxis defaultAxis, double axisTierDistance)
         {
-            lock (Model?.SyncRoot)
+            if (Model is not { } model) return;
+            lock (model.SyncRoot)
             {
-                foreach (Axis axis in Model.Axes)
+                foreach (Axis axis in model.Axes)
                 {
                     if (axis is OxyPlot.Axes.DateTimeAxis)
                         continue;

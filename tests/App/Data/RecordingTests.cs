@@ -21,6 +21,7 @@ using SELROVIA.Modbus.Devices;
 using SELROVIA.Modbus.Models;
 using VelvaNix.Helper;
 using VelvaNix.Service;
+using VelvaNix.Tests.Mqtt;
 using Xunit;
 using LoggerStandIn = ModbusDevice.ModbusTcpDeviceStandIn;
 
@@ -32,6 +33,7 @@ namespace VelvaNix.Tests.App.Data
     /// come from their stored connections through ModbusService/MqttService, log while the user's
     /// start/stop is on, and the recording is read back as the measurement list makes it
     /// (SavedModbusDevice, SavedMqttDevice). Device description: ModbusLogger.json (device type 1).
+    /// An MQTT device whose broker cannot be reached stops trying again once disconnected.
     /// </summary>
     [Collection("Device descriptions")] // shares the description folder with tests/Modbus and tests/Mqtt
     public class RecordingTests
@@ -43,6 +45,10 @@ namespace VelvaNix.Tests.App.Data
         [Fact]
         public Task Mqtt_device_records_its_register_messages_and_is_read_back() =>
             WpfHost.Run(typeof(Recording), nameof(Recording.Mqtt_device_records_its_register_messages_and_is_read_back));
+
+        [Fact]
+        public Task Mqtt_device_without_its_broker_stops_retrying_once_disconnected() =>
+            WpfHost.Run(typeof(Recording), nameof(Recording.Mqtt_device_without_its_broker_stops_retrying_once_disconnected));
     }
 
     internal sealed class Recording
@@ -145,14 +151,14 @@ namespace VelvaNix.Tests.App.Data
                 await sender.Publish(new MqttPublishItem { Topic = "selrovia/logger", Payload = payload });
                 await Until(() => Volatile.Read(ref received) > before);
             }
-            await Publish("{\"D\":\"13/12/2026 14:05:09\",\"R\":6,\"data\":[1,305419896]}");
+            await Publish("{\"D\":\"13/12/2026 14:05:09\",\"R\":6,\"data\":[1,3405643777]}");
             await Publish("{\"D\":\"13/12/2026 14:05:10\",\"R\":0,\"data\":[1013.25,0,21.5]}");
             Assert.Equal("Modbus logger", device.Name);
             var live = device.LiveValues.ToDictionary(value => value.StartAddress);
             Assert.Equal(new[] { 0, 2, 7 }, live.Keys.OrderBy(address => address));
             var pressure = Assert.IsType<FloatMqttValue>(live[0]);
             Assert.Equal(("Pressure", "hPa", 1013.25), (pressure.Name, pressure.Unit, pressure.ValueList.Single().Value));
-            Assert.Equal("12345678", Assert.IsType<Hex32MqttValue>(live[7]).FormatedValue);
+            Assert.Equal("cafe0001", Assert.IsType<Hex32MqttValue>(live[7]).FormatedValue);
             await Until(() => device.TableValues != null); // the live table's values
             Assert.True(device.CanStartLogging);
 
@@ -179,6 +185,22 @@ namespace VelvaNix.Tests.App.Data
             Assert.Equal(new[] { 1014.5, 1015.75 }, recorded.ValueList.Select(v => v.Value).TakeLast(2));
             Assert.Equal(new DateTime(2026, 12, 13, 14, 5, 12), recorded.ValueList.Last().Date);
             await broker.StopAsync();
+        }
+
+        public async Task Mqtt_device_without_its_broker_stops_retrying_once_disconnected()
+        {
+            var connection = new MqttConnectionControlModel(AppDatabase.Repo) { Host = "127.0.0.1", Port = MqttBrokerTests.FreePort() };
+            var device = new LiveMqttDevice(connection, AppDatabase.Repo);
+            var failed = new TaskCompletionSource<Exception>(TaskCreationOptions.RunContinuationsAsynchronously);
+            await device.Connect(null, e => failed.TrySetResult(e));
+            await failed.Task.WaitAsync(Wait);
+
+            // The failed attempt started the retries (one each 2 s); the device list counts only
+            // Disconnected devices as free.
+            device.Disconnect();
+            Assert.Equal(DeviceState.Disconnected, device.DeviceState);
+            await Task.Delay(3000);
+            Assert.Equal(DeviceState.Disconnected, device.DeviceState);
         }
     }
 }

@@ -124,6 +124,10 @@ namespace VelvaNix.Tests.App.ViewModels
 
             exchange.CountOfSitesCommand.Execute(null);
             await Until(() => !exchange.IsReceiving && exchange.Items.Count == 1 && exchange.Items[0].Items.Count == 1);
+            // Read in ticked; "Deselect all" unticks it, "Select all" ticks it again.
+            exchange.DeselectAllCommand.Execute(null);
+            Assert.False(exchange.Items[0].Items[0].IsSelected);
+            exchange.SelectAllCommand.Execute(null);
             exchange.ImportSelectedCommand.Execute(null);
             await Until(() => exchange.Items.Count == 0);
 

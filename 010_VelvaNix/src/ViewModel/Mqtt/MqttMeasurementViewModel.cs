@@ -136,7 +136,7 @@ namespace VelvaNix.ViewModel.Mqtt
 
         #region Commands
         /// <summary>
-        /// Starts or stops logging. Once the device reports OnStop, it either asks for confirmation
+        /// Starts or stops logging. Once the device reports Stopped, it either asks for confirmation
         /// or reloads the measurement list, depending on the app setting. The command is enabled by
         /// Container.CanStartLogging.
         /// </summary>
@@ -149,7 +149,7 @@ namespace VelvaNix.ViewModel.Mqtt
                     {
                         Container.StartStopLogging();
 
-                        if (Container.DeviceState == CommandCommunication.Types.DeviceState.OnStop)
+                        if (Container.DeviceState == CommandCommunication.Types.DeviceState.Stopped)
                         {
                             if (Model.AppSettingsModel.Instance.ShowConfirmWindow)
                                 MessengerInstance.Send(Container as IMeasurementContainer, ViewModelLocator.ConfirmMeasurementToken);
