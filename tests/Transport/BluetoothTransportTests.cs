@@ -105,7 +105,7 @@ namespace VelvaNix.Tests.Transport
             var name = Send(connector, new GetNameOfSiteCommand(0, null), (c, done) => c.NameOfSiteChanged += _ => done());
             Assert.True((await transfer.WaitAsync(Wait)).TransferedSuccessfully);
             Assert.Equal(1, (await sites.WaitAsync(Wait)).CountOfSites);
-            Assert.Equal("Boiler house", (await name.WaitAsync(Wait)).NameOfSite);
+            Assert.StartsWith("4711\nBoiler house\n", (await name.WaitAsync(Wait)).NameOfSite);
 
             var date = new DateTime(2024, 3, 1, 9, 30, 0);
             _analyser.AddMeasurement(date, new MeasureInfo32 { MeasureProgram = 1, FuelNumber = 3 }, _analyser.Sites[0].Ref, new byte[] { 1, 2, 3, 4 });

@@ -6,14 +6,22 @@
 //            frame, payload (4-byte address, 4-byte word length, data; all little-endian);
 //   answer:  command high, command low, total words, words in this frame, data
 // (a USB HID report is the same frame behind a report ID). Read (0x0400) answers the DeviceInfo32
-// block at DeviceInfo1 and the DeviceStatus32 block at DeviceStatus. ReadWrite (0x0402) at the
-// Commands address runs the command code in the first 4 data bytes and answers in packets, each
-// with an 8-byte header (bytes 0-3 the command code, which the program does not read; 4-5 the
+// block at DeviceInfo1, the DeviceStatus32 block at DeviceStatus (its count of live values and of
+// measure programs), its measure programs (MeasureProgramId, then 20-byte names), the
+// MeasurementID32 of its live values, the MeasureInfo32 it measures with, and the values (floats)
+// of the directory, which read zero while no program runs. Write (0x0401) at MeasurementInfo
+// starts the program it names (0 stops it; O2 reference 255 keeps the device's own) and answers
+// the MeasureInfo32 now in force; at MeasureValues it takes the directory (the live values named
+// by measurement number, in that order) and answers how many of them it knows. ReadWrite (0x0402)
+// at the Commands address runs the command code in the first 4 data bytes and answers in packets,
+// each with an 8-byte header (bytes 0-3 the command code, which the program does not read; 4-5 the
 // packet number from 1; 6-7 the packet count) before the result. It keeps its own sites and
 // measurements: sites come by WriteSite and measurements by AddMeasurement (made on the device);
-// the delete commands remove them. While told to be busy it answers with GeneralError32
-// (high bit of the command high byte set, ErrorNumber ErrorState.IsBusy). Requests it has no
-// answer for (other addresses, Write, other command codes) stay unanswered.
+// the delete commands remove them; "name of site" answers the site's reference and the lines it
+// stored. Its live values come by SetLiveValue (what its sensors read). While told to be busy it
+// answers with GeneralError32 (high bit of the command high byte set, ErrorNumber
+// ErrorState.IsBusy). Requests it has no answer for (other addresses and command codes) stay
+// unanswered.
 using DadexModels.Model.Commands;
 using SELROVIA.DADEx.Types;
 using SELROVIA.Tools.Helpers;
@@ -33,14 +41,23 @@ namespace Analyser
         private const int PacketHeaderLength = 8;
         private const int MaxFrameBytes = 255 * 2;
 
+        /// <summary>
+        /// The measure programs it offers: number and name.
+        /// </summary>
+        private static readonly (uint Number, string Name)[] Programs = { (1, "Flue gas"), (7, "Zeroing") };
+
         private readonly TcpListener _listener;
         private readonly List<TcpClient> _clients = new List<TcpClient>();
         private readonly List<StoredSite> _sites = new List<StoredSite>();
         private readonly List<StoredMeasurement> _measurements = new List<StoredMeasurement>();
+        private readonly List<LiveValue> _liveValues = new List<LiveValue>();
+        private readonly List<LiveValue> _directory = new List<LiveValue>();
         private readonly object _lock = new object();
         private uint _lastSiteRef;
         private uint _lastMeasurementRef;
         private int _busyRequests;
+        // Waiting (program 0) with natural gas and an O2 reference of 3 %.
+        private MeasureInfo32 _measureInfo = new MeasureInfo32 { FuelNumber = 2, O2Ref = 3, PurgeLimit = 255 };
 
         public AnalyserStandIn(IPAddress address, int port, string serial)
         {
@@ -87,6 +104,23 @@ namespace Analyser
             {
                 _measurements.Add(new StoredMeasurement { Ref = ++_lastMeasurementRef, Date = date, Info = info, SiteRef = siteRef, Data = data });
                 return _lastMeasurementRef;
+            }
+        }
+
+        /// <summary>
+        /// Sets what its sensor for the live value (MeasurementID32) reads; a new one is added to its
+        /// live values.
+        /// </summary>
+        public void SetLiveValue(uint id, float value)
+        {
+            lock (_lock)
+            {
+                var live = _liveValues.FirstOrDefault(v => v.Id == id);
+                if (live == null)
+                {
+                    _liveValues.Add(live = new LiveValue { Id = id });
+                }
+                live.Value = value;
             }
         }
 
@@ -181,6 +215,9 @@ namespace Analyser
                     case CommandState.Read:
                         var block = Read(address);
                         return block == null ? new byte[0] : Frame(request[0], request[1], block.Take(words * 2).ToArray());
+                    case CommandState.Write:
+                        var written = Write(address, data);
+                        return written == null ? new byte[0] : Frame(request[0], request[1], written);
                     case CommandState.ReadWrite when address == Address.Commands && data.Length >= 4:
                         var result = Run((Commands)BitConverter.ToUInt32(data, 0), data.Skip(4).ToArray());
                         return result == null ? new byte[0] : Packets(request[0], request[1], data.Take(4).ToArray(), result);
@@ -203,9 +240,39 @@ namespace Analyser
                     BitConverter.GetBytes(2u).CopyTo(info, 32);
                     return (DeviceInfo32)info;
                 case Address.DeviceStatus:
-                    // MSC1 (no transfer asked, no multi measurements), then no live measure values
-                    // and no measure programs.
-                    return new byte[8];
+                    // MSC1 (no transfer asked, no multi measurements), then the counts of live
+                    // values and of measure programs.
+                    return new byte[4].Concat(BitConverter.GetBytes((ushort)_liveValues.Count)).Concat(BitConverter.GetBytes((ushort)Programs.Length)).ToArray();
+                case Address.MeasureProgrammIDs:
+                    // Bit 16: the device offers the program.
+                    return Programs.SelectMany(p => BitConverter.GetBytes(p.Number | 0x10000)).ToArray();
+                case Address.MeasureProgrammStrings:
+                    return Programs.SelectMany(p => Encoding.ASCII.GetBytes(p.Name.PadRight(20, '\0'))).ToArray();
+                case Address.MeasurementIds:
+                    return _liveValues.SelectMany(v => BitConverter.GetBytes(v.Id)).ToArray();
+                case Address.MeasurementInfo:
+                    return _measureInfo;
+                case Address.MeasureValues:
+                    return _directory.SelectMany(v => BitConverter.GetBytes(_measureInfo.MeasureProgram == 0 ? 0f : v.Value)).ToArray();
+            }
+            return null;
+        }
+
+        private byte[] Write(Address address, byte[] data)
+        {
+            switch (address)
+            {
+                case Address.MeasurementInfo when data.Length >= 4:
+                    _measureInfo = new MeasureInfo32 { MeasureProgram = data[0], FuelNumber = data[1], O2Ref = data[2] == 255 ? _measureInfo.O2Ref : data[2], PurgeLimit = data[3] };
+                    return _measureInfo;
+                case Address.MeasureValues:
+                    _directory.Clear();
+                    for (var i = 0; i + 4 <= data.Length; i += 4)
+                    {
+                        var number = BitConverter.ToUInt32(data, i);
+                        _directory.AddRange(_liveValues.Where(v => (v.Id & 0xFFFF) == number).Take(1));
+                    }
+                    return BitConverter.GetBytes(_directory.Count);
             }
             return null;
         }
@@ -218,7 +285,7 @@ namespace Analyser
                     return BitConverter.GetBytes(_sites.Count);
                 case Commands.NameOfSite:
                     var site = _sites.ElementAtOrDefault((int)BitConverter.ToUInt32(arguments, 0));
-                    return site == null ? new byte[0] : BitConverter.GetBytes(site.Ref).Concat(site.NameBytes).ToArray();
+                    return site == null ? new byte[0] : BitConverter.GetBytes(site.Ref).Concat(site.Text).ToArray();
                 case Commands.CountOfMeasurements:
                     return BitConverter.GetBytes(_measurements.Count);
                 case Commands.GetMeasurement:
@@ -323,6 +390,12 @@ namespace Analyser
             public uint SiteRef;
             public byte[] Data;
         }
+
+        private class LiveValue
+        {
+            public uint Id;
+            public float Value;
+        }
     }
 
     /// <summary>
@@ -340,7 +413,10 @@ namespace Analyser
 
         public uint Ref { get; }
 
-        public byte[] NameBytes => _lines[1];
+        /// <summary>
+        /// The lines, each ending in a newline.
+        /// </summary>
+        public byte[] Text => _lines.SelectMany(l => l.Concat(new[] { (byte)'\n' })).ToArray();
 
         public string SiteNo => Encoding.Default.GetString(_lines[0]);
 

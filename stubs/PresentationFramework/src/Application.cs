@@ -1,9 +1,11 @@
 // Stand-in for the test host: WPF's System.Windows.Application (see PresentationFramework.csproj).
 // As in WPF, Current is the application created in this process, null until a test creates one;
-// MainWindow is what the test sets.
+// MainWindow is what the test sets; its Dispatcher is that of the thread that made it.
+using System.Windows.Threading;
+
 namespace System.Windows
 {
-    public class Application
+    public class Application : DispatcherObject
     {
         public Application()
         {

@@ -3,12 +3,14 @@ using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using System.Windows;
 using Analyser;
 using BTCommandCommunication;
 using CommandCommunication.Interface;
 using ClientModels.Models;
 using DadexModels.Model;
 using DadexModels.Model.Commands;
+using DatabaseClasses;
 using GalaSoft.MvvmLight.Messaging;
 using InTheHand.Net;
 using InTheHand.Net.Bluetooth;
@@ -21,14 +23,19 @@ using WinForms = System.Windows.Forms;
 namespace VelvaNix.Tests.App.ViewModels
 {
     /// <summary>
-    /// The data storage jobs with an analyser (J8 download, J9 delete, J10 sites to the analyser)
-    /// through the view models the pages bind (ViewModelLocator's DeviceList, DataExchange,
-    /// DeleteOnDevice, SiteToInstrumentList), with the analyser stand-in in Bluetooth range. The
-    /// "Data storage" page is offered only with a licence or a running trial
-    /// (LicenseLimitationModel.IsDatastorageActive); the tests begin behind that check, on its page.
+    /// The jobs with an analyser (J3 live measurement, J8 download, J9 delete, J10 sites to the
+    /// analyser) through the view models the pages bind (ViewModelLocator's DeviceList,
+    /// LiveMeasurement, DataExchange, DeleteOnDevice, SiteToInstrumentList), with the analyser
+    /// stand-in in Bluetooth range. The "Data storage" page is offered only with a licence or a
+    /// running trial (LicenseLimitationModel.IsDatastorageActive); the tests begin behind that
+    /// check, on its page.
     /// </summary>
     public class AnalyserJobTests
     {
+        [Fact]
+        public Task Live_measurement_is_recorded_and_read_back() =>
+            WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Live_measurement_is_recorded_and_read_back));
+
         [Fact]
         public Task Measurement_is_downloaded_from_the_analyser_into_the_database() =>
             WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Measurement_is_downloaded_from_the_analyser_into_the_database));
@@ -108,11 +115,36 @@ namespace VelvaNix.Tests.App.ViewModels
             Assert.Same(container, _locator.DataExchange.Container);
         }
 
+        public async Task Live_measurement_is_recorded_and_read_back()
+        {
+            foreach (var (id, value) in StoredMeasurement.Values) _analyser.SetLiveValue(id, value);
+            // The program's App: the confirmation after the stop closes through its Dispatcher.
+            _ = Application.Current ?? new Application();
+            // The live page's view model, which the device list sends the connected analyser to.
+            var live = _locator.LiveMeasurement;
+            await Connect();
+            await Until(() => !_container.IsBusy && live.StartStoppCommand.CanExecute(null));
+
+            // Start: recording begins when the analyser reports the program running; the recorded
+            // values are type 3 blobs of the measurement.
+            live.StartStoppCommand.Execute(null);
+            await Until(() => _container.MeasureStatus == Status.Starting && AppDatabase.Repo.GetBlobsWithTypIDAndRefID(3, _container.MeasurementDate.BlobModel.ID, true).Any());
+            live.StartStoppCommand.Execute(null);
+            // Stopping: the analyser reports its program ended.
+            await Until(() => _container.MeasureStatus == Status.Stopping);
+
+            var measurement = await StoredMeasurement.Load(_container.MeasurementDate.BlobModel.ID);
+            Assert.Equal("Flue gas", measurement.MeasureControl.MeasureProgramName);
+            Assert.Equal(new[] { 3.5, 42 }, measurement.AllValues.Select(v => v.GetValueList.Last().Value));
+        }
+
         public async Task Measurement_is_downloaded_from_the_analyser_into_the_database()
         {
             await Connect();
             // A site the program sent to the analyser earlier, and a measurement made there for it.
-            var transfer = new TransferSiteCommand(AppDatabase.Repo) { Site = new SiteModel { SiteNo = "4711", SiteName = "Boiler house" } };
+            var site = new SiteModel(AppDatabase.Repo) { SiteNo = "S" + Guid.NewGuid().ToString("N")[..8], SiteName = "Plant room" };
+            site.SaveToRepo();
+            var transfer = new TransferSiteCommand(AppDatabase.Repo) { Site = site };
             var transferred = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
             transfer.SiteTransfered += _ => transferred.TrySetResult();
             transfer.SendCommand += _container.Connector.OnSendCommand;
@@ -135,6 +167,9 @@ namespace VelvaNix.Tests.App.ViewModels
             var measurement = await StoredMeasurement.Load(stored.ID);
             Assert.Equal("Flue gas", measurement.MeasureControl.MeasureProgramName);
             Assert.Equal(new[] { 3.5, 42 }, measurement.AllValues.Select(v => v.GetValueList.Last().Value));
+            // Saved with the site of the analyser's site number.
+            Assert.Equal(stored.ID, AppDatabase.Repo.GetTableRefWithTypIDAndRef1(TableReferenceModel.TYPE_SITEMEAS, site.ID, false).Single().RefId2);
+            site.DeleteFromRepo();
         }
 
         public async Task Selected_site_is_sent_to_the_analyser()
