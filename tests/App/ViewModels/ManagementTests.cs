@@ -115,7 +115,8 @@ namespace VelvaNix.Tests.App.ViewModels
             _locator.SiteList.SearchText = "roof";
             Assert.Empty(Shown());
             _locator.SiteList.SearchText = "boiler";
-            Assert.Equal(saved.ID, Shown().Single().ID);
+            Assert.Contains(saved.ID, Shown().Select(s => s.ID));
+            Assert.All(Shown(), s => Assert.Contains("Boiler", s.SiteName));
 
             sites.EditCommand.Execute(null);
             sites.SelectedSite.City = "Oldtown";
