@@ -189,7 +189,7 @@ namespace VelvaNix.Tests.App.ViewModels
                 sites.SendToInstrumentCommand.Execute(null);
                 await Until(() => !sites.IsSending);
 
-                Assert.Equal("Boiler house", _analyser.Sites.Single().Name);
+                Assert.Equal(new[] { (site.SiteNo, "Boiler house") }, _analyser.Sites.Select(s => (s.SiteNo, s.Name)));
                 Assert.False(AppDatabase.Repo.GetObjectWithID<SiteModel>(site.ID).Selected);
             }
             finally

@@ -1,6 +1,7 @@
 using CommandCommunication.Interface;
 using System;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using CommandCommunication.Message;
 using ClientModels.Models.Measurement;
@@ -19,8 +20,12 @@ namespace DadexModels.Model
     {
         public override event Action<IMeasurementContainer> LoadingFinished;
 
+        // The base constructor starts the load; it waits until this constructor has subscribed.
+        private readonly ManualResetEventSlim _constructed = new ManualResetEventSlim();
+
         public SavedMeasurementContainer(MeasurementDate measurementDate) : base(measurementDate)
         {            
+            _constructed.Set();
         }
 
         public SavedMeasurementContainer(MeasurementDate measurementDate, Action<IMeasurementContainer> onLoadingFinished) : base(measurementDate)
@@ -30,6 +35,7 @@ namespace DadexModels.Model
             LoadingFinished += onLoadingFinished;
             MeasureValues.LoadingFinished -= OnMeasureValuesLoadingFinished;
             MeasureValues.LoadingFinished += OnMeasureValuesLoadingFinished;
+            _constructed.Set();
         }
 
         /// <summary>
@@ -65,6 +71,7 @@ namespace DadexModels.Model
         {
             Task.Run(() =>
             {
+                _constructed.Wait();
                 // One-shot listener: it removes itself on the first "Update" message on the
                 // "Values" token.
                 Messenger.Default.Register<string>(this, "Values", msg =>
