@@ -140,6 +140,8 @@ namespace VelvaNix.Tests.Transport
         {
             var device = await FindAndConnect();
             var connector = new DeviceConnector(device, new UIDispatcher());
+            // One answer first, so the analyser holds the connection that it then drops.
+            await Send(connector, new GetCountOfSitesCommand(null), (c, done) => c.CountOfSitesChanged += _ => done()).WaitAsync(Wait);
             _analyser.DropConnections();
 
             var error = await Assert.ThrowsAsync<Exception>(() =>
