@@ -26,6 +26,14 @@ namespace VelvaNix.Tests
         /// </summary>
         private static readonly TimeSpan Limit = TimeSpan.FromMinutes(2);
 
+        /// <summary>
+        /// The parts and stand-ins block pool threads (synchronous socket reads, waits); with .NET's
+        /// minimum of one pool thread per core, the answers a test waits for (the Modbus master's
+        /// 300 ms read time-out) can come too late.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void EnoughPoolThreads() => ThreadPool.SetMinThreads(64, 64);
+
         private static readonly Lazy<WpfHost> Instance = new Lazy<WpfHost>(() => new WpfHost());
 
         // One body at a time, as one user works the program: the stand-ins' records are theirs.
