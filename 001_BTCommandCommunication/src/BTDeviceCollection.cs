@@ -117,14 +117,17 @@ namespace BTCommandCommunication
         }
 
         /// <summary>
-        /// Both "nothing found" and radio failures come here. The whole list is emptied, connected
-        /// devices included.
+        /// Both "nothing found" and radio failures come here. Unconnected entries are removed,
+        /// while connected devices stay.
         /// </summary>
         private void OnFindError(Exception error)
         {
             DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
-                Devices.Clear();
+                foreach (var notConnectedDevice in Devices.Where(device => !device.IsConnected).ToList())
+                {
+                    Devices.Remove(notConnectedDevice);
+                }
                 IsRefreshing = false;
             });
         }

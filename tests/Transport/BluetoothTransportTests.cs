@@ -13,6 +13,7 @@ using System;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading.Tasks;
 using Tools.Interfaces;
 using Xunit;
@@ -37,6 +38,14 @@ namespace VelvaNix.Tests.Transport
         [Fact]
         public Task Lost_connection_ends_in_the_command_error_callback() =>
             WpfHost.Run(typeof(BluetoothTransport), nameof(BluetoothTransport.Lost_connection_ends_in_the_command_error_callback));
+
+        [Fact]
+        public Task Unpaired_analyser_is_paired_and_connects() =>
+            WpfHost.Run(typeof(BluetoothTransport), nameof(BluetoothTransport.Unpaired_analyser_is_paired_and_connects));
+
+        [Fact]
+        public Task Connected_analyser_stays_listed_when_a_new_search_finds_nothing() =>
+            WpfHost.Run(typeof(BluetoothTransport), nameof(BluetoothTransport.Connected_analyser_stays_listed_when_a_new_search_finds_nothing));
     }
 
     /// <summary>
@@ -49,7 +58,8 @@ namespace VelvaNix.Tests.Transport
 
         private readonly AnalyserStandIn _analyser = new AnalyserStandIn(IPAddress.Parse("127.0.0.1"), 0, "VX-0001");
         private readonly string _name;
-        private readonly BluetoothAddress _address;
+        private BluetoothAddress _address;
+        private BTDeviceCollection _collection;
         private IMRUDeviceModel _device;
 
         public BluetoothTransport()
@@ -68,7 +78,7 @@ namespace VelvaNix.Tests.Transport
         private async Task<IMRUDeviceModel> FindAndConnect()
         {
             var found = new TaskCompletionSource<IMRUDeviceModel>(TaskCreationOptions.RunContinuationsAsynchronously);
-            IMRUDeviceCollection collection = new BTDeviceCollection(null, false);
+            IMRUDeviceCollection collection = _collection = new BTDeviceCollection(null, false);
             collection.Devices.CollectionChanged += (sender, e) =>
             {
                 var device = e.NewItems?.Cast<IMRUDeviceModel>().FirstOrDefault(d => d.Name == _name);
@@ -147,6 +157,32 @@ namespace VelvaNix.Tests.Transport
             var error = await Assert.ThrowsAsync<Exception>(() =>
                 Send(connector, new GetCountOfSitesCommand(null), (c, done) => c.CountOfSitesChanged += _ => done()).WaitAsync(TimeSpan.FromSeconds(30)));
             Assert.Equal("NoAnswerFromDevice", error.Message);
+        }
+
+        public async Task Unpaired_analyser_is_paired_and_connects()
+        {
+            DevicesInRange.Remove(_address);
+            _address = DevicesInRange.Add(_name, _analyser.EndPoint, paired: false);
+
+            var device = await FindAndConnect();
+            Assert.True(device.IsConnected);
+            Assert.Equal(DeviceState.Idle, device.DeviceState);
+        }
+
+        public async Task Connected_analyser_stays_listed_when_a_new_search_finds_nothing()
+        {
+            var device = await FindAndConnect();
+            // The first search has ended before the next one starts.
+            var finder = (BTDeviceFinder)typeof(BTDeviceCollection).GetField("_deviceFinder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_collection);
+            while (finder.IsRefreshing) await Task.Delay(20);
+            DevicesInRange.Remove(_address);
+
+            _collection.ScanDevices();
+            for (var i = 0; i < 500 && _collection.IsRefreshing; i++) await Task.Delay(20);
+
+            Assert.False(_collection.IsRefreshing);
+            Assert.Contains(device, _collection.Devices);
+            Assert.True(device.IsConnected);
         }
 
         /// <summary>
