@@ -19,6 +19,7 @@ namespace BTCommandCommunication
         private Action<IList<object>, bool> _onSuccess;
         private Action<Exception> _onError;
         private List<object> _bluetoothDevices;
+        private readonly object _devicesLock = new object();
         /// <summary>
         /// Static, so the scan handle is shared by all finder instances.
         /// </summary>
@@ -68,7 +69,12 @@ namespace BTCommandCommunication
                     await KeepScanningFor(TimeSpan.FromSeconds(2));
                 }
                 // An empty search is reported as an error rather than as an empty success.
-                if (_bluetoothDevices.Count == 0)
+                int count;
+                lock (_devicesLock)
+                {
+                    count = _bluetoothDevices.Count;
+                }
+                if (count == 0)
                 {
                     _onError?.Invoke(new Exception("No device found"));
                 }
@@ -109,7 +115,10 @@ namespace BTCommandCommunication
                 // are ignored.
                 if (bluetoothDeviceInfo.ClassOfDevice.MajorDevice == MajorDeviceClass.Uncategorized)
                 {
-                    _bluetoothDevices.Add(bluetoothDeviceInfo);
+                    lock (_devicesLock)
+                    {
+                        _bluetoothDevices.Add(bluetoothDeviceInfo);
+                    }
                     DispatcherHelper.CheckBeginInvokeOnUI(() => _onSuccess?.Invoke(new[] {bluetoothDeviceInfo}, true));
                 }
             });
@@ -119,10 +128,18 @@ namespace BTCommandCommunication
         {
             // Duplicates by Id are skipped. Advertisements with no name or no service UUIDs are
             // ignored.
-            if (!_bluetoothDevices.Any(dev => (dev as BluetoothDevice)?.Id == e.Device?.Id) &&
-                e.Device != null && !string.IsNullOrEmpty(e.Device.Name) && e.Uuids?.Count() > 0)
+            bool added = false;
+            lock (_devicesLock)
             {
-                _bluetoothDevices.Add(e.Device);
+                if (!_bluetoothDevices.Any(dev => (dev as BluetoothDevice)?.Id == e.Device?.Id) &&
+                    e.Device != null && !string.IsNullOrEmpty(e.Device.Name) && e.Uuids?.Count() > 0)
+                {
+                    _bluetoothDevices.Add(e.Device);
+                    added = true;
+                }
+            }
+            if (added)
+            {
                 _onSuccess?.Invoke(new[] {e.Device}, true);
             }
         }
