@@ -117,16 +117,29 @@ namespace BTCommandCommunication.Classic
                     _client = new BluetoothClient();
                     _onSuccess = onSuccess;
                     _onError = onError;
-                    // A connection is only attempted for a device that is already paired.
-                    // Otherwise no callback is ever invoked and the state stays Connecting.
-                    if (_deviceInfo.Authenticated)
+                    // A connection is attempted for a device that is already paired or that pairs
+                    // now. Otherwise the error callback is invoked.
+                    if (_deviceInfo.Authenticated || DoPair())
                     {
                         _client?.BeginConnect(_endPoint, Connected, _deviceInfo);
                     }
+                    else
+                    {
+                        DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                        {
+                            DeviceState = DeviceState.Disconnected;
+                            onError?.Invoke(new Exception("Not paired"));
+                        });
+                    }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                {
+                    DeviceState = DeviceState.Disconnected;
+                    onError?.Invoke(ex);
+                });
             }
         }
 
@@ -398,7 +411,7 @@ namespace BTCommandCommunication.Classic
             await Task.Delay(150);
             if (stream != null && stream.CanRead)
             {
-                while (stream.DataAvailable)
+                while (stream.DataAvailable && remaining > 0)
                 {
                     try
                     {
@@ -413,19 +426,19 @@ namespace BTCommandCommunication.Classic
                     }
                     catch (Exception)
                     {
+                        received = 0;
                     }
-                    // Each pass measures from the start of the buffer. When a read throws,
-                    // received keeps its last value, so the offset and the remaining count stay
-                    // where they were.
-                    remaining = data.Length - received;
-                    offset = received;
+                    // Each pass advances the offset by the bytes just read. When a read throws,
+                    // nothing is added, so the offset and the remaining count stay where they
+                    // were.
+                    offset += received;
+                    remaining = data.Length - offset;
                 }
             }
 
-            // Only the count from the last successful read is returned, not a running total. If a
-            // first read returns 10 bytes and a second returns 4, the caller gets 4. Earlier bytes
-            // stay in the buffer but fall outside the returned range.
-            return received;
+            // The running total of all reads is returned. If a first read returns 10 bytes and a
+            // second returns 4, the caller gets 14.
+            return offset;
         }
 
         public Task CombineNames()
