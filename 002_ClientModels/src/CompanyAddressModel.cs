@@ -16,8 +16,8 @@ namespace ClientModels
         }
 
         /// <summary>
-        /// The company name is copied only from an OwnAddressModel, so copying from a customer
-        /// leaves CompanyName unchanged.
+        /// The company name is copied from an OwnAddressModel or from another CompanyAddressModel,
+        /// so copying from a customer updates CompanyName as well.
         /// </summary>
         protected override void CopyFrom(AddressModel other)
         {
@@ -26,6 +26,10 @@ namespace ClientModels
             if (other is OwnAddressModel)
             {
                 CompanyName = (other as OwnAddressModel).CompanyName;
+            }
+            else if (other is CompanyAddressModel)
+            {
+                CompanyName = (other as CompanyAddressModel).CompanyName;
             }
         }
 
