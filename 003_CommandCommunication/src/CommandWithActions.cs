@@ -23,10 +23,10 @@ namespace CommandCommunication
 		public virtual bool AllDataReceived()
 		{
 			// Answer holds two bytes per expected byte, so a length of 5 needs 10 answer bytes.
-			var result = Answer.Count >= (ToReceiveLength * 2); // hex
+			var result = (Answer?.Count ?? 0) >= (ToReceiveLength * 2); // hex
 
 			// Extra bytes beyond the expected hex length are cut off.
-			if (Answer.Count > ToReceiveLength * 2)
+			if ((Answer?.Count ?? 0) > ToReceiveLength * 2)
 			{
 				Answer = Answer.GetRange(0, ToReceiveLength * 2);
 			}
