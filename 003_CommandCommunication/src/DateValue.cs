@@ -26,7 +26,7 @@ namespace CommandCommunication
 		public virtual bool ReadFromBytes(ICollection<byte> byteList)
 		{
 			// Value is read as a float from offset 0 and the ticks from offset 4.
-			if (byteList.Count >= DataSize())
+			if (byteList.Count >= sizeof(float) + sizeof(long))
 			{
 				Value = BitConverter.ToSingle(byteList.ToArray(), 0);
 				var ticks = BitConverter.ToInt64(byteList.ToArray(), 4);
