@@ -73,11 +73,11 @@ namespace CommandCommunication
         }
 
         /// <summary>
-        /// Drops the queue and the current command without touching the timer, so a pending timeout
-        /// can still fire afterwards.
+        /// Drops the queue, the current command and its timeout timer.
         /// </summary>
         public void DequeueAll()
         {
+            ResetTimer();
             _actualCommand = null;
             _commandsToSend = new Queue<ICommandWithActions>();
             Task.Delay(100).Wait();
@@ -119,8 +119,23 @@ namespace CommandCommunication
                     SendActualCommand();
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                ICommandWithActions command;
+                lock (_locker)
+                {
+                    command = _actualCommand;
+                    _actualCommand = null;
+                }
+                if (command != null)
+                {
+                    _dispatcher?.CheckBeginInvokeOnUI((() =>
+                    {
+                        command.OnError?.Invoke(ex);
+                    }));
+                }
+                CheckCommandQueue();
+            }
         }
 
         /// <summary>
@@ -154,8 +169,11 @@ namespace CommandCommunication
             // Short pause before the next command so it is not sent right on the heels of the
             // answer.
             await Task.Delay(10);
-            _retries = 0;
-            ResetCommandAndCheckQueue();
+            lock (_locker)
+            {
+                _retries = 0;
+                ResetCommandAndCheckQueue();
+            }
         }
 
         /// <summary>
@@ -169,27 +187,30 @@ namespace CommandCommunication
 
         private void OnTimeout(object state)
         {
-            // Allows resends while the count is 0..3, so a command goes out up to five times in
-            // all (one send plus four retries) before it fails.
-            if (_retries <= 3)
+            lock (_locker)
             {
-                RetryCommand();
-                return;
-            }
-            _retries = 0;
-            if (_actualCommand != null && !_disconnecting)
-            {
-                _disconnecting = true;
-                var command = _actualCommand;
-
-                // The error callback runs on the UI thread; the command is captured because
-                // _actualCommand is cleared right after.
-                _dispatcher?.CheckBeginInvokeOnUI((() =>
+                // Allows resends while the count is 0..3, so a command goes out up to five times in
+                // all (one send plus four retries) before it fails.
+                if (_retries <= 3)
                 {
-                    command.OnError?.Invoke(new Exception("NoAnswerFromDevice"));
-                }));
+                    RetryCommand();
+                    return;
+                }
+                _retries = 0;
+                if (_actualCommand != null && !_disconnecting)
+                {
+                    _disconnecting = true;
+                    var command = _actualCommand;
+
+                    // The error callback runs on the UI thread; the command is captured because
+                    // _actualCommand is cleared right after.
+                    _dispatcher?.CheckBeginInvokeOnUI((() =>
+                    {
+                        command.OnError?.Invoke(new Exception("NoAnswerFromDevice"));
+                    }));
+                }
+                ResetCommandAndCheckQueue();
             }
-            ResetCommandAndCheckQueue();
         }
     }
 }
