@@ -276,7 +276,9 @@ namespace DadexModels.Model
                     return dateValuesCollection;
                 }, token, TaskCreationOptions.LongRunning, TaskScheduler.Default).ContinueWith((t) =>
                 {
-                    var dateValuesCollection = t.Result;
+                    try
+                    {
+                    var dateValuesCollection = t.Status == TaskStatus.RanToCompletion ? t.Result : null;
                     if (dateValuesCollection != null)
                         Parallel.ForEach(Collection, (col, loop, index) =>
                         {
@@ -290,10 +292,14 @@ namespace DadexModels.Model
                             if (index < dateValuesCollection.Count)
                                 col.InsertValues((new List<DateValue>(dateValuesCollection[(int)index])).ToList());
                         });
-                    // Runs after the values are inserted, or when the collection is empty, and
-                    // ends IsLoading.
-                    SendUpdate();
-                }, token, TaskContinuationOptions.LongRunning, TaskScheduler.Default);
+                    }
+                    finally
+                    {
+                        // Runs after the values are inserted, or when the collection is empty, and
+                        // ends IsLoading.
+                        SendUpdate();
+                    }
+                }, CancellationToken.None, TaskContinuationOptions.LongRunning, TaskScheduler.Default);
             }
             catch (Exception ex)
             {
