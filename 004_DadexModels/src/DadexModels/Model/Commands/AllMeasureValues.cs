@@ -99,20 +99,30 @@ namespace DadexModels.Model.Commands
                 var token = _source.Token;
                 Task.Run(() =>
                 {
-                    var b = Repo.GetBlobsWithTypIDAndRefID(GetTypeID(), refID, silent);
-                    if (!b.Any())
+                    try
+                    {
+                        var b = Repo.GetBlobsWithTypIDAndRefID(GetTypeID(), refID, silent);
+                        if (!b.Any())
+                        {
+                            LoadingFinished?.Invoke(null);
+                            this.SendUpdate();
+                            return false;
+                        }
+                        Thread.CurrentThread.Name = "dadex";
+                        // Checked before the split, so a cancel issued during the repository read ends
+                        // the task here.
+                        token.ThrowIfCancellationRequested();
+                        this.SetMeasureValues(this.GetDateValueCollection(b, token), token);
+                        LoadingFinished?.Invoke(this);
+                        this.SendUpdate();
+                        return true;
+                    }
+                    catch (Exception)
                     {
                         LoadingFinished?.Invoke(null);
                         this.SendUpdate();
+                        return false;
                     }
-                    Thread.CurrentThread.Name = "dadex";
-                    // Checked before the split, so a cancel issued during the repository read ends
-                    // the task here.
-                    token.ThrowIfCancellationRequested();
-                    this.SetMeasureValues(this.GetDateValueCollection(b, token), token);
-                    LoadingFinished?.Invoke(this);
-                    this.SendUpdate();
-                    return true;
                 });
             }
             catch (Exception ex)
