@@ -35,7 +35,7 @@ namespace DadexModels.Model.Commands
             {
                 // Each name is padded with NUL to 20 characters.
                 var newString = ctl.Name.PadRight(20, '\0');
-                blobData.AddRange(Encoding.UTF7.GetBytes(newString));
+                blobData.AddRange(Encoding.Default.GetBytes(newString));
             }
             return blobData.ToArray();
         }
