@@ -333,10 +333,11 @@ namespace DadexModels.Model
                 }
                 if (selectedControl != null)
                 {
-                    // A new control is stored only when its type differs, so an ID change between
-                    // programs with the same control class (e.g. "MeasCombustion" to
-                    // "MeasCombNoDraft") keeps the existing instance and its old ControlsID.
-                    if ((MeasureControl.SelectedControl == null) || (MeasureControl.SelectedControl.GetType() != selectedControl.GetType()))
+                    // A new control is stored when its type or its ControlsID differs, so an ID change
+                    // between programs with the same control class (e.g. "MeasCombustion" to
+                    // "MeasCombNoDraft") replaces the existing instance.
+                    if ((MeasureControl.SelectedControl == null) || (MeasureControl.SelectedControl.GetType() != selectedControl.GetType())
+                        || (MeasureControl.SelectedControl.ControlsID != selectedControl.ControlsID))
                     {
                         MeasureControl.SelectedControl = selectedControl;
                     }
