@@ -180,6 +180,7 @@ namespace DadexModels.Model
         {
             MeasureControl.LoadFromRepo(MeasurementDate.BlobModel.ID, silent);
             DeviceInfo.LoadFromRepo(MeasurementDate.BlobModel.ID, silent);
+            MeasurementControl.LoadFromRepo(MeasurementDate.BlobModel.ID, silent);
 
             XmlResourceModel xmlResources = GetXmlResourceModel(DeviceInfo.DeviceInfo);
 
