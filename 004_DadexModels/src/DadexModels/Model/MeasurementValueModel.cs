@@ -19,7 +19,7 @@ namespace DadexModels.Model
     /// </summary>
     public class MeasurementValueModel : GalaSoft.MvvmLight.ObservableObject, IMeasureValue, ISelection
     {
-        protected string _formatedValueRing;
+        protected string _formatedValueRing = "---";
         private string _name;
         private string _unit;
         private double _minValue;
@@ -37,6 +37,8 @@ namespace DadexModels.Model
         /// NaN instead of a stale range.
         /// </summary>
         private bool _setFirst = true;
+        private readonly object _minMaxLock = new object();
+        private int _minMaxGeneration;
 
         protected string _formatedValue = "---";
         protected string _formatedValueAvg = "---";
@@ -102,6 +104,11 @@ namespace DadexModels.Model
                 MaxValue = MinValue = double.NaN;
             }
 
+            lock (_minMaxLock)
+            {
+                _setFirst = false;
+            }
+
             RaisePropertyChanged(nameof(GetFirstDate));
             RaisePropertyChanged(nameof(GetLastDate));
         }
@@ -113,24 +120,32 @@ namespace DadexModels.Model
         /// </summary>
         private async void AddToMinMax(double value)
         {
-            if (_setFirst)
+            int generation;
+            lock (_minMaxLock)
             {
-                MaxValue = MinValue = double.NaN;
-                _setFirst = false;
+                if (_setFirst)
+                {
+                    MaxValue = MinValue = double.NaN;
+                    _setFirst = false;
+                }
+                generation = _minMaxGeneration;
             }
 
             await Task.Run(() =>
             {
-                if (!double.IsNaN(value))
+                lock (_minMaxLock)
                 {
-                    // NaN marks an empty range, so the first real value becomes both min and max.
-                    var min = !double.IsNaN(MinValue) ? Math.Min(MinValue, value) : value;
-                    if (min != MinValue)
-                        MinValue = min;
+                    if (generation == _minMaxGeneration && !double.IsNaN(value))
+                    {
+                        // NaN marks an empty range, so the first real value becomes both min and max.
+                        var min = !double.IsNaN(MinValue) ? Math.Min(MinValue, value) : value;
+                        if (min != MinValue)
+                            MinValue = min;
 
-                    var max = !double.IsNaN(MaxValue) ? Math.Max(MaxValue, value) : value;
-                    if (max != MaxValue)
-                        MaxValue = max;
+                        var max = !double.IsNaN(MaxValue) ? Math.Max(MaxValue, value) : value;
+                        if (max != MaxValue)
+                            MaxValue = max;
+                    }
                 }
             });
 
@@ -226,11 +241,11 @@ namespace DadexModels.Model
         }
 
         /// <summary>
-        /// The getter returns _formatedValue, not _formatedValueRing.
+        /// The getter returns _formatedValueRing, which is set separately from _formatedValue.
         /// </summary>
         public string FormatedValueRing
         {
-            get => _formatedValue;
+            get => _formatedValueRing;
             protected set => Set(ref _formatedValueRing, value);
         }
 
@@ -366,7 +381,11 @@ namespace DadexModels.Model
             FormatedValue = "---";
             FormatedValueAvg = "---";
             FormatedValueRing = "---";
-            _setFirst = true;
+            lock (_minMaxLock)
+            {
+                _setFirst = true;
+                _minMaxGeneration++;
+            }
         }
 
         public DateTime GetFirstDate => (ValueList.Count > 0) ? ValueList.First().Date : default(DateTime);
