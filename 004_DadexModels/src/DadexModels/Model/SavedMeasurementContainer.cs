@@ -99,7 +99,11 @@ namespace DadexModels.Model
                 MeasurementControl.LoadFromRepo(MeasurementDate.BlobModel.ID, false);
 
                 UpdateControls(MeasurementControl.Controls?.XMLFields);
-            });
+            }).ContinueWith(t =>
+            {
+                var error = t.Exception;
+                LoadingFinished?.Invoke(null);
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public override bool IsBusy => MeasureValues.IsLoading;
