@@ -133,6 +133,21 @@ namespace VelvaNix.Tests.Dadex
         }
 
         [Fact]
+        public void AfterAUnitChangeTheAveragesAreShownInTheNewUnit()
+        {
+            _settings.AvgPoints = 2;
+            _settings.Draft = EUnitConvertDraft.Pa;
+            var res = XmlRessourceFactory.Instance.GetResourceModelForDevice("UNIT-0002", $"{CountryCodeType.en_GB}");
+            var draft = Model("UNIT-0002", Id(30, 2, 2));
+            draft.UpdateValue(0.12, DateTime.Now);
+            Assert.All(draft.GetAverageList, average => Assert.Equal(12, average.Value, 6));
+
+            _settings.Draft = EUnitConvertDraft.mmHg;
+            draft.UpdateUnit(res.UnitLoader, _settings);
+            Assert.All(draft.GetAverageList, average => Assert.Equal(0.12 * 0.7501, average.Value, 6));
+        }
+
+        [Fact]
         public void AnyCountryFindsTheEnglishProgramFuelAndMediumNames()
         {
             var device = new DeviceInfoModel(Address.DeviceInfo1, null);

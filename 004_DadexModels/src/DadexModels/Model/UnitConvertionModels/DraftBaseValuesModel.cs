@@ -33,11 +33,12 @@ namespace DadexModels.Model.UnitConvertionModels
             get => _unitForDraft;
             set
             {
-                // Only the value list is cleared on a unit change; the average list keeps entries
-                // converted with the old unit.
+                // Both converted lists are cleared on a unit change, so they are rebuilt in the new
+                // unit.
                 if (Set(ref _unitForDraft, value))
                 {
                     CalcValueList = null;
+                    CalcAverageList = null;
                 }
 
             }

@@ -37,11 +37,12 @@ namespace DadexModels.Model.UnitConvertionModels
             get { return _unitForDraft; }
             set
             {
-                // Clears the cached converted list only on an actual change so it is rebuilt in
+                // Clears the cached converted lists only on an actual change so they are rebuilt in
                 // the new unit.
                 if (Set(ref _unitForDraft, value, nameof(UnitForDraft)))
                 {
                     CalcValueList = null;
+                    CalcAverageList = null;
                 }
             }
         }

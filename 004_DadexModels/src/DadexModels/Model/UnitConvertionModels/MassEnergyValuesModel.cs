@@ -45,6 +45,7 @@ namespace DadexModels.Model.UnitConvertionModels
                 if (Set(ref _unitForMassEnergy, value, nameof(UnitForMassEnergy)))
                 {
                     CalcValueList = null;
+                    CalcAverageList = null;
                 }
                 
             }

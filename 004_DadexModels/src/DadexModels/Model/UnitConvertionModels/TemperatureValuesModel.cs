@@ -42,6 +42,7 @@ namespace DadexModels.Model.UnitConvertionModels
                 if (Set(ref _unitForTemp, value))
                 {
                     CalcValueList = null;
+                    CalcAverageList = null;
                 }
             }
         }
