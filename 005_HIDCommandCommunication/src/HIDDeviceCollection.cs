@@ -4,6 +4,7 @@ using SELROVIA.Generic.Hid;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace HIDCommandCommunication
 {
@@ -127,9 +128,24 @@ namespace HIDCommandCommunication
             {
                 // GetDevices is lazy and reads the current Devices, so it has to run fully before
                 // the new collection replaces it. This constructor call does that.
+                ObservableCollection<IMRUDeviceModel> oldDevices = Devices;
                 Devices = new ObservableCollection<IMRUDeviceModel>(
                     GetDevices(
                         devices));
+
+                // Models that were not carried over into the new list are torn down.
+                foreach (IMRUDeviceModel oldDevice in oldDevices)
+                {
+                    if (oldDevice != null && !Devices.Any(d => ReferenceEquals(d, oldDevice)))
+                    {
+                        if (oldDevice.IsConnected)
+                        {
+                            oldDevice.Disconnect();
+                        }
+
+                        oldDevice.Dispose();
+                    }
+                }
 
                 IsRefreshing = false;
 
