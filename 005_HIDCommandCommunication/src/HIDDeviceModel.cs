@@ -50,6 +50,8 @@ namespace HIDCommandCommunication
         /// </summary>
         private bool _didSend;
 
+        private readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
+
         private DeviceState _deviceState;
 
         private bool _hasFocus;
@@ -252,9 +254,8 @@ namespace HIDCommandCommunication
                         }
                         else
                         {
-                            // A failed read disposes the model. That disconnects it and ends this
-                            // loop.
-                            Dispose(true);
+                            // A failed read disconnects the model, which ends this loop.
+                            Disconnect();
                         }
                     }
                 }
@@ -345,24 +346,33 @@ namespace HIDCommandCommunication
 
         private async Task Send()
         {
-            if (!_didSend)
+            await _sendLock.WaitAsync();
+            try
             {
-                var bytes = _dataHelper.GetNextData();
-                while (bytes != null)
+                if (!_didSend)
                 {
-                    // There is a 20 ms pause before and after each chunk, plus 50 ms at the end.
-                    // For example, 3 chunks take at least 3×40+50 = 170 ms before reading starts.
-                    await Task.Delay(20);
+                    var helper = _dataHelper;
+                    var bytes = helper.GetNextData();
+                    while (bytes != null)
+                    {
+                        // There is a 20 ms pause before and after each chunk, plus 50 ms at the end.
+                        // For example, 3 chunks take at least 3×40+50 = 170 ms before reading starts.
+                        await Task.Delay(20);
 
-                    SendBytes(bytes);
+                        SendBytes(bytes);
 
-                    await Task.Delay(20);
-                    bytes = _dataHelper.GetNextData();
+                        await Task.Delay(20);
+                        bytes = helper.GetNextData();
+                    }
+
+                    await Task.Delay(50);
+                    // Set last, so the receive loop reads only after every chunk has been written.
+                    _didSend = true;
                 }
-
-                await Task.Delay(50);
-                // Set last, so the receive loop reads only after every chunk has been written.
-                _didSend = true;
+            }
+            finally
+            {
+                _sendLock.Release();
             }
         }
 
