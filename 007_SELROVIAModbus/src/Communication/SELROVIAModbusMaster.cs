@@ -99,9 +99,12 @@ namespace SELROVIA.Modbus.Communication
         {
             // A job with a timeout of 2 s or less drops every queued job first, so only the newest
             // short job waits.
-            if (addressHelper.TimeOutSpan <= TimeSpan.FromSeconds(2))
-                _addressQueue.Clear();
-            _addressQueue.Enqueue(addressHelper);
+            lock (_locker)
+            {
+                if (addressHelper.TimeOutSpan <= TimeSpan.FromSeconds(2))
+                    _addressQueue.Clear();
+                _addressQueue.Enqueue(addressHelper);
+            }
             return CheckAddressQueue();
         }
 
@@ -148,12 +151,20 @@ namespace SELROVIA.Modbus.Communication
         public async Task<bool> CheckAddressQueue()
         {
             // Only one read runs at a time: a non-null current helper means a job is in progress.
-            if (_actualAddressHelper == null && _addressQueue?.Count > 0)
+            bool dequeued = false;
+            lock (_locker)
+            {
+                if (_actualAddressHelper == null && _addressQueue?.Count > 0)
+                {
+                    _actualAddressHelper = _addressQueue.Dequeue();
+                    dequeued = true;
+                }
+            }
+            if (dequeued)
             {
 
                 try
                 {
-                    _actualAddressHelper = _addressQueue.Dequeue();
                     _actualAddressHelper.NewRequest();
 
                     Tools.Helper.FileHelper.WriteToFile($"{_actualAddressHelper}, TimeOut: {_actualAddressHelper.TimeOutSpan}",
@@ -173,6 +184,16 @@ namespace SELROVIA.Modbus.Communication
                 {
                     Tools.Helper.FileHelper.WriteToFile(ex.Message ?? "",
                         "NewRequest", $"{_connectionModel.Name}_{_connectionModel}");
+                    lock (_locker)
+                    {
+                        if (_actualAddressHelper != null)
+                        {
+                            _actualAddressHelper.OnError?.Invoke(ex);
+                            _actualAddressHelper.Dispose();
+                            _actualAddressHelper = null;
+                        }
+                    }
+                    await CheckAddressQueue();
                 }
             }
 
@@ -252,6 +273,7 @@ namespace SELROVIA.Modbus.Communication
                                         }
                                     }
                                 }
+                                await CheckAddressQueue();
                             }
                             else
                             {
@@ -277,6 +299,7 @@ namespace SELROVIA.Modbus.Communication
                                     }
                                 }
                             }
+                            await CheckAddressQueue();
 
                         }
                     }
@@ -338,8 +361,18 @@ namespace SELROVIA.Modbus.Communication
         /// </summary>
         private static async void SetFinished(ModbusAddressHelper modbusAddressHelper)
         {
-            await modbusAddressHelper?.InvokeFinished();
-            modbusAddressHelper.Dispose();
+            try
+            {
+                await modbusAddressHelper?.InvokeFinished();
+            }
+            catch (Exception ex)
+            {
+                Tools.Helper.FileHelper.WriteToFile($"{ex}", "Error", nameof(SELROVIAModbusMaster));
+            }
+            finally
+            {
+                modbusAddressHelper?.Dispose();
+            }
         }
 
         private static async void SetData(ModbusAddressHelper modbusAddressHelper, IList<ModbusDataUnit> units)
