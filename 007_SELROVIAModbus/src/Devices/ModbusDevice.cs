@@ -56,6 +56,8 @@ namespace SELROVIA.Modbus.Devices
 
         protected bool _isDisposed = false;
 
+        private readonly object _avgPointsLock = new object();
+
         /// <summary>
         /// The repository must also implement IBlobRepository, or the cast below throws
         /// InvalidCastException.
@@ -269,6 +271,7 @@ namespace SELROVIA.Modbus.Devices
                 return SelectedControl.MakeCollections()
                     .ContinueWith(t =>
                     {
+                        t.GetAwaiter().GetResult();
                         GraphValues = SelectedControl.GraphValues;
                         TableValues = SelectedControl.TableValues;
                     });
@@ -280,7 +283,7 @@ namespace SELROVIA.Modbus.Devices
         {
             return Task.Run(() =>
             {
-                lock (AllValues)
+                lock (_avgPointsLock)
                 {
                     Parallel.ForEach(AllValues, item => ((ModbusValue<float>)item).ResetValues(new List<DateValue>(item?.ValueList)));
                 }
