@@ -107,6 +107,24 @@ namespace VelvaNix.Tests.Modbus
         }
 
         [Fact]
+        public async Task ReadOfTheWrittenBytesCounterHandsItsRegisterBytesToTheCaller()
+        {
+            _logger.SetInputRegisters(0, new ushort[9]);
+            _logger.SetInputRegisters(152, 0x0001, 0x2345); // written-bytes counter of the update
+            using var device = await NewDevice();
+            var connected = new TaskCompletionSource<IMRUDeviceModel>();
+            await device.Connect(d => connected.TrySetResult(d), e => connected.TrySetException(e));
+            await connected.Task.WaitAsync(Wait);
+            var received = new TaskCompletionSource<byte[]>();
+
+            // As Firmwareupdate reads the counter back: no payload.
+            device.SetModbusValues(152, response => { received.TrySetResult(response?.ToArray()); return Task.CompletedTask; },
+                e => received.TrySetException(e), null);
+
+            Assert.Equal(new ushort[] { 0x0001, 0x2345 }.SelectMany(BitConverter.GetBytes), await received.Task.WaitAsync(Wait));
+        }
+
+        [Fact]
         public async Task ReadOfAnAddressTheLoggerLacksEndsInTheErrorPath()
         {
             _logger.SetInputRegisters(0, new ushort[7]); // the hex value at 7-8 is missing

@@ -223,11 +223,14 @@ namespace SELROVIA.Modbus.Helper
 
         public Task InvokeFinished()
         {
-            // With saving enabled, the success callback runs after the save task ends, even if it
-            // faulted. Otherwise it runs on the thread pool.
+            // With saving enabled, the success callback runs after the save task ends, or the error
+            // callback if it faulted. Otherwise it runs on the thread pool.
             return _saveData?.Invoke().ContinueWith(result =>
             {
-                _onSuccess?.Invoke(_response);
+                if (result.IsFaulted)
+                    _onError?.Invoke(result.Exception);
+                else
+                    _onSuccess?.Invoke(_response);
             }) ?? Task.Run(() =>
             {
                 _onSuccess?.Invoke(_response);
@@ -235,6 +238,9 @@ namespace SELROVIA.Modbus.Helper
         }
         Task SaveValuesAsync()
         {
+            // The connect read comes before a measurement record exists: nothing to save yet.
+            if (MeasurementDate?.BlobModel == null)
+                return Task.CompletedTask;
             return Task.Run(() =>
             {
                 FileHelper.WriteToFile($"Size {_modbusValues.Count()} {this}", @"Save values", $"{ConnectionModel.Name}_{ConnectionModel}");
@@ -354,8 +360,8 @@ namespace SELROVIA.Modbus.Helper
 
         public ModbusAddressHelper Clone()
         {
-            // MemberwiseClone shares the response list, data units, timer, callbacks and Repo with
-            // the original. Only the value list, holding the same value objects, and the
+            // MemberwiseClone shares the data units, timer, callbacks and Repo with the original.
+            // Only the value list, holding the same value objects, the response list and the
             // measurement date are copied.
             var clone = MemberwiseClone() as ModbusAddressHelper;
             HandleClone(clone);
@@ -365,6 +371,7 @@ namespace SELROVIA.Modbus.Helper
         public void HandleClone(ModbusAddressHelper modbusAddressHelper)
         {
             modbusAddressHelper._modbusValues = _modbusValues.ToList();
+            modbusAddressHelper._response = _response?.ToList() ?? new List<byte>();
             modbusAddressHelper.MeasurementDate = MeasurementDate.Clone() as MeasurementDate;
             modbusAddressHelper.Repo = Repo;
         }
