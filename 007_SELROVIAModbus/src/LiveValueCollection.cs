@@ -73,7 +73,8 @@ namespace SELROVIA.Modbus
                     Task.Run(() =>
                           {
                               token.ThrowIfCancellationRequested();
-                              Thread.CurrentThread.Name = "modbus";
+                              if (Thread.CurrentThread.Name == null)
+                                  Thread.CurrentThread.Name = "modbus";
 
                               // Each record is 12 bytes: a 4-byte float value followed by an
                               // 8-byte DateTime tick count.
@@ -145,7 +146,16 @@ namespace SELROVIA.Modbus
                                   IsLoaded = true;
                                   SendUpdate();
                               }
-                          }, token);
+                          }, token)
+                        .ContinueWith(f =>
+                          {
+                              f.Exception?.Handle(e => true);
+                              if (!token.IsCancellationRequested)
+                              {
+                                  IsLoaded = false;
+                                  SendUpdate();
+                              }
+                          }, TaskContinuationOptions.OnlyOnFaulted);
                 }
                 catch (Exception)
                 {

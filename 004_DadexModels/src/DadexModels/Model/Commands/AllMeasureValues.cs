@@ -108,7 +108,8 @@ namespace DadexModels.Model.Commands
                             this.SendUpdate();
                             return false;
                         }
-                        Thread.CurrentThread.Name = "dadex";
+                        if (Thread.CurrentThread.Name == null)
+                            Thread.CurrentThread.Name = "dadex";
                         // Checked before the split, so a cancel issued during the repository read ends
                         // the task here.
                         token.ThrowIfCancellationRequested();
