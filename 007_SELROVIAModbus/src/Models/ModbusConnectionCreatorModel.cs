@@ -28,7 +28,7 @@ namespace SELROVIA.Modbus.Models
     public List<int> BaudratesList => new List<int>() { 1200, 2400, 4800, 9600, 14400, 19200, 38400, 56000, 57600, 115200 };
     public List<int> DataBitsList => new List<int>() { 7, 8 };
     public List<Parity> ParitiesList => new List<Parity>() { Parity.Even, Parity.Odd, Parity.None };
-    public List<StopBits> StopBitsList => new List<StopBits>() { StopBits.None, StopBits.One };
+    public List<StopBits> StopBitsList => new List<StopBits>() { StopBits.One, StopBits.Two };
     public List<EModbusConnection> ConnectionTypeList => new List<EModbusConnection>() { EModbusConnection.Serial, EModbusConnection.TCP };
     public List<string> DeviceList => new List<string>(new ModbusDeviceDescription().GetDeviceNames());
     private string _selectedDevice;
