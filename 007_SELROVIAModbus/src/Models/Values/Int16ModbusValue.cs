@@ -106,11 +106,11 @@ namespace SELROVIA.Modbus.Models.Values
 
         public override void OnBlobSuccess(List<byte> response)
         {
-            // The stored value is passed back through UpdateValue, so it is divided by 10^Digits
-            // again.
+            // The stored value is already scaled, so it is passed to the base UpdateValue
+            // without dividing by 10^Digits again.
             var currentvalue = new DateValue(response, 0);
 
-            UpdateValue(currentvalue.Value, currentvalue.Date);
+            base.UpdateValue(currentvalue.Value, currentvalue.Date);
         }
 
         protected override int GetTypeID()
