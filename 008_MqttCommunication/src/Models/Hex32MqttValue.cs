@@ -105,6 +105,6 @@ namespace MqttCommunication.Models
         /// With statuses given, one active flag name per line; otherwise eight hex digits.
         /// </summary>
         public override string GetFormatedValue(double value)
-            => Status?.Count > 0 ? string.Join("\n", Status.Where(stat => stat.Value > 0).Select(s => $"{s}")) : $"{(uint)value:x8}";
+            => Status?.Count > 0 ? string.Join("\n", Status.Where(stat => stat.Value > 0).Select(s => $"{s}")) : double.IsNaN(value) ? "---" : $"{(uint)value:x8}";
     }
 }

@@ -190,7 +190,7 @@ namespace SELROVIA.Modbus.Models.Values
         {
             // With statuses given, shows one active flag name per line and ignores the number;
             // otherwise eight hex digits, for example -1 gives ffffffff.
-            return Status?.Count > 0 ? string.Join("\n", Status.Where(stat => stat.Value > 0).Select(s => $"{s}")) : $"{(int)value:x8}";
+            return Status?.Count > 0 ? string.Join("\n", Status.Where(stat => stat.Value > 0).Select(s => $"{s}")) : double.IsNaN(value) ? "---" : $"{(int)value:x8}";
 
         }
 

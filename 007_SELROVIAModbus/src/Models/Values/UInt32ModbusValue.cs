@@ -168,6 +168,7 @@ namespace SELROVIA.Modbus.Models.Values
         public override string GetFormatedValue(double value)
         {
             // The cast truncates toward zero, so an average of 2.7 shows as 2.
+            if (double.IsNaN(value)) return "---";
             return $"{(uint)value}";
         }
     }
