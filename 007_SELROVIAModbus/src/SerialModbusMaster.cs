@@ -31,9 +31,9 @@ namespace SELROVIA.Modbus
 
             try
             {
-                // A changed port name, or no port yet, disposes the old port so the block below
-                // builds a new one from the current settings.
-                if (ConnectionModel.ComPort != _serialPort?.PortName)
+                // A changed port name, no port yet, or no master for it, disposes the old port so
+                // the block below builds a new one from the current settings.
+                if (ConnectionModel.ComPort != _serialPort?.PortName || _master == null)
                 {
                     _serialPort?.Dispose();
                     _serialPort = null;
