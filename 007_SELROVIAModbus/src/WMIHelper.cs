@@ -17,12 +17,13 @@ namespace SELROVIA.Modbus
             var ports = new List<string>();
             foreach (ManagementObject p in searcher.Get())
             {
-                // A device missing Description or DeviceID is skipped rather than ending the
+                // A device missing Description or Name is skipped rather than ending the
                 // search.
                 try
                 {
                     string desc = p["Description"].ToString();
-                    string name = p["DeviceID"].ToString();
+                    string fullName = p["Name"].ToString();
+                    string name = fullName.Substring(fullName.LastIndexOf("(COM") + 1).TrimEnd(')');
                     // Only ports whose description contains "USB Serial Port" are listed; other
                     // COM ports are left out.
                     if (desc.Contains("USB Serial Port"))

@@ -16,17 +16,17 @@ namespace SELROVIA.Modbus.Helper
             List<String> comDescriptions = new List<String>();
             foreach (var queryObj in searcher.Get())
             {
-                // An entry lacking Description or DeviceID throws on ToString and is skipped, so
+                // An entry lacking Description or Name throws on ToString and is skipped, so
                 // one odd device does not abort the whole scan.
                 try
                 {
                     String Description = queryObj["Description"].ToString();
-                    String DeviceID = queryObj["DeviceID"].ToString();
+                    String Name = queryObj["Name"].ToString();
+                    String ComPort = Name.Substring(Name.LastIndexOf("(COM") + 1).TrimEnd(')');
 
-                    // The match is case-sensitive, and the device instance ID is returned rather
-                    // than a COM name.
+                    // The match is case-sensitive; the COM name is taken from "... (COMn)".
                     if (Description.Contains("USB Serial Port"))
-                        comDescriptions.Add(DeviceID);
+                        comDescriptions.Add(ComPort);
                 }
                 catch (Exception)
                 {
