@@ -49,9 +49,9 @@ namespace MqttCommunication.Devices
 		private IEnumerable<DateTime> GetReceivedDates =>
 			LiveValues?.
 			Where(v => v.ValueList?.Count > 0).
-			Select(values => values.ValueList).
-			FirstOrDefault().
-			Select(v => v.Date);
+			Select(values => values.ValueList.Select(v => v.Date)).
+			DefaultIfEmpty(Enumerable.Empty<DateTime>()).
+			First();
 
 		public bool CanStartLogging => _deviceCreator != null && _deviceCreator.IsReady;
 
