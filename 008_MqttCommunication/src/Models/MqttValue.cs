@@ -32,6 +32,7 @@ namespace MqttCommunication.Models
         private T _value;
         private double _minValue;
         private double _maxValue;
+        private readonly object _minMaxLock = new object();
 
         public abstract ObservableCollection<DateValue> ValueList { get; set; }
 
@@ -245,6 +246,7 @@ namespace MqttCommunication.Models
 
             await Task.Run(() =>
             {
+                lock (_minMaxLock)
                 if (!double.IsNaN(value))
                 {
                     double min = !double.IsNaN(MinValue) ? Math.Min(MinValue, value) : value;

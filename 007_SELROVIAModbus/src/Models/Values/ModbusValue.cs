@@ -135,6 +135,7 @@ namespace SELROVIA.Modbus.Models.Values
         }
 
         protected object _locker = new object();
+        private readonly object _minMaxLock = new object();
 
         protected Queue<double> _avgQueue = new Queue<double>();
         protected Queue<double> _avgTempQueue = new Queue<double>();
@@ -268,7 +269,7 @@ namespace SELROVIA.Modbus.Models.Values
 
         /// <summary>
         /// This is async void and compares on a pool thread, so the bounds may update after
-        /// AddValue returns, and overlapping calls may interleave.
+        /// AddValue returns.
         /// </summary>
         protected async void AddToMinMax(double value)
         {
@@ -279,6 +280,7 @@ namespace SELROVIA.Modbus.Models.Values
             }
             await Task.Run(() =>
             {
+                lock (_minMaxLock)
                 if (!double.IsNaN(value))
                 {
                     var min = !double.IsNaN(MinValue) ? Math.Min(MinValue, value) : value;
