@@ -78,12 +78,12 @@ namespace MqttCommunication.Service
         {
             // Fills in missing fields of the device value from the shared entry with the same
             // ValueID.
-            _values.Values.FirstOrDefault(val => val.ValueID == value.ValueID)?.CopyTo(value);
+            _values?.Values?.FirstOrDefault(val => val.ValueID == value.ValueID)?.CopyTo(value);
         }
 
         public static Root SelectDevice(int deviceType)
         {
-            return _availableDevices.FirstOrDefault(dev => dev.DeviceID == deviceType);
+            return _availableDevices?.FirstOrDefault(dev => dev.DeviceID == deviceType);
         }
 
     }
