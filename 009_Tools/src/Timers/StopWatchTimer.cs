@@ -68,7 +68,7 @@ namespace Tools.Timers
                     Elapsed?.Invoke(this, EventArgs.Empty);
 
                 });
-                await CheckDifference();
+                _ = CheckDifference();
             });
         }
 
