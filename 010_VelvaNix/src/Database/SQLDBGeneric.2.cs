@@ -576,7 +576,8 @@ namespace VelvaNix.DataBase
             }
             // With deleteExiting false the measurement is added to an existing file.
             if (File.Exists(filename) & deleteExiting) File.Delete(filename);
-            SQLiteConnection ExportDatabase = new SQLiteConnection(filename);
+            using (SQLiteConnection ExportDatabase = new SQLiteConnection(filename))
+            {
             ExportDatabase.CreateTable<DBBlobModel>();
             // The parent keeps its local ID in the export file, so ImportMeasurement can match its
             // children by that ID.
@@ -593,6 +594,7 @@ namespace VelvaNix.DataBase
                 return ret == models.Count;
             }
             else return false;
+            }
         }
         public bool ExportMeasurements(IEnumerable<int> refIDs, string filename = null)
         {
@@ -614,7 +616,8 @@ namespace VelvaNix.DataBase
                 var databasePath = GetDatabasePath();
                 filename = Path.Combine(databasePath, "savedMeasurement.sqlite");
             }
-            SQLiteConnection ExportDatabase = new SQLiteConnection(filename);
+            using (SQLiteConnection ExportDatabase = new SQLiteConnection(filename))
+            {
             ExportDatabase.CreateTable<DBBlobModel>();
             // A row with ReferenceId 0 is a measurement parent; its children carry that parent's
             // ID from the export file as ReferenceId.
@@ -657,6 +660,7 @@ namespace VelvaNix.DataBase
                 return ret;
             }
             else return false;
+            }
         }
     }
 }

@@ -658,7 +658,7 @@ namespace VelvaNix.Database
 
 		public bool ExportMeasurement(int refID, string filename = null, bool deleteExiting = true)
 		{
-			var tempDatabase = GetDatabaseFromFilename(ref filename, deleteExiting);
+			using var tempDatabase = GetDatabaseFromFilename(ref filename, deleteExiting);
 			var result = DoExportMeasurement(refID, tempDatabase);
 			return result;
 		}
@@ -776,7 +776,7 @@ namespace VelvaNix.Database
             var refIds = refIDs.ToList();
 
             // One file for all IDs: it is deleted once here, then every measurement is appended.
-            var tempDatabase = GetDatabaseFromFilename(ref filename, true);
+            using var tempDatabase = GetDatabaseFromFilename(ref filename, true);
 
             for (int i = 0; i < refIds.Count; i++)
                 {
@@ -813,7 +813,7 @@ namespace VelvaNix.Database
 
             return Task.Run(() =>
             {
-                var tempDatabase = new SQLiteConnection(filename);
+                using var tempDatabase = new SQLiteConnection(filename);
                 tempDatabase.BeginTransaction();
 
                 // Makes sure the table exists, so an empty or foreign file yields no headers and
