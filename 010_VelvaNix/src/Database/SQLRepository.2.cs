@@ -162,8 +162,8 @@ namespace VelvaNix.DataBase
                 if (waitCursor)
                     UIHelper.SetBusyState();
 
-                // Any exception from here on is caught and 0 is returned. A 0 result therefore
-                // means either nothing was written or the save failed.
+                // Any exception from here on is passed on to the caller. A 0 result therefore
+                // means nothing was written.
                 var NoAffected = SQLDatabase.SaveObject(obj);
                 if (!silent)
                 {
@@ -173,6 +173,7 @@ namespace VelvaNix.DataBase
             }
             catch (Exception )
             {
+                throw;
             }
             return 0;
         }
@@ -299,7 +300,7 @@ namespace VelvaNix.DataBase
 
         /// <summary>
         /// Goes through SaveObject with no busy cursor but with a notification, so save failures
-        /// also come back as 0.
+        /// are passed on to the caller.
         /// </summary>
         public int SaveMarker(MarkerModel markerModel)
         {
