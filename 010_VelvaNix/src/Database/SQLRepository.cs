@@ -144,8 +144,8 @@ namespace VelvaNix.Database
         }
 
         /// <summary>
-        /// Any exception is swallowed and 0 is returned, so callers cannot tell a failure from a
-        /// save that reported 0. The message is sent only after the save succeeds.
+        /// Any exception is passed on to the caller. The message is sent only after the save
+        /// succeeds.
         /// </summary>
         public int SaveObject<T>(T obj, bool waitCursor, bool silent) where T : IDBObject
         {
@@ -161,12 +161,12 @@ namespace VelvaNix.Database
             }
             catch (Exception ex)
             {
-                return 0;
+                throw;
             }
         }
         /// <summary>
-        /// A batch sends one message carrying only the last object. objs is enumerated twice. With
-        /// an empty sequence and silent false, Last throws after the save, so the result becomes 0.
+        /// A batch sends one message carrying only the last object. objs may be enumerated more
+        /// than once. With an empty sequence no message is sent.
         /// </summary>
         public int SaveObjects<T>(IEnumerable<T> objs, bool waitCursor, bool silent) where T : IDBObject
         {
@@ -174,7 +174,7 @@ namespace VelvaNix.Database
             {
                 if (waitCursor) UIHelper.SetBusyState();
                 int result = SQLDatabase.SaveObjects(objs);
-                if (!silent)
+                if (!silent && objs.Any())
                 {
                     SendMessage(objs.Last<T>());
                 }
@@ -182,7 +182,7 @@ namespace VelvaNix.Database
             }
             catch (Exception ex)
             {
-                return 0;
+                throw;
             }
         }
 
