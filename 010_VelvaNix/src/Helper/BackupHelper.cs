@@ -56,6 +56,7 @@ namespace VelvaNix.Helper
                 await CreateZipArchiveAsync(dbDir, buFilename, zipArchive)
                     .ContinueWith(t =>
                     {
+                        t.GetAwaiter().GetResult();
                         if (t.IsCompleted)
                         {
                             File.Delete(buFilename);
@@ -92,8 +93,14 @@ namespace VelvaNix.Helper
             await Task.Run(() =>
             {
                 ((SQLRepository)RepositoryAccess.Repo).CloseDatabase();
-                File.Copy(sourceFilename, destFilename, true);
-                ((SQLRepository)RepositoryAccess.Repo).InitDatabase();
+                try
+                {
+                    File.Copy(sourceFilename, destFilename, true);
+                }
+                finally
+                {
+                    ((SQLRepository)RepositoryAccess.Repo).InitDatabase();
+                }
             });
         }
 
@@ -181,9 +188,9 @@ namespace VelvaNix.Helper
         {
             using (ZipArchive zip = ZipFile.Open(filename, ZipArchiveMode.Read))
             {
-                // Only the file-name part of each entry is compared, so the database may sit in
-                // any folder inside the archive.
-                if (!zip.Entries.Any(d => d.Name == _dbFilename))
+                // The full entry path is compared, so the database must sit in the Database folder
+                // that the later copy step reads from.
+                if (!zip.Entries.Any(d => string.Equals(d.FullName.Replace('/', '\\'), _zipArchiveDirectory, StringComparison.OrdinalIgnoreCase)))
                     return false;
 
                 // Clears earlier staging content, because ExtractToDirectory throws when a file it

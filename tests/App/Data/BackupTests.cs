@@ -28,6 +28,10 @@ namespace VelvaNix.Tests.App.Data
         [Fact]
         public Task Measurements_and_the_database_are_backed_up_and_restored() =>
             WpfHost.Run(typeof(Backups), nameof(Backups.Measurements_and_the_database_are_backed_up_and_restored));
+
+        [Fact]
+        public Task Zip_without_the_database_folder_is_refused_and_keeps_the_images() =>
+            WpfHost.Run(typeof(Backups), nameof(Backups.Zip_without_the_database_folder_is_refused_and_keeps_the_images));
     }
 
     internal sealed class Backups : IDisposable
@@ -102,6 +106,32 @@ namespace VelvaNix.Tests.App.Data
             Assert.True(restored.ContainsKey(analyser) && restored.ContainsKey(mqtt.BlobModel.ID));
             Assert.Equal(analyser, repo.GetTableRefWithTypIDAndRef1(TableReferenceModel.TYPE_SITEMEAS, repo.GetSiteForSiteNo(site.SiteNo).ID, false).Single().RefId2);
             Assert.All(MessageBox.Shown, box => Assert.Equal(MessageBoxImage.Asterisk, box.Icon));
+        }
+
+        public async Task Zip_without_the_database_folder_is_refused_and_keeps_the_images()
+        {
+            _ = AppDatabase.Repo;
+            _ = Application.Current ?? new Application();
+            // A zip holding the database file at its top level, not under Database\.
+            var dbFile = Path.Combine(_folder, "VelvaNixDataBase.sqlite");
+            File.WriteAllBytes(dbFile, Array.Empty<byte>());
+            var zip = Path.Combine(_folder, "handmade.zip");
+            using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
+                archive.CreateEntryFromFile(dbFile, "VelvaNixDataBase.sqlite");
+            var images = Path.Combine(SQLDBGeneric.GetDatabasePath(), ImageHelper.ImageDirectory);
+            Directory.CreateDirectory(images);
+            var photo = Path.Combine(images, "kept-" + Guid.NewGuid().ToString("N") + ".jpg");
+            File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            try
+            {
+                Assert.False(await BackupHelper.RestoreBackupAsync(zip));
+                Assert.Equal("No valid zip Archive!", Assert.Single(MessageBox.Shown).Text);
+                Assert.True(File.Exists(photo));
+            }
+            finally
+            {
+                if (File.Exists(photo)) File.Delete(photo);
+            }
         }
     }
 }
