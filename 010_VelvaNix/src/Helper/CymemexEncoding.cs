@@ -135,7 +135,7 @@ namespace VelvaNix.Helper
         private static string GetXmlEncoding(XmlDocument xml)
         {
             XmlDeclaration xmldecl = xml?.FirstChild as XmlDeclaration;
-            return xmldecl != null ? xmldecl.Encoding : "utf-8";
+            return xmldecl != null && !string.IsNullOrEmpty(xmldecl.Encoding) ? xmldecl.Encoding : "utf-8";
         }
     }
 }

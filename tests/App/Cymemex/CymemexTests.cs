@@ -31,6 +31,10 @@ namespace VelvaNix.Tests.App.Cymemex
         [Fact]
         public Task Missing_input_file_is_reported() =>
             WpfHost.Run(typeof(SingleStart), nameof(SingleStart.Missing_input_file_is_reported));
+
+        [Fact]
+        public Task Request_without_declared_encoding_is_decoded() =>
+            WpfHost.Run(typeof(SingleStart), nameof(SingleStart.Request_without_declared_encoding_is_decoded));
     }
 
     internal sealed class SingleStart : IDisposable
@@ -116,6 +120,18 @@ namespace VelvaNix.Tests.App.Cymemex
             Assert.Null(CymemexEncoding.SingleStart);
             Assert.Equal("---", CymemexEncoding.TransmissionId);
             Assert.Equal(Path.Combine(_folder, "Result.xml"), CymemexHelper.OutputFile);
+        }
+
+        public void Request_without_declared_encoding_is_decoded()
+        {
+            // An XML declaration without encoding: the file is read as UTF-8.
+            var input = Path.Combine(_folder, "in.xml");
+            File.WriteAllText(input, "<?xml version=\"1.0\"?><SingleStart xmlns=\"urn:CYMEMEX-schema\" TransmissionId=\"T-4712\">"
+                + "<Version>3.00</Version><RequiredMeasurements>REQ_MEAS_BIMSCHV</RequiredMeasurements></SingleStart>");
+            Assert.True(CymemexHelper.Instance.HasCymemexArguments(new[] { "-o", input, Path.Combine(_folder, "out.xml") }));
+            CymemexEncoding.Decode(CymemexHelper.InputFile, CymemexHelper.Type);
+            Assert.Empty(MessageBox.Shown);
+            Assert.Equal("T-4712", CymemexEncoding.TransmissionId);
         }
     }
 }
