@@ -58,6 +58,7 @@ namespace VelvaNix.Helper
 
                 var instrumentToPc = InitInstrumentToPc(CymemexEncoding.TransmissionId, TransmissionStateType.COMPLETE);
                 var customers = new List<CustomerType>();
+                bool allSitesBuilt = true;
 
                 foreach (var site in sites.Where(s => s.IsSelected))
                 {
@@ -101,14 +102,14 @@ namespace VelvaNix.Helper
                             AddToCustomers(customers, customer);
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception) { allSitesBuilt = false; }
                 }
 
                 instrumentToPc.Customer = customers.ToArray();
                 Xml = CymemexEncoding.Encode(instrumentToPc);
 
-                // False when the encoder produced nothing.
-                return !string.IsNullOrEmpty(Xml);
+                // False when a site could not be built or the encoder produced nothing.
+                return allSitesBuilt && !string.IsNullOrEmpty(Xml);
             });
         }
 
@@ -238,9 +239,9 @@ namespace VelvaNix.Helper
             FuelType fuelType = new FuelType { FuelId = fuelId };
             var mess = GetDataExchangeMeasurement(_measurmentViewModel).MessInfo;
 
-            // O2Ref here comes from the live device container, while AddO2Ref reads it from the
-            // measurement. Zero or negative leaves O2Ref unspecified.
-            var o2Ref = _container.MeasureControl.MeasureInfoFromDevice.O2Ref;
+            // O2Ref here comes from the measurement, as in AddO2Ref. Zero or negative leaves
+            // O2Ref unspecified.
+            var o2Ref = mess.MeasureInfoFromDevice.O2Ref;
             if (o2Ref > 0)
             {
                 fuelType.O2Ref = o2Ref;
@@ -250,7 +251,7 @@ namespace VelvaNix.Helper
             // CO2Max comes from measurement 338 and is written only when its last value is not
             // zero.
             var viewModel = GetDataExchangeMeasurement(_measurmentViewModel).MeasureValues.Collection.FirstOrDefault(m => m.MeasurementID.MeasurementID == 338);
-            if (viewModel is {} && !viewModel.ValueList.LastOrDefault().Value.Equals(0))
+            if (viewModel is {} && viewModel.ValueList.LastOrDefault() is {} lastValue && !lastValue.Value.Equals(0))
             {
                 fuelType.CO2Max = NewMeasureValue(viewModel).Value;
                 fuelType.CO2MaxSpecified = true;
