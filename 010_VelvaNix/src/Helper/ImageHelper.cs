@@ -63,9 +63,11 @@ namespace VelvaNix.Helper
             {
                 var path = Path.Combine(SQLDBGeneric.GetDatabasePath(), ImageDirectory);
                 if (!Directory.Exists(path)) Directory.CreateDirectory(path);
-                // Only the file name is kept, so a picked file named like an earlier one
-                // overwrites that copy (FileMode.Create).
+                // Only the file name is kept; a picked file named like an earlier copy
+                // gets a unique name so that copy is kept.
                 var filename = Path.Combine(path, Path.GetFileName(fd.FileName));
+                if (File.Exists(filename))
+                    filename = Path.Combine(path, Path.GetFileNameWithoutExtension(fd.FileName) + "_" + Guid.NewGuid().ToString("N") + Path.GetExtension(fd.FileName));
 
                 var image = new MeasurementImage(container.BlobRepo)
                 {
@@ -76,7 +78,7 @@ namespace VelvaNix.Helper
                 {
                     using (var destination = new FileStream(image.Image.ImageUrl, FileMode.Create))
                     {
-                        using (var file = new FileStream(fd.FileName, FileMode.Open))
+                        using (var file = new FileStream(fd.FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                         {
                             await file.CopyToAsync(destination);
                             return image.Image;
