@@ -481,6 +481,8 @@ namespace VelvaNix.Helper
 
 
             // Needs at least one selected value, because markers[0] must exist.
+            if (markers.Count == 0)
+                return false;
             var theDate = markers[0].Marker.TimeMarkerSet;
 
             // Dotted preview lines stay visible while the shuffle question is open and are removed
@@ -770,14 +772,14 @@ namespace VelvaNix.Helper
                 if (MessageBox.Show(message, caption, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes) == MessageBoxResult.No)
                     return false;
 
-                for (int i = 1; i <= selectedValueModels.Count; i++)
+                for (int i = model.Annotations.Count - 1; i >= 0; i--)
                 {
                     lock (model.SyncRoot)
                     {
-                        // Deletes as many annotations from the end as there are selected values,
-                        // without checking their type. This relies on AddMarker2liveMeasurement
-                        // having appended one line per selected value as the last annotations.
-                        model.Annotations.RemoveAt(model.Annotations.Count - 1);
+                        // Deletes every marker line that has the same Counter as the last marker.
+                        var markerLine = model.Annotations[i] as MarkerAnnotation;
+                        if (markerLine != null && markerLine.Marker?.Counter == markerLast.Marker.Counter)
+                            model.Annotations.RemoveAt(i);
                     }
                 }
 
