@@ -172,7 +172,7 @@ namespace VelvaNix.Model
                 // raises both notifications and saves once.
                 lock (this)
                 {
-                    _absoluteMin -= Math.Round(Math.Abs(maximum) - Math.Abs(AbsoluteMax));
+                    _absoluteMin -= Math.Round(maximum - AbsoluteMax);
                     _absoluteMax = Math.Ceiling(maximum);
                 }
 
@@ -194,7 +194,7 @@ namespace VelvaNix.Model
             {
                 lock (this)
                 {
-                    _absoluteMax += Math.Round(Math.Abs(AbsoluteMin) - Math.Abs(minimum));
+                    _absoluteMax += Math.Round(AbsoluteMin - minimum);
                     _absoluteMin = Math.Floor(minimum);
                 }
 
