@@ -422,16 +422,16 @@ namespace VelvaNix.Model
             }
             public class MilliBar : BaseDraft
             {
-                public static Func<double, double> ToPa => x => x;
-                public static Func<double, double> ToMmH2O => Pa.ToMmH2O;
-                public static Func<double, double> ToCmH2O => Pa.ToCmH2O;
-                public static Func<double, double> ToHPa => Pa.ToHPa;
-                public static Func<double, double> ToTorr => Pa.ToTorr;
-                public static Func<double, double> ToMmHg => Pa.ToMmHg;
-                public static Func<double, double> ToInH2O => Pa.ToInH2O;
+                public static Func<double, double> ToPa => x => HPaToPa(x);
+                public static Func<double, double> ToMmH2O => HPa.ToMmH2O;
+                public static Func<double, double> ToCmH2O => HPa.ToCmH2O;
+                public static Func<double, double> ToHPa => x => x;
+                public static Func<double, double> ToTorr => HPa.ToTorr;
+                public static Func<double, double> ToMmHg => HPa.ToMmHg;
+                public static Func<double, double> ToInH2O => HPa.ToInH2O;
                 public static Func<double, double> ToKPa => x => PaToKPa(ToPa(x));
-                public static Func<double, double> ToInHg => Pa.ToInHg;
-                public static Func<double, double> ToPsi => Pa.ToPsi;
+                public static Func<double, double> ToInHg => HPa.ToInHg;
+                public static Func<double, double> ToPsi => HPa.ToPsi;
                 public static Func<double, double> ToBar => x => PaToBar(ToPa(x));
                 public static Func<double, double> ToMPa => x => PaToMPa(ToPa(x));
             }
