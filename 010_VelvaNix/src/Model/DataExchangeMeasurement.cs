@@ -478,8 +478,8 @@ namespace VelvaNix.Model
             measure.Date = new DateTime(Date.Ticks);
             measure.MessInfo = MessInfo.Clone() as MessInfoModel;
             measure.DeviceInfo = DeviceInfo.Clone() as DeviceInfoModel;
-            measure.MeasureValues = MeasureValues.Clone() as DataExchangeMeasureValues;
-            measure.DirectoryWriter = DirectoryWriter.Clone() as DataExchangeDirectoryWriter;
+            measure.MeasureValues = MeasureValues?.Clone() as DataExchangeMeasureValues;
+            measure.DirectoryWriter = DirectoryWriter?.Clone() as DataExchangeDirectoryWriter;
             // MeasurementDate exists only after a save, so an unsaved measurement clones with it
             // null.
             if (MeasurementDate != null)
