@@ -209,6 +209,8 @@ namespace VelvaNix.Model
                 MeasurementDate = null;
                 DeviceInfo = null;
                 DeviceStatus = null;
+                _measureProgramIDs = null;
+                _measureProgramStrings = null;
                 MeasurementIDs = null;
                 DirectoryWriter = null;
                 MeasureValues = null;
