@@ -240,8 +240,11 @@ namespace VelvaNix.Model
               if (_firstDateValueIndex == _lastDateValueIndex)
                 _firstDateValueIndex--;
               if (_firstDateValueIndex < 0) _firstDateValueIndex = 0;
-              dateValueEventArg = ValueModel.ValueList[_firstDateValueIndex];
-              _firstDateRangeAvg = dateValueEventArg.Date;
+              if (ValueModel.ValueList.Any())
+              {
+                dateValueEventArg = ValueModel.ValueList[_firstDateValueIndex];
+                _firstDateRangeAvg = dateValueEventArg.Date;
+              }
             }
             if (dateValueEventArg != null) 
             {
