@@ -73,9 +73,8 @@ namespace VelvaNix.OxyPlotHelper
                             var index = mvList.ToList().IndexOf(item);
                             if (index != -1)
                             {
-                                // Every series in the plot must be a DataPointSeries, or Cast
-                                // throws.
-                                var PlotSeries = plotModel.Series.Cast<DataPointSeries>().ToList();
+                                // Series that are not a DataPointSeries are skipped.
+                                var PlotSeries = plotModel.Series.OfType<DataPointSeries>().ToList();
 
                                 var list = new List<Dictionary<string, double>>();
 
@@ -91,9 +90,9 @@ namespace VelvaNix.OxyPlotHelper
                                             {
                                                 var blubb = new Dictionary<string, double>
                                                 {
-                                                    [serie.Title] = DadexValue.ElementAt(index).Value
+                                                    [serie.Title ?? string.Empty] = DadexValue.ElementAt(index).Value
                                                 };
-                                                if (!double.IsNaN(blubb[serie.Title]))
+                                                if (!double.IsNaN(blubb[serie.Title ?? string.Empty]))
                                                     list.Add(blubb);
                                                 }
                                         }
