@@ -26,6 +26,10 @@ namespace VelvaNix.Service
         public static async void LoadDevices(IMRUDeviceCollection deviceCollection, Action onDevicesChanged)
         {
             var orderedDevices = await LoadModbusDevicesFromDataBaseAsync();
+            if (orderedDevices == null)
+            {
+                return;
+            }
 
             deviceCollection.Devices = new ObservableCollection<IMRUDeviceModel>(orderedDevices);
 
@@ -152,6 +156,10 @@ namespace VelvaNix.Service
         public static async Task ReloadDevices(IMRUDeviceCollection deviceCollection, Action onDevicesChanged)
         {
             var loadedOrderedDevices = await LoadModbusDevicesFromDataBaseAsync();
+            if (loadedOrderedDevices == null)
+            {
+                return;
+            }
             var existingDevices = deviceCollection.Devices;
 
             // The query is deferred and runs inside the dispatcher call. It reads the same
