@@ -23,6 +23,8 @@ namespace VelvaNix.Service
         public static async Task LoadDevices(IMRUDeviceCollection deviceCollection, Action onDevicesChanged)
         {
             var orderedDevices = await LoadMqttDevicesFromDataBaseAsync();
+            if (orderedDevices == null)
+                return;
 
             deviceCollection.Devices = new ObservableCollection<IMRUDeviceModel>(orderedDevices);
 
@@ -63,6 +65,8 @@ namespace VelvaNix.Service
         internal static async Task ReloadDevices(IMRUDeviceCollection deviceCollection, Action onDevicesChanged)
         {
             var loadedOrderedDevices = await LoadMqttDevicesFromDataBaseAsync();
+            if (loadedOrderedDevices == null)
+                return;
             var existingDevices = deviceCollection.Devices;
 
             var removeDevices = existingDevices.Except(loadedOrderedDevices);
