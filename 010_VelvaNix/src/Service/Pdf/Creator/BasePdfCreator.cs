@@ -47,6 +47,10 @@ namespace VelvaNix.Service.Pdf.Creator
         /// StartPdfWithContainerQueue.
         /// </summary>
         protected int containerDataLoaderCounter = 0;
+        /// <summary>
+        /// Set to 1 by whichever path first starts writing the queue after StartPdfWithContainerQueue.
+        /// </summary>
+        private int _queueWriteStarted = 0;
 
         #region property
         public IncludeProperties IncludeProperties { get; set; }
@@ -128,7 +132,7 @@ namespace VelvaNix.Service.Pdf.Creator
                     {
                        var files = PDFHelpers.GetExceltemplatefiles(PDFHelpers.PathDocxTemplates + "\\ALLGEMEIN");
                         // Nothing is opened when the fallback folder holds no template files.
-                        if (files != null && files.Length == 0) return;
+                        if (files == null || files.Length == 0) return;
                         exceltemplate = files.First().FullName;
                     }
                     Process.Start(exceltemplate);
@@ -222,11 +226,12 @@ namespace VelvaNix.Service.Pdf.Creator
                 containerToPdf = null;
                 currentContainer = null;
                 containerDataLoaderCounter = 0;
+                _queueWriteStarted = 0;
 
                 List<IMeasurementContainer> temp = GetMeasurementsFor(site, onLoadingFinished: OnLoadingFinished);
                 containerToPdf = new Queue<IMeasurementContainer>(temp);
                 // to prevent waiting when loading very fast. so we have to call it when the count of loaded Containers is in Sync
-                if (containerToPdf.Count <= containerDataLoaderCounter)
+                if (containerToPdf.Count <= containerDataLoaderCounter && System.Threading.Interlocked.CompareExchange(ref _queueWriteStarted, 1, 0) == 0)
                 {
                     CheckForPdfToWrite();
                 }
@@ -243,10 +248,10 @@ namespace VelvaNix.Service.Pdf.Creator
             MeasurementContainer mc = container as MeasurementContainer;
             if (mc != null)
                 await mc.MakeSelection();
-            containerDataLoaderCounter++;
+            int loaded = System.Threading.Interlocked.Increment(ref containerDataLoaderCounter);
             // Compares against the current queue length. That equals the total number of
             // containers only until CheckForPdfToWrite starts dequeuing.
-            if (containerToPdf != null && containerToPdf.Count == containerDataLoaderCounter)
+            if (containerToPdf != null && containerToPdf.Count == loaded && System.Threading.Interlocked.CompareExchange(ref _queueWriteStarted, 1, 0) == 0)
             {
                 CheckForPdfToWrite();
             }
@@ -311,7 +316,8 @@ namespace VelvaNix.Service.Pdf.Creator
                         var sInfo = (currentContainer as IMeasurementDateContainer).Info;
                         string filename = Path.Combine(Pathname, sDate + "_" + sInfo + ".pdf");
                         // skipViewer is true so that a batch does not open one viewer per PDF.
-                        await pdfCreator.SaveDocument(filename, true);
+                        var error = await pdfCreator.SaveDocument(filename, true);
+                        if (error != null) MessageBox.Show(error);
                     });
                     // Blocking here writes containers strictly one after another.
                     t.Wait();
