@@ -38,6 +38,8 @@ namespace VelvaNix.Service.Pdf.Creator
       }
 
       Mouse.OverrideCursor = Cursors.Wait;
+      try
+      {
 
       // Awaiting gives the UI a chance to show the wait cursor before the work starts.
       await Task.Delay(500);
@@ -106,7 +108,15 @@ namespace VelvaNix.Service.Pdf.Creator
 
         }
       }
-      Mouse.OverrideCursor = Cursors.Arrow;
+      }
+      catch (Exception ex)
+      {
+        System.Windows.MessageBox.Show("Fehler in CustomerPdfCreatorBatch.cs:\n" + ex.Message);
+      }
+      finally
+      {
+        Mouse.OverrideCursor = Cursors.Arrow;
+      }
     }
 
   }
