@@ -26,6 +26,9 @@ namespace VelvaNix.Service.Pdf.Creator
         public SitePdfCreatorBatch(SiteModel site, bool includeCustomerInfo, bool includeComment, bool includeGraph) :
             base(site)
         {
+            IncludeProperties.IncludeCustomerInfo = includeCustomerInfo;
+            IncludeProperties.IncludeComment = includeComment;
+            IncludeProperties.IncludeGraph = includeGraph;
             CreateSeparatePDFs(site, includeCustomerInfo, includeComment, includeGraph);
         }
 
@@ -55,9 +58,9 @@ namespace VelvaNix.Service.Pdf.Creator
             
             if (site != null)
             {
-                string sSiteNo = site.SiteNo;
-                string sSiteName = string.IsNullOrEmpty(site.SiteName) ? "---" : site.SiteName;
-                string sSiteCity = string.IsNullOrEmpty(site.City) ? "---" : site.City;
+                string sSiteNo = string.Join("_", (site.SiteNo ?? string.Empty).Split(Path.GetInvalidFileNameChars()));
+                string sSiteName = string.IsNullOrEmpty(site.SiteName) ? "---" : string.Join("_", site.SiteName.Split(Path.GetInvalidFileNameChars()));
+                string sSiteCity = string.IsNullOrEmpty(site.City) ? "---" : string.Join("_", site.City.Split(Path.GetInvalidFileNameChars()));
                 string sSiteFirstNameLastName = site.GetNameForAddress();
 
                 // Empty name or city becomes "---", so site 12, name "Nord", no city gives
