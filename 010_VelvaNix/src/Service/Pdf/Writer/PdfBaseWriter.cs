@@ -330,7 +330,7 @@ namespace VelvaNix.Service.Pdf.Writer
             // forceNewTable drops any half-filled table, so the next block starts in a left cell
             // of a new table.
             double widthColumn = this.PageWidthInCm / 2;
-            if (forceNewTable) _table2Columns = null;
+            if (forceNewTable || (_table2Columns != null && _table2Columns.Document != this.PdfDocument)) _table2Columns = null;
             if (_table2Columns == null)
             {
                 _table2Columns = this.Section.AddTable();
