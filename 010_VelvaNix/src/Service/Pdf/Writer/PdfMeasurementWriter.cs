@@ -295,7 +295,7 @@ namespace VelvaNix.Service.Pdf.Writer
                     var lastValue = item.ValueList.FirstOrDefault(c => (lastDate.Subtract(c.Date) <= TimeSpan.FromSeconds(0.5)));
                     
                     var avgList =
-                        item.ValueList.Where(c => c.Date >= firstValue.Date && c.Date <= lastValue.Date)
+                        item.ValueList.Where(c => c.Date >= (firstValue?.Date ?? firstDate) && c.Date <= (lastValue?.Date ?? lastDate))
                             .Select(val => val.Value);
                     // An empty range yields NaN, which is passed to GetFormatedValue unchanged.
                     var avg =( avgList!=null && avgList.Count() > 0) ? avgList.Average() : double.NaN;
