@@ -34,14 +34,18 @@ namespace VelvaNix.Service.Pdf.Writer
         /// Comment output is switched off for the base writer because this class writes its own
         /// comment block in AddMeasurementInfo, controlled by _includeComment.
         /// </summary>
-        public PdfTrgiBaseWriter(MeasurementContainer container, IncludeProperties includeProperties) : base(container, NoComment(includeProperties))
+        public PdfTrgiBaseWriter(MeasurementContainer container, IncludeProperties includeProperties) : this(container, includeProperties, includeProperties.IncludeComment)
+        {
+        }
+
+        private PdfTrgiBaseWriter(MeasurementContainer container, IncludeProperties includeProperties, bool includeComment) : base(container, NoComment(includeProperties))
         {
             _headerTitle = container.MeasureControl.MeasureProgramName;
 
             // Because of missing customer information, graph will be much higher.
             _graphHeight = includeProperties.IncludeCustomerInfo ? 175 : 290;
 
-            _includeComment = includeProperties.IncludeComment;
+            _includeComment = includeComment;
         }
 
         #region WriteHeaderMethods
