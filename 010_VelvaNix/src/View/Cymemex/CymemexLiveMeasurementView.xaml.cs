@@ -35,7 +35,7 @@ namespace VelvaNix.View.Cymemex
             var target = sender as CymemexLiveMeasurementView;
             if (target != null)
             {
-                target.SelectedIndex = (int)e.NewValue;
+                target.SetCurrentValue(SelectedIndexProperty, (int)e.NewValue);
                 // Stores the old index so the previous page remains known after a switch.
                 target._previousSelectedIndex = (int)e.OldValue;
             }
