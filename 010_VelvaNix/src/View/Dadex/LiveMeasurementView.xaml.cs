@@ -36,7 +36,7 @@ namespace VelvaNix.View.Dadex
             var uc = sender as LiveMeasurementView;
             if (uc != null)
             {
-                uc.SelectedIndex = (int) e.NewValue;
+                uc.SetCurrentValue(SelectedIndexProperty, (int) e.NewValue);
                 uc._previousSelectedIndex = (int) e.OldValue;
             }
         }
