@@ -11,6 +11,8 @@ namespace VelvaNix.View
 {
     public partial class LiveGraphView : System.Windows.Controls.UserControl
     {
+        private PlotModel savedModel;
+
         public LiveGraphView()
         {
             this.InitializeComponent();
@@ -31,10 +33,11 @@ namespace VelvaNix.View
 
             sideList.PositionChanged += OnPositionChanged;
 
-            // After unload plotView is null, so every later use must go through ?. as Loaded and
-            // the message handler do.
+            // After unload plotView is null until Loaded restores it, so every later use must go
+            // through ?. as Loaded and the message handler do.
             this.Unloaded += (s, e) =>
             {
+                savedModel = plotView.Model;
                 plotView.Model = null;
                 plotView = null;
                 e.Handled = true;
@@ -51,6 +54,13 @@ namespace VelvaNix.View
 
         private void LiveGraphView_Loaded(object sender, RoutedEventArgs e)
         {
+            if (plotView == null)
+            {
+                plotView = FindName("plotView") as PlotView;
+                if (plotView != null)
+                    plotView.Model = savedModel;
+            }
+
             plotView?.Model?.InvalidatePlot(true);
             plotView?.InvalidatePlot(true);
             plotView?.Focus();

@@ -36,8 +36,8 @@ namespace VelvaNix.View.SubView {
             // Lets the side list move between grid columns when its position changes.
             sideList.PositionChanged += OnPositionChanged;
 
-            // After unloading, plotView is null, which is why the Loaded and message handlers use
-            // null-conditional calls.
+            // After unloading, plotView is null until Loaded restores it, which is why the Loaded
+            // and message handlers use null-conditional calls.
             Unloaded += (s, e) => {
                 // free resources
                 if(plotView != null) {
@@ -56,6 +56,10 @@ namespace VelvaNix.View.SubView {
         }
 
         private void LiveGraphView_Loaded(object sender, RoutedEventArgs e) {
+            if(plotView == null) {
+                plotView = FindName("plotView") as PlotView;
+                plotView?.SetBinding(PlotView.ModelProperty, "Model");
+            }
             // Invalidates both model and view with a data update so the plot fully redraws on
             // load.
             plotView?.Model?.InvalidatePlot(true);
