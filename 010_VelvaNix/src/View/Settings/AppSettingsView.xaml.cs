@@ -24,6 +24,7 @@ namespace VelvaNix.View.Settings
                           select new { ID = en };
 
 
+            if (csvCommaSeparator.Items.Count == 0)
             foreach (var obj in enumObj)
             {
                 var finalName = ((AppSettingsModel.CSVSeparator)obj.ID).ToFriendlyString();
