@@ -61,8 +61,13 @@ namespace VelvaNix.ViewModel
             MessengerInstance.Register<LiveMeasurementContainer>(this, container =>
             {
                 _container = container;
-                // Only RestoreCommand's enabled state is refreshed here.
+                // The enabled state of all database commands is refreshed here.
                 RestoreCommand.RaiseCanExecuteChanged();
+                RestoreArchiveCommand.RaiseCanExecuteChanged();
+                ArchiveDatabaseCommand.RaiseCanExecuteChanged();
+                ChangeDatabaseCommand.RaiseCanExecuteChanged();
+                BackupCommand.RaiseCanExecuteChanged();
+                ResetDatabaseCommand.RaiseCanExecuteChanged();
 
             });
             MessengerInstance.Register<SamplerateMessage>(this, message =>

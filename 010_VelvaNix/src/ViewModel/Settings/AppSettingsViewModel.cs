@@ -64,9 +64,14 @@ namespace VelvaNix.ViewModel.Settings
             MessengerInstance.Register<LiveMeasurementContainer>(this, container =>
             {
                 _container = container;
-                // The container's status gates the restore command, so its enabled state is
+                // The container's status gates the database commands, so their enabled state is
                 // checked again when a container arrives.
                 RestoreCommand.RaiseCanExecuteChanged();
+                RestoreArchiveCommand.RaiseCanExecuteChanged();
+                ArchiveDatabaseCommand.RaiseCanExecuteChanged();
+                ChangeDatabaseCommand.RaiseCanExecuteChanged();
+                BackupCommand.RaiseCanExecuteChanged();
+                ResetDatabaseCommand.RaiseCanExecuteChanged();
             });
 
             MessengerInstance.Register<SamplerateMessage>(this, message =>
