@@ -1225,7 +1225,7 @@ namespace VelvaNix.ViewModel
 		/// </summary>
 		public RelayCommand FitToScreenCommand => new RelayCommand(async () =>
         {
-            if (SelectedValueModels.Any(vm => vm.ValueModel.ValueList?.Count == 0))
+            if (SelectedValueModels is null || SelectedValueModels.Any(vm => vm.ValueModel.ValueList?.Count == 0))
                 return;
             Zoom();
             await SetYAxisScale();
@@ -1238,7 +1238,7 @@ namespace VelvaNix.ViewModel
 		/// </summary>
 		public RelayCommand SetCursorCommand => new RelayCommand(() =>
         {
-            if (SelectedValueModels.Any(vm => vm.ValueModel.ValueList.Count == 0))
+            if (SelectedValueModels is null || SelectedValueModels.Any(vm => vm.ValueModel.ValueList.Count == 0))
                 return;
 
             if (_eventArgs == null)
@@ -1340,7 +1340,7 @@ namespace VelvaNix.ViewModel
             RefreshModel(false);
             if (_eventArgs != null)
                 _eventArgs.Handled = true;
-        }, () => Model.IsLegendVisible);
+        }, () => Model?.IsLegendVisible == true);
         public RelayCommand<ValueModelPlusPlot> CheckSelectionCommand =>
             new RelayCommand<ValueModelPlusPlot>(async (valueModel) =>
             {
