@@ -1,7 +1,9 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using Analyser;
@@ -14,9 +16,12 @@ using DatabaseClasses;
 using GalaSoft.MvvmLight.Messaging;
 using InTheHand.Net;
 using InTheHand.Net.Bluetooth;
+using VelvaNix.Helper;
 using VelvaNix.Message;
 using VelvaNix.Model;
 using VelvaNix.ViewModel;
+using VelvaNix.ViewModel.Common;
+using VelvaNix.ViewModel.Cymemex.Dadex;
 using Xunit;
 using WinForms = System.Windows.Forms;
 
@@ -47,6 +52,18 @@ namespace VelvaNix.Tests.App.ViewModels
         [Fact]
         public Task Measurements_on_the_analyser_are_deleted() =>
             WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Measurements_on_the_analyser_are_deleted));
+
+        [Fact]
+        public Task Live_table_is_emptied_when_the_analyser_disconnects() =>
+            WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Live_table_is_emptied_when_the_analyser_disconnects));
+
+        [Fact]
+        public Task Cymemex_single_start_lists_the_required_measurements_the_analyser_has() =>
+            WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Cymemex_single_start_lists_the_required_measurements_the_analyser_has));
+
+        [Fact]
+        public Task Timed_measurement_started_again_is_not_ended_by_the_earlier_countdown() =>
+            WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Timed_measurement_started_again_is_not_ended_by_the_earlier_countdown));
     }
 
     internal sealed class AnalyserJobs : IDisposable
@@ -208,6 +225,65 @@ namespace VelvaNix.Tests.App.ViewModels
 
             _locator.DeleteOnDevice.DeleteMeasurementsCommand.Execute(null);
             await Until(() => _analyser.CountOfMeasurements == 0);
+        }
+
+        public async Task Live_table_is_emptied_when_the_analyser_disconnects()
+        {
+            _ = _locator.LiveMeasurement;
+            var table = _locator.LiveTable;
+            await Connect();
+            await Until(() => table.SelectedValues != null);
+
+            _container.Device.Disconnect();
+            await Until(() => table.SelectedValues == null);
+        }
+
+        public async Task Cymemex_single_start_lists_the_required_measurements_the_analyser_has()
+        {
+            // The side panel of a Cymemex single start (J24), given the connected analyser.
+            var extras = new CymemexExtrasLiveViewModel();
+            var input = Path.Combine(Path.GetTempPath(), "VelvaNix.Cymemex." + Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                await Connect();
+                File.WriteAllText(input, "<?xml version=\"1.0\" encoding=\"utf-8\"?><SingleStart xmlns=\"urn:CYMEMEX-schema\" TransmissionId=\"T-4712\">"
+                    + "<Version>3.00</Version><RequiredMeasurements>REQ_MEAS_BIMSCHV REQ_MEAS_DUST</RequiredMeasurements></SingleStart>");
+                CymemexEncoding.Decode(input, CymemexState.SingleStart);
+                // What the analyser's program names arriving do (MeasureProgramStrings.ControlsChanged).
+                typeof(CymemexExtrasLiveViewModel).GetMethod("OnControlsChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(extras, new object[] { null });
+
+                // Dust has no measure program (CymemexMeasuretypes.xml): only the flue gas measurement is to do.
+                await Until(() => extras.RequiredMeasurements != null);
+                Assert.Equal(1, Assert.IsType<CymemexTodoControl>(Assert.Single(extras.RequiredMeasurements)).Number);
+            }
+            finally
+            {
+                extras.Cleanup();
+                CymemexEncoding.Reset();
+                File.Delete(input);
+            }
+        }
+
+        public async Task Timed_measurement_started_again_is_not_ended_by_the_earlier_countdown()
+        {
+            // The countdown light of a timed live measurement (LiveMeasurementContainer starts one
+            // per start; its end stops the measurement).
+            var counter = new CounterViewModel();
+            var endedEarlier = false;
+            try
+            {
+                Messenger.Default.Send(new CounterTimeMessage(TimeSpan.FromMilliseconds(200), _ => endedEarlier = true));
+                Messenger.Default.Send(new CounterTimeMessage(TimeSpan.FromMinutes(2)));
+                await Task.Delay(600);
+
+                Assert.False(endedEarlier);
+                Assert.False(counter.IsGreenVisible);
+            }
+            finally
+            {
+                Messenger.Default.Send(new CounterTimeMessage(null));
+                counter.Cleanup();
+            }
         }
     }
 }

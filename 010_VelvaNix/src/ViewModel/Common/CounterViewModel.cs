@@ -27,6 +27,10 @@ namespace VelvaNix.ViewModel.Common
                 // counter. If there is no counter, it does nothing.
                 if (msg.TimeSpan is System.TimeSpan timeSpan)
                 {
+                    Counter?.Stop();
+                    IsGreenVisible = false;
+                    IsYellowVisible = false;
+                    IsRedVisible = false;
                     IsLabelVisible = true;
                     Counter = new Tools.Helper.Counter(timeSpan)
                     {
