@@ -120,8 +120,10 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
 
         private IEnumerable<CymemexTodoControl> GetTodoMeasurements()
         {
+            // A required measurement without a measure program (REQ_MEAS_DUST gives -1) is left out.
             foreach (var requiredMeasurementNr in GetSELROVIAControlNrs())
-                yield return new CymemexTodoControl(GetControl(requiredMeasurementNr));
+                if (GetControl(requiredMeasurementNr) is ControlsControl control)
+                    yield return new CymemexTodoControl(control);
         }
 
         private ControlsControl GetControl(int number)
@@ -133,7 +135,8 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
             else
             {
                 var ctrl = GetResources().ControlLoader.XMLFields.Control.FirstOrDefault(control => control.Number.Equals(number));
-                ctrl.IsAvailable = false;
+                if (ctrl != null)
+                    ctrl.IsAvailable = false;
                 return ctrl;
             }
         }
@@ -151,7 +154,8 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
                 measurement.MeasurementControl.LoadFromRepo(measurement.MeasurementDate.BlobModel.ID, false);
                 measurement.UpdateControls(measurement.MeasurementControl.Controls?.XMLFields);
                 var date = measurement.MeasurementDate.Date.Value;
-                yield return new CymemexSavedControl(GetControl(measurement.MeasureControl.SelectedMeasureId), date, measurement);
+                if (GetControl(measurement.MeasureControl.SelectedMeasureId) is ControlsControl control)
+                    yield return new CymemexSavedControl(control, date, measurement);
             }
         }
 
