@@ -161,6 +161,8 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
 
         public IEnumerable<int> GetSELROVIAControlNrs()
         {
+            if (CymemexEncoding.SingleStart == null)
+                yield break;
             foreach (RequiredMeasurementsType type in Enum.GetValues(typeof(RequiredMeasurementsType)))
                 if (CymemexEncoding.SingleStart.RequiredMeasurements.HasFlag(type))
                     yield return GetSELROVIAControlNrForCymemexType(type);
@@ -254,7 +256,7 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
 
                     // With no required measurements, the newest entry is selected, which through
                     // the setter marks it done.
-                    if (CymemexEncoding.SingleStart.RequiredMeasurements == 0)
+                    if (CymemexEncoding.SingleStart?.RequiredMeasurements == 0)
                         SelectedMeasurement = RequiredMeasurements.OrderBy(meas => meas.Date).LastOrDefault();
                 }
             }

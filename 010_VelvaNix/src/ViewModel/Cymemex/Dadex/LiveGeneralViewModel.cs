@@ -109,6 +109,8 @@ namespace VelvaNix.ViewModel.Cymemex.Dadex
         public IEnumerable<int> GetSELROVIAControlNrs()
         {
             // Yields one control number per RequiredMeasurements flag that is set, in enum order.
+            if (CymemexEncoding.SingleStart == null)
+                yield break;
             foreach (RequiredMeasurementsType type in Enum.GetValues(typeof(RequiredMeasurementsType)))
             {
                 if (CymemexEncoding.SingleStart.RequiredMeasurements.HasFlag(type))
