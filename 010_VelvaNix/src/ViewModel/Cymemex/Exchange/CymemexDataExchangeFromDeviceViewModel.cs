@@ -65,6 +65,7 @@ namespace VelvaNix.ViewModel.Cymemex.Exchange
                     : "KEINE Messungen vorhanden";
 
                 item.IsSelected = false;
+                if (item.Items != null)
                 foreach (var dataExchangeItem in item.Items.OrderBy(s => s.Label))
                 {
                     // Removing the handler before adding it leaves exactly one subscription, even
