@@ -61,7 +61,7 @@ namespace VelvaNix.ViewModel.Cymemex.Management
 
         /// <summary>
         /// When the file asks for customers to be deleted, sending goes straight to the base class.
-        /// Otherwise the user decides: Yes builds a delete-all command, No sends without deleting,
+        /// Otherwise the user decides: Yes builds and runs a delete-all command, No sends without deleting,
         /// and Cancel or closing the dialog does nothing.
         /// </summary>
         protected override void SendToInstrumentExecute()
@@ -83,6 +83,7 @@ namespace VelvaNix.ViewModel.Cymemex.Management
                             new DeleteAllMeasurementsCommand((IBlobRepository)RepositoryAccess.Repo);
                         command.SendCommand += Container.Connector.OnSendCommand;
                         command.Deleted += OnDeleted;
+                        command.SendCommandInvoke();
                         break;
                     case DialogResult.No:
                         StartSendToInstrument();
