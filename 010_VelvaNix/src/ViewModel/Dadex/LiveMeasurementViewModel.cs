@@ -199,7 +199,7 @@ namespace VelvaNix.ViewModel.Dadex
         {
             if (selectedMeasurement != null)
             {
-                var controls = Container.MeasurementControl.Controls;
+                var controls = Container.MeasurementControl?.Controls;
                 var controlLoader = (IResourceLoader<Controls>)controls ?? GetResources().ControlLoader;
 
                 Container.MeasureControl.UpdateMeasureProgramName(selectedMeasurement, controlLoader);
@@ -366,7 +366,7 @@ namespace VelvaNix.ViewModel.Dadex
             DisconnectFromContainer();
             Container = null;
 
-            MessengerInstance.Send((SelectedValues)null, ViewModelLocator.LiveSelectedValuesTable);
+            MessengerInstance.Send(new SelectedValuesMessage(null, default), ViewModelLocator.LiveSelectedValuesTable);
             MessengerInstance.Send((SelectedValues)null, ViewModelLocator.UpdateLiveSelectedValuesGraph);
         }
 
