@@ -70,13 +70,16 @@ namespace VelvaNix.ViewModel.Dadex
             });
             MessengerInstance.Register<string>(this, "NamesAndUnits", async (s) =>
             {
-                if (Container != null)
+                var container = Container;
+                if (container != null)
                 {
                     // Names and units are refreshed before average points, and the graph is
                     // re-initialised only after both.
-                    await Container.MeasureValues.UpdateNamesAndUnits();
-                    await Container.MeasureValues.UpdateAvgPoints();
-                    var sc = (Container as MeasurementDateContainer).MeasureControl.SelectedControl;
+                    await container.MeasureValues.UpdateNamesAndUnits();
+                    await container.MeasureValues.UpdateAvgPoints();
+                    if (container != Container)
+                        return;
+                    var sc = (container as MeasurementDateContainer).MeasureControl.SelectedControl;
                     MessengerInstance.Send(sc.GraphValues, "InitSavedSelectedValuesGraph");
                 }
             });
