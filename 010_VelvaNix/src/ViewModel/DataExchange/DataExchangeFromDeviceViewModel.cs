@@ -419,6 +419,7 @@ namespace VelvaNix.ViewModel.DataExchange
             multiMeasurement.MeasurementChanged += OnMeasurementChanged;
 
             multiMeasurement.SendCommand += Container.Connector.OnSendCommand;
+            ConnectToOnConnectionError(multiMeasurement);
 
             // Wait some time for next command to avoid massive speed
             await Task.Delay(DEFAULT_DELAY);
@@ -597,14 +598,17 @@ namespace VelvaNix.ViewModel.DataExchange
         /// _index walks the selected measurements in order. The query is lazy and is evaluated
         /// again on every call, so values attached by earlier replies are seen. A selected
         /// measurement without values is fetched by reference, and its reply advances _index and
-        /// calls this method again. Reaching one that already has values, or the end of the list,
-        /// resets and saves.
+        /// calls this method again. One that already has values is passed over, and reaching the
+        /// end of the list resets and saves.
         /// </summary>
         private async Task DoImport()
         {
             var measRef = Measurements
             .Where(m => m.IsSelected)
             .Select(m => new { MeasId = m.MeasId, HasData = m.MeasureValues != null });
+
+            while (measRef.Count() > _index && measRef.ElementAt(_index).HasData)
+                _index++;
 
             if (measRef.Count() > _index)
             {
@@ -757,10 +761,10 @@ namespace VelvaNix.ViewModel.DataExchange
             }
             else
             {
-                // Without info for this index, the full measurement is fetched instead. With
-                // _index at int.MaxValue, the next DoImport skips fetching and saves directly, and
+                // Without info for this index, the full measurement is fetched instead. The next
+                // DoImport passes over measurements that already have values, and
                 // ResetAndUpdate then sets _index back to 0.
-                _index = int.MaxValue;
+                _index = 0;
 
                 var cmd = new GetMeasurementCommand(NumMeasurements - 1, RepositoryAccess.Repo);
                 cmd.MeasurementChanged += OnMeasurementChanged;
@@ -888,6 +892,8 @@ namespace VelvaNix.ViewModel.DataExchange
             }
 
             _source?.Cancel();
+            _multiMeasurementActive = false;
+            IsReceiving = false;
             MessageBox.Show(Resources.NoAnswerFromDevice, "VelvaNix", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
