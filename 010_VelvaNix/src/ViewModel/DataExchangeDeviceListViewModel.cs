@@ -280,7 +280,7 @@ namespace VelvaNix.ViewModel
         {
             // Clicking the selected container again reconnects it. Any other container becomes the
             // selection and connects through the setter.
-            if (Container == container as IMeasurementContainer)
+            if (Container != null && Container == container as IMeasurementContainer)
                 Container.Connect(OnConnectSuccess, OnConnectError);
             else
                 Container = container as IMeasurementContainer;
