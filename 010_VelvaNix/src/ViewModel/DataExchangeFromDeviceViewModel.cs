@@ -121,11 +121,12 @@ namespace VelvaNix.ViewModel
                 Status = Resources.NoDataOnDevice;
             }
         }
-        private static void OnConnectionError(Exception ex)
+        private void OnConnectionError(Exception ex)
         {
+            DispatcherHelper.CheckBeginInvokeOnUI(ResetAndUpdate);
             MessageBox.Show(Resources.NoAnswerFromDevice, "VelvaNix", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
-        private static void ConnectToOnConnectionError(DadexDataModel ddm)
+        private void ConnectToOnConnectionError(DadexDataModel ddm)
         {
             ddm.ErrorOccurred += OnConnectionError;
         }
@@ -279,7 +280,7 @@ namespace VelvaNix.ViewModel
             {
                 if (Set(ref _sumUpAutoMeasure, value))
                 {
-                    if (AppSettingsModel.Instance.SumUpAutoMeasure)
+                    if (value)
                     {
                         DetectAutoMeasure();
                     }
@@ -531,9 +532,13 @@ namespace VelvaNix.ViewModel
                         });
                     }
                 });
-                // Advancing only on a successful reply keeps the loop on the same entry otherwise.
+                // Advancing only on a successful reply; otherwise the import is reset.
                 _index++;
                 ImportSelectedExecute();
+            }
+            else
+            {
+                ResetAndUpdate();
             }
         }
 
