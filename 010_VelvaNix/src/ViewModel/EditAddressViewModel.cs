@@ -104,6 +104,8 @@ namespace VelvaNix.ViewModel
         {
             get
             {
+                if (_selectedIconPath == null || !File.Exists(_selectedIconPath))
+                    return null;
                 BitmapImage image = new BitmapImage();
                 image.BeginInit();
                 // OnLoad reads the whole file at EndInit, so the logo file is not left open for a
