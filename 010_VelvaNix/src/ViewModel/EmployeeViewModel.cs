@@ -4,6 +4,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using VelvaNix.DataBase;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace VelvaNix.ViewModel
@@ -107,9 +108,11 @@ namespace VelvaNix.ViewModel
 
         private void SaveEmployee()
         {
-            // Any stored employee with this number blocks the save; the selection stays so the
+            // Any other stored employee with this number blocks the save; the selection stays so the
             // number can be corrected.
-            if (RepositoryAccess.Repo.DoesEmployeeNrExist(SelectedEmployee.EmployeeNo))
+            if (RepositoryAccess.Repo.DoesEmployeeNrExist(SelectedEmployee.EmployeeNo)
+                && (!SelectedEmployee.IsSavedInDB
+                    || Employees.Any(e => e.ID != SelectedEmployee.ID && e.EmployeeNo == SelectedEmployee.EmployeeNo)))
             {
                 MessageBox.Show(Properties.Resources.EmployeeNoAlreadyExists, "VelvaNix", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
