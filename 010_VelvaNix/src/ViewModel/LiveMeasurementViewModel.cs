@@ -71,6 +71,7 @@ namespace VelvaNix.ViewModel
             LoadSettings();
             MessengerInstance.Register<SELROVIA.DADEx.Interface.ISelection>(this, "MeasurementSelected", (selectedMeasurement) =>
             {
+                if (Container == null) return;
                 if (selectedMeasurement != null)
                 {
                     var devInfo = Container.DeviceInfo.DeviceInfo;
@@ -89,6 +90,7 @@ namespace VelvaNix.ViewModel
             });
             MessengerInstance.Register<SELROVIA.DADEx.Interface.ISelection>(this, "FuelSelected", (selectedFuel) =>
             {
+                if (Container == null) return;
                 if (selectedFuel != null)
                 {
                     Container.MeasureControl.UpdateFuelName(selectedFuel);
@@ -279,10 +281,13 @@ namespace VelvaNix.ViewModel
             }
             set
             {
-                // Only StartStoppCommand is re-queried here. StartCommandWithMeasureProgram is
+                // Both commands depend on StartReady and are re-queried here. They are also
                 // refreshed on status changes and reconnects.
                 if (Set(ref _startReady, value))
+                {
                     StartStoppCommand?.RaiseCanExecuteChanged();
+                    StartCommandWithMeasureProgram?.RaiseCanExecuteChanged();
+                }
             }
         }
 
