@@ -100,6 +100,8 @@ namespace VelvaNix.ViewModel.Management
         {
             get
             {
+                if (_selectedIconPath == null || !File.Exists(_selectedIconPath))
+                    return null;
                 BitmapImage image = new BitmapImage();
                 image.BeginInit();
                 // OnLoad reads the file completely at EndInit, so the file is not held open.
