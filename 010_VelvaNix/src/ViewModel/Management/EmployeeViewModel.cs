@@ -7,6 +7,7 @@ using GalaSoft.MvvmLight.Messaging;
 using VelvaNix.Database;
 using VelvaNix.Properties;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 
 namespace VelvaNix.ViewModel.Management
@@ -84,9 +85,11 @@ namespace VelvaNix.ViewModel.Management
         {
             get { return _saveCommand ?? (_saveCommand = new RelayCommand(() =>
             {
-                // If the number already exists, the save is refused and the selection is kept, so
-                // the user can change the number.
-                if (RepositoryAccess.Repo.DoesEmployeeNrExist(SelectedEmployee.EmployeeNo))
+                // If the number already belongs to another employee, the save is refused and the
+                // selection is kept, so the user can change the number.
+                if (RepositoryAccess.Repo.DoesEmployeeNrExist(SelectedEmployee.EmployeeNo)
+                    && (!SelectedEmployee.IsSavedInDB
+                        || Employees.Any(e => e.ID != SelectedEmployee.ID && e.EmployeeNo == SelectedEmployee.EmployeeNo)))
                 {
                     System.Windows.Forms.MessageBox.Show(Resources.EmployeeNoAlreadyExists, "VelvaNix", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
                     return;
