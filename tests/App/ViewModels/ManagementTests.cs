@@ -8,6 +8,7 @@ using DatabaseClasses;
 using ClientModels.Models;
 using VelvaNix.ViewModel;
 using VelvaNix.ViewModel.Management;
+using VelvaNix.ViewModel.SubViewModel;
 using Xunit;
 using WinForms = System.Windows.Forms;
 
@@ -30,6 +31,12 @@ namespace VelvaNix.Tests.App.ViewModels
 
         [Fact]
         public Task Site_is_selected_for_a_saved_measurement() => WpfHost.Run(typeof(Management), nameof(Management.Site_is_selected_for_a_saved_measurement));
+
+        [Fact]
+        public Task Add_photo_before_a_measurement_is_picked_does_nothing() => WpfHost.Run(typeof(Management), nameof(Management.Add_photo_before_a_measurement_is_picked_does_nothing));
+
+        [Fact]
+        public Task Selected_site_is_deleted_from_the_management_page() => WpfHost.Run(typeof(Management), nameof(Management.Selected_site_is_deleted_from_the_management_page));
     }
 
     internal sealed class Management : IDisposable
@@ -148,6 +155,37 @@ namespace VelvaNix.Tests.App.ViewModels
 
             var reference = AppDatabase.Repo.GetTableRefWithTypIDAndRef2(TableReferenceModel.TYPE_SITEMEAS, measurement).Single();
             Assert.Equal(site.ID, reference.RefId1);
+        }
+
+        public void Add_photo_before_a_measurement_is_picked_does_nothing()
+        {
+            // The page's photo box (ImageInfoViewModel) before a measurement is picked in the list.
+            var images = new ImageInfoViewModel(Guid.NewGuid().ToString("N"));
+            var photo = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "boiler.jpg");
+            Microsoft.Win32.OpenFileDialog.Answers.Enqueue(photo);
+            images.AddFotoCommand.Execute(null);
+            // No dialog opens, nothing is stored, and the program goes on.
+            Assert.True(Microsoft.Win32.OpenFileDialog.Answers.TryDequeue(out var unpicked));
+            Assert.Equal(photo, unpicked);
+            Assert.Null(images.Images);
+        }
+
+        public void Selected_site_is_deleted_from_the_management_page()
+        {
+            var site = new SiteModel(AppDatabase.Repo) { SiteNo = "S" + Guid.NewGuid().ToString("N")[..8], SiteName = "Boiler house", Customer = NewCustomer() };
+            site.SaveToRepo();
+            _cleanup.Add(() => { if (AppDatabase.Repo.GetObjectWithID<SiteModel>(site.ID) != null) site.DeleteFromRepo(); });
+            var managment = _locator.Managment;
+            // The customer, then its site, picked in the page's lists.
+            _locator.CustomerList.SelectedCustomer = _locator.CustomerList.Customers.Single(c => c.ID == site.Customer.ID);
+            _locator.SiteList.SelectedSite = _locator.SiteList.Sites.Single(s => s.ID == site.ID);
+            Assert.Equal(site.ID, managment.SelectedSite.ID);
+
+            // The Delete button beside the site (ManagmentView) passes no parameter.
+            System.Windows.MessageBox.Answers.Enqueue(System.Windows.MessageBoxResult.Yes);
+            managment.DeleteSelectedSiteCommand.Execute(null);
+            Assert.Contains(site.SiteNo, System.Windows.MessageBox.Shown.Last().Text);
+            Assert.Null(AppDatabase.Repo.GetObjectWithID<SiteModel>(site.ID));
         }
     }
 }

@@ -34,8 +34,10 @@ namespace VelvaNix.ViewModel.Management
             : base(messageToken)
         {
             // _selectedColumn is already 0, so Set reports no change here. The visibility fields
-            // keep their default values.
+            // are computed explicitly below.
             SelectedColumn = 0;
+            CheckCustomerVisibility();
+            CheckSiteVisibility();
 
             // The three device and measurement handlers follow one rule: a non-null selection
             // moves to column 3, and a null one moves back to column 2.
@@ -295,14 +297,17 @@ namespace VelvaNix.ViewModel.Management
             {
                 return new RelayCommand<SiteModel>(site =>
                 {
+                    // The view binds no parameter: then the selected site is the one asked about.
+                    site = site ?? SelectedSite;
+                    if (site == null) return;
                     string caption = Resources.Delete;
                     string message = Resources.SiteNo + ": " + site.SiteNo + "\n\n" + Resources.ReallyDelete;
                     var messageResult = System.Windows.MessageBox.Show(message, caption, MessageBoxButton.YesNo, MessageBoxImage.Question);
                     if (messageResult == MessageBoxResult.No) return;
-                    // The prompt shows the command parameter's site number, but the delete acts on
-                    // SelectedSite. The null broadcast then clears the selection on every view
+                    // The delete acts on the command parameter's site, as shown in the prompt.
+                    // The null broadcast then clears the selection on every view
                     // sharing the token.
-                    SelectedSite.DeleteFromRepo();
+                    site.DeleteFromRepo();
                     MessengerInstance.Send<SiteModel>(null, MessageToken);
                 });
             }
