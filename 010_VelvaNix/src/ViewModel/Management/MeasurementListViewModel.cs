@@ -390,6 +390,8 @@ namespace VelvaNix.ViewModel.Management
 
         private void ToggelSelection(bool selected)
         {
+            if (Measurements == null)
+                return;
             foreach (var c in Measurements)
             {
                 c.IsSelected = selected;
@@ -562,6 +564,8 @@ namespace VelvaNix.ViewModel.Management
         /// </summary>
         public RelayCommand ToggleExpandCommand => new RelayCommand(() =>
         {
+            if (Measurements == null)
+                return;
             foreach (var c in Measurements)
             {
                 c.IsExpanded = ExpandAll;
@@ -592,8 +596,8 @@ namespace VelvaNix.ViewModel.Management
 
             // A fresh source for each delete run. Its token is checked only at the start and
             // before each item.
-            _tokenSource = new CancellationTokenSource();
-            CancellationToken ct = _tokenSource.Token;
+            var deleteSource = new CancellationTokenSource();
+            CancellationToken ct = deleteSource.Token;
 
             // The continuation runs on the UI context whether the delete finished, failed or was
             // canceled. The finally block always resets Deleting.
@@ -620,8 +624,8 @@ namespace VelvaNix.ViewModel.Management
             if (MessageBox.Show(message, title, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 return;
 
-            _tokenSource = new CancellationTokenSource();
-            CancellationToken ct = _tokenSource.Token;
+            var deleteSource = new CancellationTokenSource();
+            CancellationToken ct = deleteSource.Token;
 
             DeleteMeasurementAsync(ct).ContinueWith(t =>
             {
@@ -672,7 +676,7 @@ namespace VelvaNix.ViewModel.Management
                     IsBusy = false;
                 }
             }
-        }, () => Deleting == false));
+        }, () => SelectedMeasurement != null && Deleting == false));
 
         private RelayCommand _exportSelectedCommand;
 
@@ -782,7 +786,9 @@ namespace VelvaNix.ViewModel.Management
                 {
                     if (_customTask != null)
                     {
-                        _customTask.Dispose();
+                        _tokenSource?.Cancel();
+                        if (_customTask.IsCompleted)
+                            _customTask.Dispose();
                         _customTask = null;
                     }
                     if (_tokenSource != null)
