@@ -204,6 +204,10 @@ namespace VelvaNix.ViewModel.Management
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => SendNextSite());
                 }
+                else
+                {
+                    DispatcherHelper.CheckBeginInvokeOnUI(() => IsSending = false);
+                }
             }
         }
 
