@@ -203,17 +203,14 @@ namespace VelvaNix.ViewModel.Management
         #endregion
 
         /// <summary>
-        /// A null customer clears not-assigned mode but keeps the current list and header.
+        /// A null customer clears not-assigned mode and reloads all sites and the header.
         /// </summary>
         protected override void OnSelectedCustomerChanged()
         {
             base.OnSelectedCustomerChanged();
             DoLoadNotAssignedSites = false;
-            if (SelectedCustomer != null)
-            {
-                LoadSitesFromDataBase();
-                MakeHeader();
-            }
+            LoadSitesFromDataBase();
+            MakeHeader();
         }
 
         protected override void OnSelectedSiteChanged()
