@@ -22,14 +22,15 @@ namespace VelvaNix.ViewModel.Management
         {
             ViewModus = AddressEditViewModus.Address;
 
-            // A customer picked in the selection window is assigned and saved at once, without
-            // waiting for Save.
+            // A customer picked in the selection window is assigned; in Edit mode it is kept
+            // until Save or Cancel, otherwise it is saved at once.
             MessengerInstance.Register<CustomerModel>(this, ViewModelLocator.CustomerSelectionToken, customer =>
             {
                 if (SelectedSite != null)
                 {
                     SelectedSite.Customer = customer;
-                    SelectedSite.SaveToRepo();
+                    if (ViewModus != AddressEditViewModus.Edit)
+                        SelectedSite.SaveToRepo();
                 }
             });
         }
