@@ -231,6 +231,8 @@ namespace VelvaNix.ViewModel
             get => new RelayCommand(() =>
             {
 
+                if (_measurements == null) return;
+
                 // Items get the value ExpandAll had before the click, and the flag is then
                 // inverted. Starting from false, the first click collapses all and the next
                 // expands all.
@@ -294,7 +296,7 @@ namespace VelvaNix.ViewModel
                                                   Deleting = false;
                                               }
                                           }
-                                       , TaskScheduler.Default);
+                                       , TaskScheduler.FromCurrentSynchronizationContext());
 
                  }, () => _measurements?.Count > 0));
             }
@@ -332,7 +334,7 @@ namespace VelvaNix.ViewModel
                                                   Deleting = false;
                                               }
                                           }
-                                       , TaskScheduler.Default).ConfigureAwait(true); ;
+                                       , TaskScheduler.FromCurrentSynchronizationContext()).ConfigureAwait(true); ;
 
 
                  }, () => SelectedMeasurement != null));
@@ -343,6 +345,8 @@ namespace VelvaNix.ViewModel
         {
             get => new RelayCommand(() =>
             {
+                if (SelectedMeasurement == null) return;
+
                 using (System.Windows.Forms.SaveFileDialog save = new System.Windows.Forms.SaveFileDialog())
                 {
                     save.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
@@ -519,7 +523,9 @@ namespace VelvaNix.ViewModel
                 {
                     if (_customTask != null)
                     {
-                        _customTask.Dispose();
+                        _tokenSource?.Cancel();
+                        if (_customTask.IsCompleted)
+                            _customTask.Dispose();
                         _customTask = null;
                     }
 
@@ -632,7 +638,13 @@ namespace VelvaNix.ViewModel
                 _tokenSource.Cancel();
                 // Wait blocks the calling thread until the previous outer task ends. Work it
                 // started with its own Task.Run only sees the cancellation through ct.
-                _customTask.Wait();
+                try
+                {
+                    _customTask.Wait();
+                }
+                catch (AggregateException)
+                {
+                }
 
 
                 Task.Delay(50).Wait();
@@ -666,21 +678,21 @@ namespace VelvaNix.ViewModel
             // customer. With neither, all measurements are loaded.
             if (DoLoadNotAssigned)
             {
-                _customTask = new Task(() => DoLoadMeasurementsNotAssigned(ct), ct);
+                _customTask = new Task(() => DoLoadMeasurementsNotAssigned(ct).ContinueWith(t => EndLoading(ct)), ct);
             }
             else
             {
                 if (SelectedSite != null)
                 {
-                    _customTask = new Task(() => DoLoadMeasurementsForSelectedSite(ct), ct);
+                    _customTask = new Task(() => DoLoadMeasurementsForSelectedSite(ct).ContinueWith(t => EndLoading(ct)), ct);
                 }
                 else if (SelectedCustomer != null)
                 {
-                    _customTask = new Task(() => DoLoadMeasurementsForSelectedCustomer(ct), ct);
+                    _customTask = new Task(() => { try { DoLoadMeasurementsForSelectedCustomer(ct); } finally { EndLoading(ct); } }, ct);
                 }
                 else
                 {
-                    _customTask = new Task(() => DoLoadMeasurements(ct), ct);
+                    _customTask = new Task(() => DoLoadMeasurements(ct).ContinueWith(t => EndLoading(ct)), ct);
                 }
             }
 
@@ -692,6 +704,12 @@ namespace VelvaNix.ViewModel
 
             IsBusy = true;
             _customTask.Start();
+        }
+
+        private void EndLoading(CancellationToken ct)
+        {
+            if (!ct.IsCancellationRequested)
+                IsBusy = false;
         }
 
         void InitMeasurements()
@@ -791,6 +809,8 @@ namespace VelvaNix.ViewModel
 
         void ToggelSelection(bool selected)
         {
+            if (_measurements == null) return;
+
             foreach (var item in _measurements)
             {
                 item.IsSelected = selected;
