@@ -26,6 +26,8 @@ namespace VelvaNix.ViewModel.Modbus
 
         public string MessageToken { get; set; }
 
+        private Task _containerTask = Task.FromResult(0);
+
         private BaseSavedModbusDevice _container;
         public BaseSavedModbusDevice Container
         {
@@ -80,13 +82,13 @@ namespace VelvaNix.ViewModel.Modbus
                         Container.LiveValues.CancelLoading();
                 }
 
-                // Assignment and loading run off the UI thread, and LoadValues starts only after
+                // Assignment and loading run off the UI thread in arrival order, and LoadValues starts only after
                 // Container is set. A null device just clears Container.
-                Task.Run(() =>
+                _containerTask = _containerTask.ContinueWith(t =>
                 {
                     Container = measuringDevice;
-                    if (Container != null && !isSameDevice) Container.LoadValues();
-                });
+                    if (measuringDevice != null && !isSameDevice) measuringDevice.LoadValues();
+                }, TaskScheduler.Default);
             });
 
             MessengerInstance.Register<object>(this, ViewModelLocator.SavedModbusValueSettingsToken, obj =>
