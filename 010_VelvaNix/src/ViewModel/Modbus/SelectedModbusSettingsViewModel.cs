@@ -32,9 +32,12 @@ namespace VelvaNix.ViewModel.Modbus
                     // handlers, so edits there are copied to all others.
                     ModbusConnections = modbusBus.BusDevices.Select(dev => new ModbusConnectionCreatorModel((dev as LiveModbusDevice).ConnectionModel)).ToList();
                     var first = ModbusConnections.Select(dev => dev.ConnectionModel).FirstOrDefault();
-                    first.ConnectionTypeChanged = OnConnectionTypeChanged;
-                    first.ComportChanged = OnComportChangedChanged;
-                    first.IpAddressChanged = OnIpAddressChangedChanged;
+                    if (first != null)
+                    {
+                        first.ConnectionTypeChanged = OnConnectionTypeChanged;
+                        first.ComportChanged = OnComportChangedChanged;
+                        first.IpAddressChanged = OnIpAddressChangedChanged;
+                    }
                     // Cleared so that only the per-device list is in use while a bus is selected.
                     ConnectionCreator = null;
                 }
