@@ -156,7 +156,7 @@ namespace VelvaNix.ViewModel.Mqtt
                             else
                                 MessengerInstance.Send(new object(), "ReloadMeasurements");
                         }
-                    }, () => Container.CanStartLogging));
+                    }, () => Container != null && Container.CanStartLogging));
             }
         }
 
