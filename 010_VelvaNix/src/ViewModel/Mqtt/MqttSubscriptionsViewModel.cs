@@ -120,7 +120,7 @@ namespace VelvaNix.ViewModel.Mqtt
                     {
                         // An item that does not validate is the unfinished new entry, so it is
                         // removed. Valid existing items stay in the list.
-                        if (!SelectedSubscription.Validate())
+                        if (SelectedSubscription != null && !SelectedSubscription.Validate())
                             Subscriptions.Remove(SelectedSubscription);
 
                         SubscribtionStatus = SubscribtionStatus.List;
