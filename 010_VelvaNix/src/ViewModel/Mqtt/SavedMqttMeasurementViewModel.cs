@@ -134,6 +134,7 @@ namespace VelvaNix.ViewModel.Mqtt
                 if (Set(ref _container, value))
                 {
                     SelectSiteForMeasurementCommand.RaiseCanExecuteChanged();
+                    ExportCSVCommand.RaiseCanExecuteChanged();
                     ExportPDFCommand.RaiseCanExecuteChanged();
                 }
             }
