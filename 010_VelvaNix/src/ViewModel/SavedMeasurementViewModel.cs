@@ -143,11 +143,11 @@ namespace VelvaNix.ViewModel
                 Container.CheckSelectedControl();
                 Container.MakeSelection();
 
-                // Groups series by sample count in ascending order, so the first entry holds the
-                // shortest series. For counts 1, 1 and 50, the first group has count 1, and only
-                // the table views are offered.
+                // Groups series by sample count in descending order, so the first entry holds the
+                // longest series. For counts 1, 1 and 50, the first group has count 50, and the
+                // graph view is offered.
                 var list = Container.AllValues
-                  .GroupBy(values => values.ValueList.Count).OrderBy(counts => counts.Key)
+                  .GroupBy(values => values.ValueList.Count).OrderByDescending(counts => counts.Key)
                   .Select(counts => new { counts, highest = counts.Max(d => d.ValueList.Count) })
                   .Select(a => new
                   {
