@@ -141,6 +141,7 @@ namespace VelvaNix.ViewModel
                     _siteCommand.SiteTransfered += OnSiteTransfered;
                     _siteCommand.StartSend += Container.Connector.SendCommand;
                     ConnectToOnConnectionError(_siteCommand);
+                    _siteCommand.ErrorOccurred += ex => IsSending = false;
                 }
                 return _siteCommand ?? (_siteCommand = new TransferSiteCommand(RepositoryAccess.Repo));
             }
@@ -159,6 +160,7 @@ namespace VelvaNix.ViewModel
                     _deleteSites.StartSend += Container.Connector.SendCommand;
                     _deleteSites.Deleted += OnSitesDeleted;
                     ConnectToOnConnectionError(_deleteSites);
+                    _deleteSites.ErrorOccurred += ex => IsSending = false;
                 }
                 return _deleteSites; 
             }
@@ -190,6 +192,7 @@ namespace VelvaNix.ViewModel
                         DialogResult result = MessageBox.Show(Resources.DeleteExistingSites, "VelvaNix", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                         if (result == DialogResult.Yes)
                         {
+                            IsSending = true;
                             DeleteSites.InvokeStartSend();
                            
 
