@@ -23,6 +23,11 @@ namespace VelvaNix.ViewModel.SubViewModel
         /// </summary>
         private Dictionary<string, List<string>> _csvDict;
 
+        /// <summary>
+        /// Number of the latest parse request. Only the run with this number publishes its result.
+        /// </summary>
+        private int _parseVersion;
+
         #region Enum
 
         public enum EDelimiter
@@ -142,16 +147,19 @@ namespace VelvaNix.ViewModel.SubViewModel
 
         private Task ParceCsvAsync()
         {
+            int version = ++_parseVersion;
             if (!string.IsNullOrEmpty(FilePath))
             {
                 UIHelper.SetBusyState();
+                _csvDict = null;
+                SortedKeys = null;
 
                 // Parsing runs on a pool thread. Each run starts with a new dictionary and no
                 // keys.
                 return Task.Run(() =>
                 {
-                    _csvDict = new Dictionary<string, List<string>>();
-                    SortedKeys = null;
+                    Dictionary<string, List<string>> csvDict = new Dictionary<string, List<string>>();
+                    List<string> sortedKeys = null;
 
                     using (TextFieldParser parser = new TextFieldParser(FilePath, SelectedEncoding))
                     {
@@ -167,13 +175,13 @@ namespace VelvaNix.ViewModel.SubViewModel
                                 // record is taken as the header.
                                 if (parser.LineNumber == 1)
                                 {
-                                    SortedKeys = new List<string>(parser.ReadFields());
+                                    sortedKeys = new List<string>(parser.ReadFields());
 
-                                    foreach (string key in SortedKeys)
+                                    foreach (string key in sortedKeys)
                                     {
                                         // Duplicate header names share one list. For headers
                                         // "A;A", each row adds two values to "A".
-                                        _csvDict[key] = new List<string>();
+                                        csvDict[key] = new List<string>();
                                     }
                                 }
                                 else
@@ -184,12 +192,12 @@ namespace VelvaNix.ViewModel.SubViewModel
                                     {
                                         // Fields beyond the header count are dropped. Short rows
                                         // leave some column lists shorter than others.
-                                        if (i < SortedKeys?.Count)
+                                        if (i < sortedKeys?.Count)
                                         {
                                             string data = rows[i];
-                                            string key = SortedKeys[i];
+                                            string key = sortedKeys[i];
 
-                                            _csvDict[key].Add(data);
+                                            csvDict[key].Add(data);
                                         }
                                     }
                                 }
@@ -200,7 +208,14 @@ namespace VelvaNix.ViewModel.SubViewModel
                         // The command is refreshed through the dispatcher, because this runs off
                         // the UI thread.
                         DispatcherHelper.CheckBeginInvokeOnUI(() =>
-                            ContinueCommand.RaiseCanExecuteChanged());
+                        {
+                            if (version == _parseVersion)
+                            {
+                                _csvDict = csvDict;
+                                SortedKeys = sortedKeys;
+                            }
+                            ContinueCommand.RaiseCanExecuteChanged();
+                        });
                     }
                 });
             }
