@@ -34,6 +34,10 @@ namespace VelvaNix.ViewModel.SubViewModel
         // current countdown.
         if (msg.TimeSpan is TimeSpan time)
         {
+          if (Counter != null)
+          {
+            DoFinished();
+          }
           IsLabelVisible = true;
           Counter = new Counter(time) { OnChanged = OnCounterChanged };
           Counter.OnFinished += OnCounterFinished;
