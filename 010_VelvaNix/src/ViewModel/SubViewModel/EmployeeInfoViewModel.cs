@@ -13,8 +13,8 @@ namespace VelvaNix.ViewModel.SubViewModel
 {
     /// <summary>
     /// Shows and edits the employee linked to a stored measurement. Containers and devices arrive
-    /// under the per-instance token. Chosen employees arrive under the static EmployeeForSavedDadex
-    /// token, which every instance shares.
+    /// under the per-instance token. Chosen employees arrive under a per-instance token built from
+    /// the static EmployeeForSavedDadex prefix.
     /// </summary>
     public class EmployeeInfoViewModel : ViewModelBase
     {
@@ -22,6 +22,7 @@ namespace VelvaNix.ViewModel.SubViewModel
         /// Static and mutable. Changing it at runtime breaks the match between send and register.
         /// </summary>
         public static string EmployeeForSavedDadex = "EmployeeForSavedDadex";
+        private readonly string _employeeToken = EmployeeForSavedDadex + System.Guid.NewGuid().ToString("N");
         protected EmployeeModel _selectedEmployee;
         private RelayCommand _selecteEmployeeCommand;
         private RelayCommand _deleteEmployeeCommand;
@@ -39,7 +40,7 @@ namespace VelvaNix.ViewModel.SubViewModel
                 Container = device;
                 this.SelectedEmployee = LoadEmployee(Container);
             });
-            MessengerInstance.Register<EmployeeModel>(this, EmployeeForSavedDadex,
+            MessengerInstance.Register<EmployeeModel>(this, _employeeToken,
                 (employee) =>
                 {
                     // An employee chosen before any container arrives is ignored. Afterwards the
@@ -103,13 +104,13 @@ namespace VelvaNix.ViewModel.SubViewModel
         }
 
         /// <summary>
-        /// Sets EmployeeForSavedDadex as the token for the answer. The constructor handles
+        /// Sets this instance's employee token as the token for the answer. The constructor handles
         /// EmployeeModel messages sent under it.
         /// </summary>
         private void SelecteEmployeeExecute()
         {
             MessengerInstance.Send(
-                new SelectEmployeeMessage() { MessageToken = EmployeeForSavedDadex });
+                new SelectEmployeeMessage() { MessageToken = _employeeToken });
         }
 
         public RelayCommand DeleteEmployeeCommand
