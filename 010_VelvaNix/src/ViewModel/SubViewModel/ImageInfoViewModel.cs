@@ -125,6 +125,7 @@ namespace VelvaNix.ViewModel.SubViewModel
                 // The list is reloaded whether or not the dialog returned an image.
                 return _addFotoCommand ?? (_addFotoCommand = new RelayCommand(async () =>
                 {
+                    if (_container == null) return;
                     ImageModel image = await ImageHelper.GetImageFromDialog(_container);
                     UpdateImages();
                 }));
@@ -150,6 +151,7 @@ namespace VelvaNix.ViewModel.SubViewModel
             {
                 return _showInFolderCommand ?? (_showInFolderCommand = new RelayCommand(() =>
                 {
+                    if (SelectedImage == null) return;
                     SelectedImage.Repo = _container.BlobRepo;
                     string path = (SelectedImage as MeasurementImage).Image.ImageUrl;
                     // "/select," makes Explorer open the folder that holds the file, with the file
