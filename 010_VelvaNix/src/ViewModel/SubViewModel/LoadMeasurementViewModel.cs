@@ -23,13 +23,11 @@ namespace VelvaNix.ViewModel.SubViewModel
             get => _index;
             set
             {
-                if (Set(ref _index, value))
-                {
-                    // Closing runs on the UI thread through the dispatcher helper, directly if
-                    // already there.
-                    if(Index >= Count)
-                        DispatcherHelper.CheckBeginInvokeOnUI(()=> MessengerInstance.Send(new object(), ViewModelLocator.CloseWindow));
-                }
+                Set(ref _index, value);
+                // Closing runs on the UI thread through the dispatcher helper, directly if
+                // already there.
+                if(Index >= Count)
+                    DispatcherHelper.CheckBeginInvokeOnUI(()=> MessengerInstance.Send(new object(), ViewModelLocator.CloseWindow));
             }
         }
 
@@ -43,11 +41,11 @@ namespace VelvaNix.ViewModel.SubViewModel
         {
             if(msg != null)
             {
-                // Index is set before Count, so the close check uses the Count from an earlier
-                // message.
-                Index = msg.Index;
+                // Count is set before Index, so the close check uses the Count from this
+                // message when it carries one.
                 if (msg.Count.HasValue)
                     Count = msg.Count.Value - 1;
+                Index = msg.Index;
             }
         }
 
