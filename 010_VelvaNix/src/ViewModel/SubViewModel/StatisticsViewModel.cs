@@ -47,7 +47,7 @@ namespace VelvaNix.ViewModel.SubViewModel
             get
             {
                 // The largest value count among all measure values.
-                return _allValues.Select(values => new { Count = (int)values.ValueList?.Count }).Max(v => v.Count);
+                return _allValues.Select(values => new { Count = (int)values.ValueList?.Count }).Max(v => (int?)v.Count) ?? 0;
             }
         }
 
