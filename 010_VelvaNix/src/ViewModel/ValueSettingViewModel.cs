@@ -182,14 +182,14 @@ namespace VelvaNix.ViewModel
 
                 if (_swapSelection != null)
                 {
-                    new SelectItemListParameter
+                    MessengerInstance.Send(new SelectParameterMessage(new SelectItemListParameter
                     {
                         Items = SelectableCollection,
                         OnSelection = OnSwapSelection,
 
                         Message = null,
                         Title = "TEST2"
-                    };
+                    }));
                 }
             });
     }
