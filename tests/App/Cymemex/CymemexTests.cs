@@ -18,7 +18,7 @@ using Xunit;
 namespace VelvaNix.Tests.App.Cymemex
 {
     /// <summary>
-    /// The Cymemex single start (J24, "-o in.xml out.xml"): the request file is decoded
+    /// The Cymemex single start ("-o in.xml out.xml"): the request file is decoded
     /// (CymemexEncoding), a stored measurement becomes the result (CymemexItemsCreator, as
     /// CymemexExtrasLiveViewModel does once its measurements are loaded) and CymemexHelper writes it.
     /// </summary>

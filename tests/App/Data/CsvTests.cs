@@ -103,7 +103,7 @@ namespace VelvaNix.Tests.App.Data
             Assert.StartsWith($"S{tag}", lines[1]);
             Assert.EndsWith("42", lines[1]);
 
-            // Date and time combined (J19): one field, the time to the second, the columns as in the header.
+            // Date and time combined: one field, the time to the second, the columns as in the header.
             Messenger.Default.Send<BaseCSVCreator>(new DadexCSVCreator(measurement));
             SaveFileDialog.Answers.Enqueue(export);
             _locator.CSVExport.CombineDateAndTimeField = true;

@@ -15,7 +15,7 @@ using W = DocumentFormat.OpenXml.Wordprocessing;
 namespace VelvaNix.Tests.App.Pdf
 {
     /// <summary>
-    /// The PDF reports (J17) of a customer with a site and a stored flue gas measurement. The
+    /// The PDF reports of a customer with a site and a stored flue gas measurement. The
     /// export dialog (PDFExportViewModel) opens only behind LicenseLimitationModel.CanExportPdf
     /// (licence or running trial); the tests begin behind that check, with what the dialog's OK
     /// does: the creator writes the report, SaveDocument saves it where the save dialog pointed.
@@ -141,7 +141,7 @@ namespace VelvaNix.Tests.App.Pdf
 
         public async Task Placeholder_help_lists_what_the_combustion_report_fills()
         {
-            // The help beside the opened template (J18), filtered by its text box to the combustion
+            // The help beside the opened template, filtered by its text box to the combustion
             // report's template folder, against the keys the report sets (each once).
             var filled = new PDFCOMBUSTION(await StoredMeasurement.Load(_measurement), "Report.docx", false).ReplacePlaceholder.Select(p => p.Key).Distinct();
             var help = new ViewModelLocator().PlaceholderSelection;

@@ -28,7 +28,7 @@ using WinForms = System.Windows.Forms;
 namespace VelvaNix.Tests.App.ViewModels
 {
     /// <summary>
-    /// The jobs with an analyser (J3 live measurement, J8 download, J9 delete, J10 sites to the
+    /// The jobs with an analyser (live measurement, download, delete, sites to the
     /// analyser) through the view models the pages bind (ViewModelLocator's DeviceList,
     /// LiveMeasurement, DataExchange, DeleteOnDevice, SiteToInstrumentList), with the analyser
     /// stand-in in Bluetooth range. The "Data storage" page is offered only with a licence or a
@@ -108,7 +108,7 @@ namespace VelvaNix.Tests.App.ViewModels
         }
 
         /// <summary>
-        /// What the device list (DeviceListViewModel, J2) does when the analyser is clicked: it
+        /// What the device list (DeviceListViewModel) does when the analyser is clicked: it
         /// wraps the found device in a LiveMeasurementContainer, connects it and sends it to the
         /// pages' view models. The device list itself cannot be made here: its USB search
         /// (005 HIDDeviceFinder) watches WMI (System.Management), which only Windows has.
@@ -240,7 +240,7 @@ namespace VelvaNix.Tests.App.ViewModels
 
         public async Task Cymemex_single_start_lists_the_required_measurements_the_analyser_has()
         {
-            // The side panel of a Cymemex single start (J24), given the connected analyser.
+            // The side panel of a Cymemex single start, given the connected analyser.
             var extras = new CymemexExtrasLiveViewModel();
             var input = Path.Combine(Path.GetTempPath(), "VelvaNix.Cymemex." + Guid.NewGuid().ToString("N") + ".xml");
             try

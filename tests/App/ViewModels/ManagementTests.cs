@@ -15,7 +15,7 @@ using WinForms = System.Windows.Forms;
 namespace VelvaNix.Tests.App.ViewModels
 {
     /// <summary>
-    /// Customers and sites (J11, J12) through the view models the management page binds
+    /// Customers and sites through the view models the management page binds
     /// (ViewModelLocator's CustomerList, Customer, Sites), on the program's repository.
     /// </summary>
     public class ManagementTests
@@ -117,7 +117,7 @@ namespace VelvaNix.Tests.App.ViewModels
             var saved = AppDatabase.Repo.GetAllSitesForCustomer<SiteModel>(customer.ID).Single();
             Assert.Equal((number, "Boiler house"), (saved.SiteNo, saved.SiteName));
 
-            // The list shows what the search finds (J12); Collection is WPF's ICollectionView, which .NET here lacks.
+            // The list shows what the search finds; Collection is WPF's ICollectionView, which .NET here lacks.
             IEnumerable<SiteModel> Shown() => ((System.Collections.IEnumerable)typeof(SiteListViewModel).GetProperty("Collection").GetValue(_locator.SiteList)).Cast<SiteModel>();
             _locator.SiteList.SearchText = "roof";
             Assert.Empty(Shown());
