@@ -62,7 +62,7 @@ namespace VelvaNix.Helper
 
                 foreach (var site in sites.Where(s => s.IsSelected))
                 {
-                    var siteHelper = new InstrumentToPcHelper(site as DataExchangeSite);
+                    var siteHelper = new InstrumentToPcHelper(site);
 
                     // A site with no selected item gets a null customer ID and is skipped.
                     if (siteHelper.CustomerId == null) continue;
@@ -88,7 +88,7 @@ namespace VelvaNix.Helper
                             {
                                 fireplace = AddFirePlace((FuelIdType)Enum.Parse(typeof(FuelIdType), GetDataExchangeMeasurement(item).MessInfo.Fuel.CymemexLabel));
                                 fireplace.FireplaceNumber = siteHelper.FireplaceNumber;
-                                fireplace.Address = GetAddress(site as DataExchangeSite);
+                                fireplace.Address = GetAddress(site);
                             }
                             //Concat FirePlace items.
                             fireplace.Items = AddMeasurement(true);

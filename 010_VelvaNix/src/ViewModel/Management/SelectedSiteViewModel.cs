@@ -126,9 +126,9 @@ namespace VelvaNix.ViewModel.Management
             // TransferedSites is both the number of sites sent and the index of the next site.
             // With 3 sites, indices 0, 1 and 2 are sent, and the fourth call sees 3 == 3 and
             // finishes.
-            if(TransferedSites < (Collection as ICollectionView).Cast<SiteModel>().ToList().Count)
+            if(TransferedSites < Collection.Cast<SiteModel>().ToList().Count)
             {
-                SiteCommand.Site = (Collection as ICollectionView).Cast<SiteModel>().ToList()[TransferedSites];
+                SiteCommand.Site = Collection.Cast<SiteModel>().ToList()[TransferedSites];
                 SiteCommand.SendCommandInvoke();
                 // The next call comes from OnSiteTransfered once the instrument answers, not from
                 // a loop.

@@ -153,7 +153,7 @@ namespace VelvaNix.ViewModel.SubViewModel
                 {
                     if (SelectedImage == null) return;
                     SelectedImage.Repo = _container.BlobRepo;
-                    string path = (SelectedImage as MeasurementImage).Image.ImageUrl;
+                    string path = SelectedImage.Image.ImageUrl;
                     // "/select," makes Explorer open the folder that holds the file, with the file
                     // highlighted.
                     System.Diagnostics.Process.Start("explorer.exe", "/select," + path);
@@ -170,7 +170,7 @@ namespace VelvaNix.ViewModel.SubViewModel
                     SelectedImage.Repo = _container.BlobRepo;
                     // The path is read before the repository delete, so the local file can still
                     // be removed afterwards.
-                    string path = (SelectedImage as MeasurementImage).Image.ImageUrl;
+                    string path = SelectedImage.Image.ImageUrl;
                     bool deleted = SelectedImage.DeleteFromRepo(true);
 
                     // The local file and the list are only touched when the repository reports

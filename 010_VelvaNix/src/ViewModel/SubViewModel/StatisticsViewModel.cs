@@ -61,7 +61,7 @@ namespace VelvaNix.ViewModel.SubViewModel
                         .Select(values =>
                             new
                             {
-                                Date = (DateTime)values.GetLastDate
+                                Date = values.GetLastDate
                             })
                         .Where(d => d.Date != DateTime.Now)
                         .Max(v => v.Date));
@@ -81,7 +81,7 @@ namespace VelvaNix.ViewModel.SubViewModel
                             .Select(values =>
                                 new
                                 {
-                                    Date = (DateTime)values.GetFirstDate
+                                    Date = values.GetFirstDate
                                 })
                             .Where(d => d.Date != DateTime.MinValue)
                             .Min(v => v.Date));
