@@ -88,12 +88,12 @@ namespace VelvaNix.OxyPlotHelper
                                             // values are dropped.
                                             if (DadexValue.Count() != 0 && DadexValue.Count() > index)
                                             {
-                                                var blubb = new Dictionary<string, double>
+                                                var seriesValue = new Dictionary<string, double>
                                                 {
                                                     [serie.Title ?? string.Empty] = DadexValue.ElementAt(index).Value
                                                 };
-                                                if (!double.IsNaN(blubb[serie.Title ?? string.Empty]))
-                                                    list.Add(blubb);
+                                                if (!double.IsNaN(seriesValue[serie.Title ?? string.Empty]))
+                                                    list.Add(seriesValue);
                                                 }
                                         }
                                     }
