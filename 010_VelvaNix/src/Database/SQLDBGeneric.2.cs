@@ -29,7 +29,7 @@ namespace VelvaNix.DataBase
             string command;
             // Some markers are matched by their Comment column, all others by Counter; the same
             // marker string is bound as the second parameter in both cases.
-            if (Helper.MarkerHelper.IsFxxxBriririoMarker(marker))
+            if (Helper.MarkerHelper.IsFxxxDutotecMarker(marker))
             {
                 command = "DELETE FROM MarkerModel WHERE TimeStampMeas=? AND Comment=?";
             }
