@@ -39,9 +39,7 @@ namespace VelvaNix.DataBase
             }
 
             // Runs without taking _locker. Returns the number of deleted rows.
-            var ret = Database.Execute(command, timeStampMeas, marker);
-
-            return ret;
+            return Database.Execute(command, timeStampMeas, marker);
         }
 
         public IEnumerable<T> GetMarkersForMeasDate<T>(string timeStampMeas) where T : ClientModels.MarkerModel, new()
@@ -66,8 +64,7 @@ namespace VelvaNix.DataBase
         public int ExecuteQuery(string SQL)
         {
             // Runs the given SQL text as is, without the lock. Returns the number of changed rows.
-            var ret = Database.Execute(SQL);
-            return ret;
+            return Database.Execute(SQL);
         }
 
         /// <summary>

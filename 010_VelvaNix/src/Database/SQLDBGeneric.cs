@@ -659,8 +659,7 @@ namespace VelvaNix.Database
 		public bool ExportMeasurement(int refID, string filename = null, bool deleteExiting = true)
 		{
 			using var tempDatabase = GetDatabaseFromFilename(ref filename, deleteExiting);
-			var result = DoExportMeasurement(refID, tempDatabase);
-			return result;
+			return DoExportMeasurement(refID, tempDatabase);
 		}
 
 

@@ -44,9 +44,7 @@ namespace VelvaNix.Database
 
         public int ExecuteQuery(String SQL)
         {
-            int result = SQLDatabase.ExecuteQuery(SQL);
-            
-            return result;
+            return SQLDatabase.ExecuteQuery(SQL);
         }
 
         /// <summary>

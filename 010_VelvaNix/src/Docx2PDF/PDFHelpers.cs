@@ -417,8 +417,7 @@ namespace VelvaNix.Docx2PDF
         {
             // The value is wrapped as an apostrophe, the number in current-culture format, then "
             // %". An O2Ref of 3 gives "'3 %".
-            string s = "'" + container.MeasureControl.MeasureInfoFromDevice.O2Ref.ToString() + " %";
-            return s;
+            return "'" + container.MeasureControl.MeasureInfoFromDevice.O2Ref.ToString() + " %";
         }
 
         public static string GetCO2Max(DadexModels.Model.MeasurementContainer container)
@@ -428,8 +427,7 @@ namespace VelvaNix.Docx2PDF
                 // CO2max is stored in tenths of a percent, so "117" becomes "'11.7 %" (or "'11,7
                 // %" under a German culture). double.Parse uses the current culture and throws on
                 // non-numeric text. A missing fuel or CO2max gives "n/a" without the apostrophe.
-                string s = "'" + (double.Parse(container.MeasureControl.Fuel.CO2max) / 10.0).ToString() + " %";
-                return s;
+                return "'" + (double.Parse(container.MeasureControl.Fuel.CO2max) / 10.0).ToString() + " %";
             }
             else
             {
@@ -439,8 +437,7 @@ namespace VelvaNix.Docx2PDF
 
         public static string GetFuelname(DadexModels.Model.MeasurementContainer container)
         {
-            string s = container.MeasureControl.FuelName;
-            return s;
+            return container.MeasureControl.FuelName;
         }
 
         public static void GetPaths(bool FirstRun)

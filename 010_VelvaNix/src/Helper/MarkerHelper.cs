@@ -286,8 +286,7 @@ namespace VelvaNix.Helper
                 text = text + item.Name + "=" + item.Value + "|";
             }
             text = text.Trim();
-            string final = header + "\n\n" + text;
-            return final;
+            return header + "\n\n" + text;
         }
 
         #endregion
@@ -929,8 +928,7 @@ namespace VelvaNix.Helper
 
             // Checks by substring search against the fixed list. An empty or null comment is never
             // such a marker.
-            var result = "FMIN FMAX EMIN EMAX".Contains(comment);
-             return result;
+            return "FMIN FMAX EMIN EMAX".Contains(comment);
         }
     }
 }

@@ -81,8 +81,7 @@ namespace VelvaNix.ViewModel.SubViewModel
             // Only the first reference is used; any further ones are ignored.
             foreach (var tableReferenceModel in refList)
             {
-                var sel = RepositoryAccess.Repo.GetObjectWithID<SiteModel>(tableReferenceModel.RefId1);
-                return sel;
+                return RepositoryAccess.Repo.GetObjectWithID<SiteModel>(tableReferenceModel.RefId1);
             }
 
             return default;
