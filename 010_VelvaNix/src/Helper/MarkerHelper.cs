@@ -200,9 +200,9 @@ namespace VelvaNix.Helper
         public static string LoadCSVDataFromDatabase(string DateMeas)
         {
             var markers = RepositoryAccess.Repo.GetMarkersForMeasDate(DateMeas);
-            var dummy_Cycle = "";
+            var previousCounter = "";
             var header = "";
-            var dummy_Counter = "";
+            var currentCounter = "";
             MarkerModel markerOld = new MarkerModel();
 
             // Relies on rows with the same Counter being next to each other. Each Counter becomes
@@ -210,17 +210,17 @@ namespace VelvaNix.Helper
             foreach (var marker in markers)
             {
 
-                dummy_Counter = marker.Counter;
+                currentCounter = marker.Counter;
 
                 //Neue Linie bei neuem Punkt M1,M2 ...
-                if (dummy_Counter != dummy_Cycle)
+                if (currentCounter != previousCounter)
                 {
                     //letzte Kommentar an die Linie hängen
-                    if (dummy_Cycle.Trim() != "")
+                    if (previousCounter.Trim() != "")
                         header = header + ";" + markerOld.Comment;
-                    header = header + "\n" + dummy_Counter + ";" + marker.TimeMarkerSet;
+                    header = header + "\n" + currentCounter + ";" + marker.TimeMarkerSet;
                 }
-                dummy_Cycle = dummy_Counter;
+                previousCounter = currentCounter;
 
                 header = header + ";" + marker.Name + ";" + marker.Value + ";" + marker.Unit;
                 markerOld = marker;
@@ -268,21 +268,21 @@ namespace VelvaNix.Helper
             string header = "Units:\n" + string.Join("\t", values);
 
             var text = "";
-            var dummy_Counter = "";
-            var dummy_Cycle = "";
+            var currentCounter = "";
+            var previousCounter = "";
 
             foreach (var item in markerSorted)
             {
-                dummy_Counter = item.Counter;
+                currentCounter = item.Counter;
 
                 //Neue Linie bei neuem Punkt M1,M2 ...
-                if (dummy_Counter != dummy_Cycle)
+                if (currentCounter != previousCounter)
                 {
                     // Each group starts with "Counter time comment" on its own line, followed by
                     // "Name=Value|" entries.
-                    text = text + "\n" + dummy_Counter + " " + item.TimeMarkerSet + " " + item.Comment + "\n";
+                    text = text + "\n" + currentCounter + " " + item.TimeMarkerSet + " " + item.Comment + "\n";
                 }
-                dummy_Cycle = dummy_Counter;
+                previousCounter = currentCounter;
                 text = text + item.Name + "=" + item.Value + "|";
             }
             text = text.Trim();
@@ -826,10 +826,10 @@ namespace VelvaNix.Helper
                 var measDate = MakeStringFromDate(container.MeasurementDate.Date);
                 var markers = RepositoryAccess.Repo.GetMarkersForMeasDate(measDate);
 
-                var dummy_Counter = "";
+                var currentCounter = "";
                 var device = "-";
                 var serial = "-";
-                var dummy_Cycle = "";
+                var previousCounter = "";
 
 
                 var pathDesktop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -873,12 +873,12 @@ namespace VelvaNix.Helper
                     foreach (var marker in markers)
                     {
                         iValue++;
-                        dummy_Counter = marker.Counter;
+                        currentCounter = marker.Counter;
 
                         //Neue Linie bei neuem Punkt M1,M2 ...
-                        if (dummy_Counter != dummy_Cycle)
+                        if (currentCounter != previousCounter)
                         {
-                            dummy_Cycle = dummy_Counter;
+                            previousCounter = currentCounter;
                             outputFile.WriteLine("[" + marker.Counter + "]");
                             outputFile.WriteLine("@" + marker.TimeMarkerSet);
                             if(!string.IsNullOrEmpty(marker.Comment)) outputFile.WriteLine(marker.Comment);
