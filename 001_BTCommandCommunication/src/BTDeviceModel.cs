@@ -177,8 +177,7 @@ namespace BTCommandCommunication.Classic
                 // the stream is taken.
                 if (_client != null && _client.Connected)
                 {
-                    var stream = _client.GetStream();
-                    _networkStream = stream;
+                    _networkStream = _client.GetStream();
                     DispatcherHelper.CheckBeginInvokeOnUI(() =>
                     {
                         DeviceState = DeviceState.Idle;

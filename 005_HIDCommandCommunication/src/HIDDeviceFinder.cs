@@ -125,8 +125,7 @@ namespace HIDCommandCommunication
 
             _isRefreshing = true;
 
-            HIDDeviceFinder thiz = this;
-            ThreadPool.QueueUserWorkItem(ignored => thiz.DoFind());
+            ThreadPool.QueueUserWorkItem(ignored => DoFind());
         }
 
         private void DoFind()

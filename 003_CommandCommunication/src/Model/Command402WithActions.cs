@@ -82,8 +82,7 @@ namespace CommandCommunication.Model
             {
                 for (Int32 i = 0; i < data.Count; i++)
                 {
-                    Byte b = data[i];
-                    _frameBuffer.Add(b);
+                    _frameBuffer.Add(data[i]);
 
                     if (_frameBuffer.Count == 8)
                     {

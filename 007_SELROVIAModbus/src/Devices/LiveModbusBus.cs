@@ -240,8 +240,7 @@ namespace SELROVIA.Modbus.Devices
         {
             if (BusDevices != null)
             {
-                IEnumerable<Task> value = BusDevices.Select((IMRUDeviceModel dev) => (dev as ModbusDevice).UpdateAvgPoints());
-                return Task.WhenAll(value);
+                return Task.WhenAll(BusDevices.Select((IMRUDeviceModel dev) => (dev as ModbusDevice).UpdateAvgPoints()));
             }
 
             // Returns null, not a completed task, when there are no members, so callers must check
@@ -259,8 +258,7 @@ namespace SELROVIA.Modbus.Devices
         {
             return Task.Run(() =>
             {
-                var arr = BusDevices.Select(device => device.Name).ToArray();
-                Name = string.Join("\n", arr);
+                Name = string.Join("\n", BusDevices.Select(device => device.Name).ToArray());
                 LiveValues = new LiveValueCollection(BusDevices.SelectMany<IMRUDeviceModel, IModbusValue>(b => (b as ModbusDevice).LiveValues).Select(v => v), Repo);
             });
         }
