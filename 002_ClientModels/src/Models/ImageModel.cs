@@ -109,16 +109,14 @@ namespace ClientModels.Models
 
         #region Methods
         /// <summary>
-        /// The guard skips a null source, and the cast is always to the same type.
+        /// The guard skips a null source.
         /// </summary>
         protected void CopyFrom(ImageModel other)
         {
             if (other != null)
             {
-                ImageModel imgModel = other as ImageModel;
-
-                ID = imgModel.ID;
-                Filename = imgModel.Filename;
+                ID = other.ID;
+                Filename = other.Filename;
             }
         }
         /// <summary>

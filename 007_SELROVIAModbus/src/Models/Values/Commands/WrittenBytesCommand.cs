@@ -24,7 +24,7 @@ namespace SELROVIA.Modbus.Models.Values.Commands
         {
             // The first four bytes are read as a UInt32 in the machine's byte order, and fewer
             // than four bytes, or null, give 0.
-            Value = (uint)(response?.Count >= 4 ? BitConverter.ToUInt32(response.ToArray(), 0) : 0);
+            Value = response?.Count >= 4 ? BitConverter.ToUInt32(response.ToArray(), 0) : 0;
         }
 
         /// <summary>
