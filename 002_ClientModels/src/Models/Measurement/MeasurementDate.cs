@@ -72,7 +72,7 @@ namespace ClientModels.Models.Measurement
         {
             // Reference type 1 links a site (RefId1) to this blob (RefId2); all existing links are
             // removed so at most one remains.
-            var entries = Repo.GetTableRefWithTypIDAndRef2(1, BlobModel.ID);
+            var entries = Repo.GetTableRefWithTypIDAndRef2((int)ETableRefType.MeasurementsSites, BlobModel.ID);
             foreach (var entry in entries)
                 Repo.DeleteObject(entry);
             Site = null;
@@ -87,7 +87,7 @@ namespace ClientModels.Models.Measurement
 
             var model = new TableReferenceModel
             {
-                TypeId = 1,
+                TypeId = (int)ETableRefType.MeasurementsSites,
                 RefId1 = site.ID,
                 RefId2 = BlobModel.ID
             };
@@ -97,7 +97,7 @@ namespace ClientModels.Models.Measurement
         public void DeleteEmployeeReference()
         {
             // Reference type 2 is the employee link, handled the same way as the site link.
-            var entries = Repo.GetTableRefWithTypIDAndRef2(2, BlobModel.ID);
+            var entries = Repo.GetTableRefWithTypIDAndRef2((int)ETableRefType.MeasurementsEmployees, BlobModel.ID);
             foreach (var entry in entries)
                 Repo.DeleteObject(entry);
             Employee = null;
@@ -110,7 +110,7 @@ namespace ClientModels.Models.Measurement
 
             var model = new TableReferenceModel
             {
-                TypeId = 2,
+                TypeId = (int)ETableRefType.MeasurementsEmployees,
                 RefId1 = employee.ID,
                 RefId2 = BlobModel.ID
             };

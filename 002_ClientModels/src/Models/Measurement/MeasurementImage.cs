@@ -28,7 +28,7 @@ namespace ClientModels.Models.Measurement
         {
         }
 
-        protected override int GetTypeID() => 7;
+        protected override int GetTypeID() => (int)SQLiteRepo.EnumBlobTypeIDs.IMAGE;
 
         protected override void ReadFromBlobData()
         {
