@@ -61,7 +61,7 @@ namespace Tools.Helper
 
             if (_timer != null)
             {
-                _timer.Change(-1, -1);
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
                 _timer.Dispose();
 
                 _timer = null;
