@@ -147,20 +147,13 @@ namespace VelvaNix.Database
         /// </summary>
         public int SaveObject<T>(T obj, bool waitCursor, bool silent) where T : IDBObject
         {
-            try
+            if (waitCursor) UIHelper.SetBusyState();
+            int result = SQLDatabase.SaveObject<T>(obj);
+            if (!silent)
             {
-                if (waitCursor) UIHelper.SetBusyState();
-                int result = SQLDatabase.SaveObject<T>(obj);
-                if (!silent)
-                {
-                    SendMessage(obj);
-                }
-                return result;
+                SendMessage(obj);
             }
-            catch (Exception ex)
-            {
-                throw;
-            }
+            return result;
         }
         /// <summary>
         /// A batch sends one message carrying only the last object. objs may be enumerated more
@@ -168,20 +161,13 @@ namespace VelvaNix.Database
         /// </summary>
         public int SaveObjects<T>(IEnumerable<T> objs, bool waitCursor, bool silent) where T : IDBObject
         {
-            try
+            if (waitCursor) UIHelper.SetBusyState();
+            int result = SQLDatabase.SaveObjects(objs);
+            if (!silent && objs.Any())
             {
-                if (waitCursor) UIHelper.SetBusyState();
-                int result = SQLDatabase.SaveObjects(objs);
-                if (!silent && objs.Any())
-                {
-                    SendMessage(objs.Last<T>());
-                }
-                return result;
+                SendMessage(objs.Last<T>());
             }
-            catch (Exception ex)
-            {
-                throw;
-            }
+            return result;
         }
 
         /// <summary>
