@@ -182,12 +182,9 @@ namespace DadexModels.Model
             DeviceInfo.LoadFromRepo(MeasurementDate.BlobModel.ID, silent);
             MeasurementControl.LoadFromRepo(MeasurementDate.BlobModel.ID, silent);
 
-            XmlResourceModel xmlResources = GetXmlResourceModel(DeviceInfo.DeviceInfo);
-
             // A program list stored with the measurement takes precedence over the device's XML
-            // resources.
-            IResourceLoader<Controls> controlLoader = (IResourceLoader<Controls>)MeasurementControl.Controls ?? xmlResources.ControlLoader;
-            MeasureControl.SetNamesWith(controlLoader, xmlResources.FuelOrMediumLoader(MeasureControl.MeasureInfoFromDevice.FuelNumber));
+            // resources; UpdateControls applies the resource attributes to it first.
+            UpdateControls(MeasurementControl.Controls?.XMLFields);
         }
 
         public void UpdateControls(Controls controls)
