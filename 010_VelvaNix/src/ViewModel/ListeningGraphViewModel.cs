@@ -33,8 +33,14 @@ namespace VelvaNix.ViewModel
                 }
             });
 
-            // Any device message resets the plot model.
-            MessengerInstance.Register<IMRUDeviceModel>(this, device => ResetModel());
+            // Any device message resets the plot model, after a running init or update is done.
+            MessengerInstance.Register<IMRUDeviceModel>(this, device =>
+            {
+                lock (_locker)
+                {
+                    ResetModel();
+                }
+            });
 
             MessengerInstance.Register<object>(this, "DELETE_CURSORS", ignore => DeleteCursorCommand?.Execute(null));
         }

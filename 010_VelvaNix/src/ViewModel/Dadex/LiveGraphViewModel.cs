@@ -1,5 +1,3 @@
-using CommandCommunication.Interface;
-
 namespace VelvaNix.ViewModel.Dadex
 {
     public class LiveGraphViewModel : ListeningGraphViewModel
@@ -7,9 +5,6 @@ namespace VelvaNix.ViewModel.Dadex
         public LiveGraphViewModel() : base("InitLiveSelectedValuesGraph", ViewModelLocator
             .UpdateLiveSelectedValuesGraph)
         {
-            // Any IMRUDeviceModel message resets the graph, and the device itself is not
-            // inspected.
-            MessengerInstance.Register<IMRUDeviceModel>(this, device => ResetModel());
         }
     }
 }
