@@ -345,10 +345,10 @@ namespace BTCommandCommunication.Classic
             }
             catch (Exception)
             {
+                // A failed read reaches the receive loop, which disconnects.
+                throw;
             }
 
-            // A failed read leaves receivedBytes at 0, so the caller gets an empty array rather
-            // than an exception.
             return received.GetRange(0, receivedBytes).ToArray();
         }
 

@@ -149,13 +149,11 @@ namespace SELROVIA.Modbus
                           }, token)
                         .ContinueWith(f =>
                           {
+                              // A failed or cancelled load also ends IsLoading.
                               f.Exception?.Handle(e => true);
-                              if (!token.IsCancellationRequested)
-                              {
-                                  IsLoaded = false;
-                                  SendUpdate();
-                              }
-                          }, TaskContinuationOptions.OnlyOnFaulted);
+                              IsLoaded = false;
+                              SendUpdate();
+                          }, TaskContinuationOptions.NotOnRanToCompletion);
                 }
                 catch (Exception)
                 {

@@ -84,21 +84,20 @@ namespace CommandCommunication.SelectedControl
         public override void StartDeviceMeasuring(int measureProgramId)
         {
             // Starting the draft while the ring runs ends the ring and continues into the same
-            // record.
+            // record. The started status is set last, so its visibility stays in charge.
             if (measureProgramId == _zugID)
             {
-                StatusZug = ERingMeasureStatus.eMeasuring;
                 if (StatusRing == ERingMeasureStatus.eMeasuring)
                 {
                     StatusRing = ERingMeasureStatus.eMeasured;
                     AppendMeasurement = true;
                 }
+                StatusZug = ERingMeasureStatus.eMeasuring;
             }
             else if (measureProgramId == _ringID)
             {
                 // Starting the ring resets a draft that is not running to not measured, so the
                 // draft must follow the ring to be appended.
-                StatusRing = ERingMeasureStatus.eMeasuring;
                 if (StatusZug == ERingMeasureStatus.eMeasuring)
                 {
                     StatusZug = ERingMeasureStatus.eMeasured;
@@ -108,6 +107,7 @@ namespace CommandCommunication.SelectedControl
                 {
                     StatusZug = ERingMeasureStatus.eNotMeasured;
                 }
+                StatusRing = ERingMeasureStatus.eMeasuring;
             }
         }
 

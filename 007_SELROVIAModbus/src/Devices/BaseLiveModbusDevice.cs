@@ -168,15 +168,15 @@ namespace SELROVIA.Modbus.Devices
         }
 
         /// <summary>
-        /// The timer is started before the blobs are reset and saved. The first tick is due up to a
-        /// second later, after the new measurement has been saved.
+        /// The timer is started after the blobs are reset and saved and the state is Logging, so
+        /// its first tick acts on the new measurement.
         /// </summary>
         protected void StartLogging(double interval)
         {
-            StartTimer(interval);
             ResetForNewMeasurement();
             InitialSave();
             DeviceState = CommandCommunication.Types.DeviceState.Logging;
+            StartTimer(interval);
         }
 
         /// <summary>
@@ -256,12 +256,14 @@ namespace SELROVIA.Modbus.Devices
         #region ConnectionCommands
 
         /// <summary>
-        /// Clearing the master makes later SendCommand calls send nothing.
+        /// A running logging is stopped first. Clearing the master makes later SendCommand calls
+        /// send nothing.
         /// </summary>
         public virtual void Disconnect()
         {
             try
             {
+                StoppLogging();
                 DeviceState = CommandCommunication.Types.DeviceState.Disconnected;
                 IsConnected = false;
 
@@ -340,7 +342,7 @@ namespace SELROVIA.Modbus.Devices
                 ConnectionModel = ConnectionModel
             };
             await ma.MakeDataUnits();
-            await _modbusMaster?.ReadFromServer(ma);
+            await (_modbusMaster?.ReadFromServer(ma) ?? Task.CompletedTask);
         }
 
         private async Task WriteToServer(IEnumerable<IModbusValue> values, ICommandWithActions command, int? timeout_ms, bool swapX4 = true)
@@ -367,7 +369,7 @@ namespace SELROVIA.Modbus.Devices
             {
                 await ma.MakeOutputDataUnits(await GetUshorts(command.Payload.ToArray(), swapX4));
             }
-            await _modbusMaster?.WriteToServer(ma);
+            await (_modbusMaster?.WriteToServer(ma) ?? Task.CompletedTask);
         }
 
         /// <summary>
@@ -533,7 +535,7 @@ namespace SELROVIA.Modbus.Devices
                 }
                 else
                 {
-                    FileHelper.WriteToFile($"{Name} {_modbusMaster.CurrentJob}, {now.Subtract(_previousTimeStamp)}", "TimerEvent", $"{ConnectionModel.Name}_{ConnectionModel}");
+                    FileHelper.WriteToFile($"{Name} {_modbusMaster?.CurrentJob}, {now.Subtract(_previousTimeStamp)}", "TimerEvent", $"{ConnectionModel.Name}_{ConnectionModel}");
 
                     // The read timeout ends just before the next aligned tick. With a 1000 ms
                     // interval, a tick at .020 gets 979 ms. A tick at .980 is treated as belonging
@@ -566,7 +568,7 @@ namespace SELROVIA.Modbus.Devices
                     {
                         var to = (int)(_interval.TotalMilliseconds - 1 - now.Millisecond);
                         _timer.Change(to, (int)_interval.TotalMilliseconds);
-                        FileHelper.WriteToFile($"Timer reset: {to}, Diff: {now.Subtract(_previousTimeStamp)}, Interval: {_interval.TotalMilliseconds}, {_modbusMaster.CurrentJob}", "Timer Corr",
+                        FileHelper.WriteToFile($"Timer reset: {to}, Diff: {now.Subtract(_previousTimeStamp)}, Interval: {_interval.TotalMilliseconds}, {_modbusMaster?.CurrentJob}", "Timer Corr",
                             $"{ConnectionModel.Name}_{ConnectionModel}");
                     }
                 }
@@ -578,7 +580,7 @@ namespace SELROVIA.Modbus.Devices
                     {
                         var to = (int)(_interval.TotalMilliseconds - 1 - now.Millisecond + 1000);
                         _timer.Change(to, (int)_interval.TotalMilliseconds);
-                        FileHelper.WriteToFile($"Timer reset: {to}, Diff: {now.Subtract(_previousTimeStamp)}, Interval: {_interval.TotalMilliseconds}, {_modbusMaster.CurrentJob}", "Timer Corr",
+                        FileHelper.WriteToFile($"Timer reset: {to}, Diff: {now.Subtract(_previousTimeStamp)}, Interval: {_interval.TotalMilliseconds}, {_modbusMaster?.CurrentJob}", "Timer Corr",
                             $"{ConnectionModel.Name}_{ConnectionModel}");
                     }
                 }

@@ -132,6 +132,7 @@ namespace SELROVIA.Modbus.Devices
 
         public override void Disconnect()
         {
+            StoppLogging();
             if (_modbusMaster != null)
             {
                 _modbusMaster = null;

@@ -727,6 +727,8 @@ namespace VelvaNix.Database
             }
             catch (Exception)
             {
+                // Ends the failed measurement's transaction, so the next one can begin its own.
+                tempDatabase.Rollback();
                 return false;
             }
 

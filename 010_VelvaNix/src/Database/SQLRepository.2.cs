@@ -180,7 +180,7 @@ namespace VelvaNix.DataBase
 
         /// <summary>
         /// Sends one notification for the whole batch, carrying only the last object. Exceptions
-        /// are caught and reported as 0.
+        /// are passed on to the caller, as in SaveObject.
         /// </summary>
         public int SaveObjects<T>(IEnumerable<T> objs, bool waitCursor, bool silent) where T : IDBObject
         {
@@ -190,16 +190,17 @@ namespace VelvaNix.DataBase
                     UIHelper.SetBusyState();
 
                 int NoAffected = SQLDatabase.SaveObjects<T>(objs);
-                if (!silent)
+                // An empty sequence sends no notification. The sequence is enumerated a second
+                // time here.
+                if (!silent && objs.Any())
                 {
-                    // With silent false, an empty sequence makes Last throw after the save, so the
-                    // catch returns 0. The sequence is also enumerated a second time here.
                     SendMessage(objs.Last());
                 }
                 return NoAffected;
             }
             catch (Exception )
             {
+                throw;
             }
 
             return 0;

@@ -1,4 +1,6 @@
 using DadexModels.Model;
+using DadexModels.Model.Commands;
+using SELROVIA.DADEx.XmlResources;
 using SELROVIA.DADEx.Types;
 using ClientModels.Models;
 using VelvaNix.Interface;
@@ -102,9 +104,15 @@ namespace VelvaNix.Model
                     foreach (var id in countIds)
                     {
                         var list = dem.MeasureValues.Collection.Where(m => m.MeasurementID.MeasurementID == id.MeasurementID).ToList();
-                        // An ID with fewer values than the step count reuses its first model for
-                        // the later steps.
+                        // An ID with fewer values than the step count reuses its first value for
+                        // the later steps, each in a model of its own that takes the step's date.
                         var modelTemp= i >= list.Count? list.FirstOrDefault() : list[i];
+                        if (i >= list.Count)
+                        {
+                            var res = XmlRessourceFactory.Instance.GetResourceModelForDevice(dem.DeviceInfo.DeviceInfo.MIN.Serial, $"{dem.DeviceInfo.DeviceInfo.Country}");
+                            modelTemp = AllMeasureValues.GetValueModel(modelTemp.Repo, modelTemp.MeasurementID, res.UnitLoader, res.MeasureLoader, (int)modelTemp.MeasurementID.UnitID);
+                            modelTemp.AddValue(list[0].ValueList.First().Value, default);
+                        }
                         // The value date counts from the Unix epoch by step: with deltaT 2, step 0
                         // gives 00:00:02 and step 3 gives 00:00:08.
                         modelTemp.ValueList.FirstOrDefault().Date = new DateTime(1970, 1, 1) + TimeSpan.FromSeconds(deltaT * i + deltaT);

@@ -9,6 +9,7 @@ using VelvaNix.Model;
 using VelvaNix.Properties;
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using VelvaNix.Message;
 using GalaSoft.MvvmLight.Threading;
 
@@ -91,9 +92,9 @@ namespace VelvaNix.ViewModel.Dadex
                     {
                         await Container.MeasureValues.UpdateNamesAndUnits();
                         RaisePropertyChanged(nameof(HasNoMedium));
-                        // MakeSelection is not awaited, so the average-point update below can
-                        // start while the selection is still running.
-                        MakeSelection();
+                        // The selection is finished before the average-point update below
+                        // re-initialises the graph from it.
+                        await MakeSelection();
                         // Averages and the graph are refreshed only when average points are
                         // enabled in settings.
                         if (SettingsModel.GetInstance(RepositoryAccess.Repo).AvgPointsAvailable)
@@ -119,7 +120,7 @@ namespace VelvaNix.ViewModel.Dadex
 
         
 
-        private async void MakeSelection()
+        private async Task MakeSelection()
         {
             // Any new selection leaves comment edit mode.
             IsCommentEditing = false;

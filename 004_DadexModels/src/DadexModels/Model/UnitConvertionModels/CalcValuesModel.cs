@@ -70,16 +70,15 @@ namespace DadexModels.Model.UnitConvertionModels
         }
 
         /// <summary>
-        /// Every entry uses the current average, not the average at that point in time, so a
-        /// rebuilt list is flat.
+        /// Rebuilt from the raw average series, each entry with the average at its own date.
         /// </summary>
         protected virtual void CheckFillAverageValueList()
         {
             if (!IsOriginalUnit)
             {
-                foreach (var value in ValueList)
+                foreach (var value in AverageList)
                 {
-                    CheckUpdateCalcAverage(GetAverage(), value.Date);
+                    CheckUpdateCalcAverage(value.Value, value.Date);
                 }
             }
         }
@@ -110,20 +109,22 @@ namespace DadexModels.Model.UnitConvertionModels
         }
 
         /// <summary>
-        /// In the original unit no converted series is kept and the calc lists stay empty.
+        /// In the original unit no converted series is kept and the calc lists stay empty. A new
+        /// value or average is added only to a list already built; a list not yet built takes it
+        /// in when it is built on its next read.
         /// </summary>
         protected virtual bool IsOriginalUnit => MeasurementID.IsFixedUnitID;
 
         protected virtual void CheckUpdateCalcValue(double value, DateTime date)
         {
             if (!IsOriginalUnit)
-                CalcValueList.Add(new DateValue(date, GetCalcValue(value)));
+                _calcValueList?.Add(new DateValue(date, GetCalcValue(value)));
         }
 
         protected virtual void CheckUpdateCalcAverage(double value, DateTime date)
         {
             if (!IsOriginalUnit)
-                CalcAverageList.Add(new DateValue(date, GetCalcValue(value)));
+                _calcAverageList?.Add(new DateValue(date, GetCalcValue(value)));
         }
     }
 }
