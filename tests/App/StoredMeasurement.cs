@@ -48,17 +48,24 @@ namespace VelvaNix.Tests.App
 
         public static MeasureInfo32 Info => new MeasureInfo32 { MeasureProgram = 1, FuelNumber = 2, O2Ref = 3 };
 
-        /// <summary>Stores the measurement for the site; returns the ID of its date blob.</summary>
-        public static int Save(SiteModel site, DateTime date)
+        /// <summary>The measurement as the download reads it from the analyser, with its data.</summary>
+        public static DataExchangeMeasurement Downloaded(DateTime date, MeasureInfo32 info, byte[] data)
         {
             var device = Device();
             var resources = XmlRessourceFactory.Instance.GetResourceModelForDevice(Serial, $"{device.DeviceInfo.Country}");
             var saved = BitConverter.GetBytes(Calendar.DateTimeToUInt32(date, Calendar.DateType.D1970))
-                .Concat((byte[])Info).Concat(BitConverter.GetBytes(0u)).ToArray();
+                .Concat((byte[])info).Concat(BitConverter.GetBytes(0u)).ToArray();
             var measurement = new DataExchangeMeasurement((SavedMeasurement)saved, device, resources.ControlLoader);
             // internal: the download calls it with the data the analyser sent.
             typeof(DataExchangeMeasurement).GetMethod("AddMeasureData", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(measurement, new object[] { Data().ToList() });
+                .Invoke(measurement, new object[] { data.ToList() });
+            return measurement;
+        }
+
+        /// <summary>Stores the measurement (of program Info unless given) for the site; returns the ID of its date blob.</summary>
+        public static int Save(SiteModel site, DateTime date, MeasureInfo32? info = null)
+        {
+            var measurement = Downloaded(date, info ?? Info, Data());
             if (!measurement.SaveToDB(site)) throw new InvalidOperationException("measurement not stored");
             return measurement.MeasurementDate.BlobModel.ID;
         }

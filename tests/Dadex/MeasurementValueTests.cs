@@ -139,12 +139,14 @@ namespace VelvaNix.Tests.Dadex
             _settings.Draft = EUnitConvertDraft.Pa;
             var res = XmlRessourceFactory.Instance.GetResourceModelForDevice("UNIT-0002", $"{CountryCodeType.en_GB}");
             var draft = Model("UNIT-0002", Id(30, 2, 2));
-            draft.UpdateValue(0.12, DateTime.Now);
-            Assert.All(draft.GetAverageList, average => Assert.Equal(12, average.Value, 6));
+            foreach (var value in new[] { 0.12, 0.16, 0.2 })
+                draft.UpdateValue(value, DateTime.Now);
+            Assert.Equal(new[] { 12, 14, 18.0 }, draft.GetAverageList.Select(average => Math.Round(average.Value, 6)));
 
+            // Each average keeps its own value in the new unit.
             _settings.Draft = EUnitConvertDraft.mmHg;
             draft.UpdateUnit(res.UnitLoader, _settings);
-            Assert.All(draft.GetAverageList, average => Assert.Equal(0.12 * 0.7501, average.Value, 6));
+            Assert.Equal(new[] { 0.12, 0.14, 0.18 }.Select(average => Math.Round(average * 0.7501, 6)), draft.GetAverageList.Select(average => Math.Round(average.Value, 6)));
         }
 
         [Fact]

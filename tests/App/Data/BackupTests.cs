@@ -71,6 +71,12 @@ namespace VelvaNix.Tests.App.Data
             var progress = new List<(int, int)>();
             Assert.True(await repo.ExportMeasurements(new[] { analyser, mqtt.BlobModel.ID }, export, (i, n) => progress.Add((i, n))));
             Assert.Equal(new[] { (1, 2), (2, 2) }, progress);
+            // An ID that is no measurement fails the export, and the measurement after it is
+            // still exported.
+            var partial = Path.Combine(_folder, "partial.mbu_selrovia");
+            Assert.False(await repo.ExportMeasurements(new[] { -1, analyser }, partial));
+            using (var file = new SQLite.SQLiteConnection(partial))
+                Assert.Equal(analyser, file.Table<DBBlobModel>().Single(b => b.ReferenceId == 0).ID);
 
             // Back up the database and its photos.
             Assert.True(await BackupHelper.CreateBackupAsync(Path.Combine(_folder, "Backup")));

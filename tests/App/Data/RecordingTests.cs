@@ -1,6 +1,7 @@
 extern alias Broker;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -99,6 +100,14 @@ namespace VelvaNix.Tests.App.Data
             await Until(() => repo.GetBlobsWithTypIDAndRefID(205, date, true).Count() >= 2);
             device.StartStopLogging(null, () => 1000, null);
             Assert.Equal(DeviceState.Connected, device.DeviceState);
+            // Disconnected while logging: the logging ends with its timer and real-time priority,
+            // and a read asked for afterwards sends nothing (an error would end up on the UI thread).
+            device.StartStopLogging(null, () => 1000, null);
+            device.Disconnect();
+            Assert.Equal(DeviceState.Disconnected, device.DeviceState);
+            Assert.Equal(ProcessPriorityClass.Normal, Process.GetCurrentProcess().PriorityClass);
+            device.GetLiveValues();
+            await Task.Delay(500);
             device.Dispose();
 
             // Read back as the measurement list and the saved Modbus view do.
@@ -112,6 +121,11 @@ namespace VelvaNix.Tests.App.Data
             Assert.True(pressure.ValueList.Count >= 2);
             Assert.All(pressure.ValueList, v => Assert.Equal(1013.25, v.Value));
             Assert.All(saved.AllValues.Single(v => v.Name == "Temperature").ValueList, v => Assert.Equal(21.5, v.Value, 6));
+
+            // A load cancelled, as the saved view cancels it when another device is chosen, ends.
+            saved.LiveValues.LoadFromRepo(date);
+            saved.LiveValues.CancelLoading();
+            await Until(() => !saved.LiveValues.IsLoading);
         }
 
         public async Task Mqtt_device_records_its_register_messages_and_is_read_back()

@@ -46,6 +46,10 @@ namespace VelvaNix.Tests.App.ViewModels
             WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Measurement_is_downloaded_from_the_analyser_into_the_database));
 
         [Fact]
+        public Task Course_is_downloaded_as_steps_each_dated_by_its_step() =>
+            WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Course_is_downloaded_as_steps_each_dated_by_its_step));
+
+        [Fact]
         public Task Selected_site_is_sent_to_the_analyser() =>
             WpfHost.Run(typeof(AnalyserJobs), nameof(AnalyserJobs.Selected_site_is_sent_to_the_analyser));
 
@@ -187,6 +191,21 @@ namespace VelvaNix.Tests.App.ViewModels
             // Saved with the site of the analyser's site number.
             Assert.Equal(stored.ID, AppDatabase.Repo.GetTableRefWithTypIDAndRef1(TableReferenceModel.TYPE_SITEMEAS, site.ID, false).Single().RefId2);
             site.DeleteFromRepo();
+        }
+
+        public void Course_is_downloaded_as_steps_each_dated_by_its_step()
+        {
+            // A course over 6 s (ID 346 in seconds) with three O2 readings and one CO reading, as
+            // the download groups it (DataExchangeSite.CheckContinuousMeasure).
+            var values = new (uint Id, float Value)[] { (346 | 50u << 16, 6), (20 | 10u << 16 | 1u << 24, 3.5f), (20 | 10u << 16 | 1u << 24, 3.6f), (20 | 10u << 16 | 1u << 24, 3.7f), (24 | 11u << 16, 42) };
+            var data = BitConverter.GetBytes((uint)values.Length).Concat(values.SelectMany(v => BitConverter.GetBytes(v.Id))).Concat(values.SelectMany(v => BitConverter.GetBytes(v.Value)));
+            var course = new DataExchangeContinuousMeasure(StoredMeasurement.Downloaded(new DateTime(2023, 5, 17, 8, 0, 0), StoredMeasurement.Info, data.ToArray()));
+            Assert.True(course.IsContinuous);
+
+            // Step i is dated 2 (i + 1) s into the course; the one CO reading is in every step.
+            var steps = course.Items.Cast<DataExchangeMeasurement>().ToList();
+            Assert.Equal(new[] { 3.5, 3.6, 3.7 }, steps.Select(step => Math.Round(step.MeasureValues.Collection.Single(v => v.ValueID == 20).ValueList.Single().Value, 6)));
+            Assert.Equal(new[] { 2.0, 4, 6 }, steps.Select(step => (step.MeasureValues.Collection.Single(v => v.ValueID == 24).ValueList.Single().Date - new DateTime(1970, 1, 1)).TotalSeconds));
         }
 
         public async Task Selected_site_is_sent_to_the_analyser()
