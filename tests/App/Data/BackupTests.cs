@@ -76,7 +76,7 @@ namespace VelvaNix.Tests.App.Data
             var partial = Path.Combine(_folder, "partial.mbu_selrovia");
             Assert.False(await repo.ExportMeasurements(new[] { -1, analyser }, partial));
             using (var file = new SQLite.SQLiteConnection(partial))
-                Assert.Equal(analyser, file.Table<DBBlobModel>().Single(b => b.ReferenceId == 0).ID);
+                Assert.Equal(repo.GetObjectWithID<DBBlobModel>(analyser).Data, file.Table<DBBlobModel>().Single(b => b.ReferenceId == 0).Data);
 
             // Back up the database and its photos.
             Assert.True(await BackupHelper.CreateBackupAsync(Path.Combine(_folder, "Backup")));
