@@ -25,7 +25,7 @@ namespace VelvaNix.Tests.App
         /// <summary>O2 3.5 % and CO 42 ppm: MeasurementID32 (measurement, unit, decimals) and value.</summary>
         public static readonly (uint Id, float Value)[] Values = { (Id(20, 10, 1), 3.5f), (Id(24, 11, 0), 42f) };
 
-        private static uint Id(uint measurement, uint unit, uint decimals) => measurement | unit << 16 | decimals << 24;
+        public static uint Id(uint measurement, uint unit, uint decimals) => measurement | unit << 16 | decimals << 24;
 
         /// <summary>DeviceInfo32 as the analyser stand-in answers it: serial, unit type 1, software 100, data storage.</summary>
         public static DeviceInfoModel Device()
@@ -41,10 +41,12 @@ namespace VelvaNix.Tests.App
         }
 
         /// <summary>The measurement's data as the analyser sends it: count, IDs, values.</summary>
-        public static byte[] Data() =>
-            BitConverter.GetBytes((uint)Values.Length)
-                .Concat(Values.SelectMany(v => BitConverter.GetBytes(v.Id)))
-                .Concat(Values.SelectMany(v => BitConverter.GetBytes(v.Value))).ToArray();
+        public static byte[] Data() => Data(Values);
+
+        public static byte[] Data((uint Id, float Value)[] values) =>
+            BitConverter.GetBytes((uint)values.Length)
+                .Concat(values.SelectMany(v => BitConverter.GetBytes(v.Id)))
+                .Concat(values.SelectMany(v => BitConverter.GetBytes(v.Value))).ToArray();
 
         public static MeasureInfo32 Info => new MeasureInfo32 { MeasureProgram = 1, FuelNumber = 2, O2Ref = 3 };
 

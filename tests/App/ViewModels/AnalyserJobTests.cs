@@ -197,9 +197,9 @@ namespace VelvaNix.Tests.App.ViewModels
         {
             // A course over 6 s (ID 346 in seconds) with three O2 readings and one CO reading, as
             // the download groups it (DataExchangeSite.CheckContinuousMeasure).
-            var values = new (uint Id, float Value)[] { (346 | 50u << 16, 6), (20 | 10u << 16 | 1u << 24, 3.5f), (20 | 10u << 16 | 1u << 24, 3.6f), (20 | 10u << 16 | 1u << 24, 3.7f), (24 | 11u << 16, 42) };
-            var data = BitConverter.GetBytes((uint)values.Length).Concat(values.SelectMany(v => BitConverter.GetBytes(v.Id))).Concat(values.SelectMany(v => BitConverter.GetBytes(v.Value)));
-            var course = new DataExchangeContinuousMeasure(StoredMeasurement.Downloaded(new DateTime(2023, 5, 17, 8, 0, 0), StoredMeasurement.Info, data.ToArray()));
+            var o2 = StoredMeasurement.Id(20, 10, 1);
+            var data = StoredMeasurement.Data(new (uint, float)[] { (StoredMeasurement.Id(346, 50, 0), 6), (o2, 3.5f), (o2, 3.6f), (o2, 3.7f), (StoredMeasurement.Id(24, 11, 0), 42) });
+            var course = new DataExchangeContinuousMeasure(StoredMeasurement.Downloaded(new DateTime(2023, 5, 17, 8, 0, 0), StoredMeasurement.Info, data));
             Assert.True(course.IsContinuous);
 
             // Step i is dated 2 (i + 1) s into the course; the one CO reading is in every step.
